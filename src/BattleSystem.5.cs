@@ -14,61 +14,7 @@ using Newtonsoft.Json.Linq;
 
 public partial class BattleSystem : MonoBehaviour
 {
-    public static BattleSystem instance;
-    private const int maxMoveTime = 18000;
-    private int actorBugSize;
-    private float actorMagic;
-    private float actorStrength;
-    private float[] actorWeaponCd;
-    private const int attackMaxPower = 100;
-    private Dictionary<int, int> actorDoHealSize;
-    private Dictionary<int, int> actorDoRemovePoisonSize;
-    public GameObject actorDefGongFa;
-    public GameObject enemyDefGongFa;
-    private List<int> Player_NeedCost;
-    private int Player_Will;
-    private int Player_Brave;
-    private int Player_Int;
-    private int Player_Calm;
-    private int Player_MaxGongFaWait;
-    private int Player_MaxAttackWait;
-    public int Player_Danger;
-    private List<int> Player_DangerGongFa;
-    private int Player_WaitGongFa;
-    private int Player_WaitAttack;
-    private int Player_MaxWaitHeal;
-    private int Player_WaitHeal;
-    private int Player_ReadyGongFaId;
-    private Dictionary<int, int[]> Player_AttackGongFa;
-    public Toggle autoBattle;
-    private List<int> canUseGongFa1;
-    private List<int> canUseGongFa2;
-    private List<int> canUseGongFa3;
-    private List<int> canUseGongFa4;
-    private const int weaponCostScore = 3000;
-    private const int defBaseDefScore = 10;
-    private const int defBaseDetackScore = 50;
-    private bool actorBattleCanRun;
-    public int battleRange;
-    public int actorNeedRange;
-    private Dictionary<int, int[]> actorMoveGongFas;
-    private Dictionary<int, int[]> actorDefGongFas;
-    private float actorMoveTime;
-    private float enemyUseGongFaTime;
-    private int enemyUseGongFaMaxTime;
-    public int enemyUseGongFaId;
-    private bool actorIsDefing;
-    private bool enemyIsDefing;
-    private int Player_MoveToDefRange;
-    private int Player_MoveToUnAttackRange;
-    private int Player_MoveToHealRange;
-    private int Player_NeedUseWeaponIndex;
-    private bool Player_CanRun;
-    private int Player_UseDefGongFaId;
-    private float Player_UseDefGongFaTime;
-    private int Player_RunTime;
 
-    private int actorUpdateAi;
     private void UpdatePlayerAI(bool isActor)
     {
         this.actorUpdateAi += 1;

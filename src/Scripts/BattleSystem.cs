@@ -8,52 +8,6 @@ using DG.Tweening;
 
 public partial class BattleSystem : MonoBehaviour
 {
-	private IEnumerator ShowBattleRated(float waitTime, int enemyLevel)
-	{
-		yield return new WaitForSeconds(waitTime);
-		float num = 0.25f;
-		List<int> list = new List<int>(this.battleRated.Keys);
-		for (int i = 0; i < list.Count; i++)
-		{
-			int num2 = list[i];
-			if (this.battleRated[num2] == 1)
-			{
-				base.StartCoroutine(this.ShowRatedIcon(num2, num, enemyLevel));
-				num += 0.1f;
-			}
-		}
-		num += 0.5f;
-		base.Invoke("ShowAllGet", num);
-	}
-
-	private IEnumerator ShowRatedIcon(int ratedId, float waitTime, int enemyLevel)
-	{
-		yield return new WaitForSeconds(waitTime);
-		bool flag = int.Parse(DateFile.instance.partWorldMapDate[DateFile.instance.mianPartId][101]) == 0;
-		GameObject key = UnityEngine.Object.Instantiate<GameObject>(this.battleRatedBack, Vector3.zero, Quaternion.identity);
-		key.transform.SetParent(this.battleRatedHolder, false);
-		key.name = "RatedIcon," + ratedId;
-		key.transform.Find("RatedNameText").GetComponent<Text>().text = DateFile.instance.battleRatedDate[ratedId][0];
-		int num = int.Parse(DateFile.instance.battleRatedDate[ratedId][1]);
-		key.transform.Find("GongFaExperiencePText").GetComponent<Text>().text = ((num > 0) ? "+" : ((num < 0) ? "-" : "")) + Mathf.Abs(num) + "%";
-		int num2 = (!flag) ? (enemyLevel * enemyLevel * int.Parse(DateFile.instance.battleRatedDate[ratedId][6])) : 0;
-		key.transform.Find("FameText").GetComponent<Text>().text = ((num2 <= 0) ? 0 : ((BattleSystem.defBaseDefScore + num2) / BattleSystem.defBaseDefScore)) + "%";
-		int num3 = int.Parse(DateFile.instance.battleRatedDate[ratedId][3]);
-		if (num3 >= 0)
-		{
-			key.transform.Find("PrestigeText").GetComponent<Text>().text = ((!flag) ? int.Parse(DateFile.instance.battleRatedDate[ratedId][3]) : 0).ToString();
-		}
-		else
-		{
-			int num4 = Mathf.Abs(num3);
-			key.transform.Find("PrestigeText").GetComponent<Text>().text = ((!flag) ? (num4 * 2 + enemyLevel * enemyLevel * num4 / BattleSystem.maxDoOtherTime * 5) : 0).ToString();
-		}
-		key.transform.localScale = new Vector3(0f, 0f, 1f);
-		key.GetComponent<RectTransform>().DOScale(new Vector3(1.4f, 1.4f, 1f), 0.1f).SetEase(Ease.OutBack);
-		key.GetComponent<RectTransform>().DOScale(new Vector3(1f, 1f, 1f), BattleSystem.moveRunTime).SetDelay(0.1f).SetEase(Ease.OutBack);
-		yield break;
-	}
-
 	private IEnumerator MakeBootyOut(int itemId, float waitTime, float destroyTime)
 	{
 		yield return new WaitForSeconds(waitTime);

@@ -218,12 +218,6 @@ public partial class BattleSystem : MonoBehaviour
 		StartCoroutine(HideDamageText(textObject));
 	}
 
-	private IEnumerator ThrowDamageText(bool isActor, GameObject go_damageText, float waitTime)
-	{
-		yield return new WaitForSeconds(waitTime);
-		go_damageText.GetComponent<Rigidbody2D>().AddForce(new Vector2(UnityEngine.Random.Range(230f, 340f) * (isActor ? -1 : 1), UnityEngine.Random.Range(440f, 540f)));
-	}
-
 	private IEnumerator HideDamageText(GameObject go_damageText)
 	{
 		yield return new WaitForSeconds(0.0001f);

@@ -76,14 +76,6 @@ public partial class BattleSystem : MonoBehaviour
 		yield return new WaitForSecondsRealtime(waitTime * (float)DateFile.instance.gameSpeed);
 	}
 
-	private IEnumerator HideDamageText(GameObject go_damageText)
-	{
-		go_damageText.GetComponent<CanvasGroup>().DOFade(0f, 0.6f).SetUpdate(isIndependentUpdate: true);
-		go_damageText.transform.GetChild(1).GetComponent<Text>().DOFade(0f, 0.6f).SetUpdate(isIndependentUpdate: true);
-		yield return new WaitForSecondsRealtime(0.6f * (float)DateFile.instance.gameSpeed);
-		UnityEngine.Object.Destroy(go_damageText);
-	}
-
 	private void RestWindowPosition()
 	{
 		battleWindow.transform.localPosition = new Vector3(0f, 0f, 0f);

@@ -1,0 +1,234 @@
+// Stand-in for UnityEngine's runtime services: Time (the frame clock), Debug (standard output), Application,
+// Screen, Input (no key unless typed), Resources and the asset types (blank placeholders: there is no art),
+// audio (state only, nothing is heard), Canvas/CanvasGroup/Camera and the serialization attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        private static float scale = 1f;
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float fixedDeltaTime = 0.02f;
+        public static int frameCount { get; private set; }
+        public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            deltaTime = step * scale;
+            time += deltaTime;
+        }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; frameCount = 0; scale = 1f; }
+    }
+
+    public static class Debug
+    {
+        /// <summary>Where the log goes: standard output unless a host points it elsewhere.</summary>
+        public static TextWriter output = Console.Out;
+        public static void Log(object message) { output.WriteLine(message); }
+        public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
+        public static void LogError(object message) { output.WriteLine("Error: " + message); }
+        public static void LogException(Exception e) { Engine.Report(e); }
+    }
+
+    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor }
+
+    public static class Application
+    {
+        /// <summary>The folder that holds Data/ (set by the host).</summary>
+        public static string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static string persistentDataPath { get { return dataPath; } }
+        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+        public static string version = "1.0";
+        public static int targetFrameRate = 60;
+        public static bool runInBackground;
+        /// <summary>Set by Quit: the host's frame loop ends.</summary>
+        public static bool quitting;
+        public static void Quit() { quitting = true; }
+    }
+
+    public struct Resolution
+    {
+        public int width, height, refreshRate;
+        public override string ToString() { return width + " x " + height; }
+    }
+
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+
+    public static class Screen
+    {
+        public static int width = 1920, height = 1080;
+        public static bool fullScreen = true;
+        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+        public static Resolution[] resolutions = new[]
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+        };
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+    }
+
+    public enum KeyCode
+    {
+        None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow,
+        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, Mouse0, Mouse1, Mouse2, F1, F2, F3, F4, F5,
+    }
+
+    /// <summary>No keyboard or mouse here: a key is down only in the frame after a host presses it.</summary>
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        private static int pressedFrame = -1;
+        public static Vector3 mousePosition;
+        public static void Press(KeyCode key) { pressed.Add(key); pressedFrame = Time.frameCount + 1; }
+        private static bool Down(KeyCode key)
+        {
+            if (Time.frameCount > pressedFrame) pressed.Clear();
+            return pressed.Contains(key);
+        }
+        public static bool GetKey(KeyCode key) { return Down(key); }
+        public static bool GetKeyDown(KeyCode key) { return Down(key); }
+        public static bool GetKeyUp(KeyCode key) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool anyKeyDown { get { return false; } }
+        public static float GetAxis(string axis) { return 0f; }
+    }
+
+    public class Texture : Object
+    {
+        public int width = 32, height = 32;
+    }
+    public class Texture2D : Texture
+    {
+        public Texture2D() { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture = new Texture2D();
+        public Rect rect = new Rect(0f, 0f, 32f, 32f);
+    }
+    public class TextAsset : Object
+    {
+        public string text = "";
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
+    }
+    public class Font : Object { }
+    public class Material : Object { }
+    public sealed class AudioClip : Object
+    {
+        public float length = 1f;
+    }
+
+    public enum CursorMode { Auto, ForceSoftware }
+    public static class Cursor
+    {
+        public static Texture2D current;
+        public static bool visible = true;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { current = texture; }
+    }
+
+    /// <summary>Assets by path: none ship (missing art), so each load gives blank placeholders.</summary>
+    public static class Resources
+    {
+        /// <summary>How many blank assets LoadAll gives for a path.</summary>
+        public const int LoadAllCount = 64;
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+        public static Object Load(string path, Type type)
+        {
+            string n = path.Substring(path.LastIndexOf('/') + 1);
+            if (type == typeof(GameObject)) return Placeholders.Blank(n);
+            if (typeof(Component).IsAssignableFrom(type)) return Placeholders.Blank(n).GetComponent(type);
+            Object o = (Object)Activator.CreateInstance(type, true);
+            o.name = n;
+            return o;
+        }
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            T[] all = new T[LoadAllCount];
+            for (int i = 0; i < all.Length; i++)
+            {
+                all[i] = Load<T>(path);
+                all[i].name += "_" + i;
+            }
+            return all;
+        }
+        public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+    }
+
+    /// <summary>Plays nothing; keeps what a sound's state would be.</summary>
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f, pitch = 1f, time;
+        public bool loop, mute, playOnAwake;
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+        public void UnPause() { isPlaying = clip != null; }
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+    }
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1f;
+    }
+
+    public class Canvas : Behaviour
+    {
+        public bool overrideSorting;
+        public int sortingOrder;
+        public static void ForceUpdateCanvases() { }
+    }
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+    }
+    public class Camera : Behaviour
+    {
+        public static Camera main;
+        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
+        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
+    }
+    public class Animator : Behaviour
+    {
+        public void SetTrigger(string n) { }
+        public void SetBool(string n, bool v) { }
+        public void Play(string n) { }
+    }
+    public class Rigidbody : Component { }
+    public class ParticleSystem : Component
+    {
+        public void Play() { }
+        public void Stop() { }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8f) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+}
