@@ -214,7 +214,10 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); }
     }
 
-    public abstract class LayoutGroup : UIBehaviour { }
+    public abstract class LayoutGroup : UIBehaviour
+    {
+        public RectOffset padding = new RectOffset();
+    }
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize = new Vector2(100f, 100f);

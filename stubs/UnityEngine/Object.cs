@@ -160,6 +160,10 @@ namespace UnityEngine
             Collect(found, includeInactive);
             return found.ToArray();
         }
+        public Component[] GetComponentsInChildren(Type type)
+        {
+            return GetComponentsInChildren<Component>(false).Where(type.IsInstanceOfType).ToArray();
+        }
         private void Collect<T>(List<T> found, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -260,6 +264,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
+        public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return owner.tag == t; }
         public void SendMessage(string methodName) { Engine.Call(this, methodName); }

@@ -195,6 +195,7 @@ namespace UnityEngine
     {
         public bool overrideSorting;
         public int sortingOrder;
+        public string sortingLayerName = "Default";
         public static void ForceUpdateCanvases() { }
     }
     public sealed class CanvasGroup : Behaviour
@@ -215,6 +216,12 @@ namespace UnityEngine
         public void Play(string n) { }
     }
     public class Rigidbody : Component { }
+    /// <summary>No physics here: a pushed body keeps the force it was given and does not move.</summary>
+    public class Rigidbody2D : Component
+    {
+        public Vector2 force;
+        public void AddForce(Vector2 f) { force += f; }
+    }
     public class ParticleSystem : Component
     {
         public void Play() { }

@@ -132,6 +132,11 @@ namespace UnityEngine
         public enum Axis { Horizontal, Vertical }
     }
 
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+    }
+
     public class UnityException : System.Exception
     {
         public UnityException(string message) : base(message) { }

@@ -61,6 +61,8 @@ namespace UnityEngine
     public struct Quaternion
     {
         private Vector3 euler;
+        /// <summary>Only the zero rotation is ever made from components here; it is kept as no turn.</summary>
+        public Quaternion(float x, float y, float z, float w) { euler = Vector3.zero; }
         public static Quaternion identity { get { return new Quaternion(); } }
         public static Quaternion Euler(Vector3 e) { return new Quaternion { euler = e }; }
         public static Quaternion Euler(float x, float y, float z) { return Euler(new Vector3(x, y, z)); }

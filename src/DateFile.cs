@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class DateFile : MonoBehaviour
+{
+    public static DateFile instance;
+
+    // 基础数据表：由 GetSprites.GetDate 从 Data/ 读入
+    public Dictionary<int, Dictionary<int, string>> massageDate = new Dictionary<int, Dictionary<int, string>>();
+    public Dictionary<int, Dictionary<int, string>> abilityDate, actorAttrDate, actorFameDate, actorFeaturesDate, actorMassageDate, actorNameDate, actorSurnameDate;
+    public Dictionary<int, Dictionary<int, string>> ageDate, aiShopingDate, allWorldDate, attackTypDate, baseMissionDate, baseSkillDate, baseStoryDate, baseTipsDate, basehomePlaceDate;
+    public Dictionary<int, Dictionary<int, string>> battleMapDate, battleRatedDate, battleStateDate, battleTypDate, bodyInjuryDate, buffAttrDate, changeEquipDate;
+    public Dictionary<int, Dictionary<int, string>> cricketBattleDate, cricketDate, cricketPlaceDate, enemyRandDate, enemyTeamDate, eventDate, gameLevelDate, gangEquipDate;
+    public Dictionary<int, Dictionary<int, string>> generationDate, goodnessDate, gongFaDate, gongFaFPowerDate, homeShopEventDate, homeShopEventTypDate, homeTypDate, identityDate;
+    public Dictionary<int, Dictionary<int, string>> injuryDate, itemPowerDate, loadingImageDate, makeItemDate, moodTypDate, partWorldMapDate, placeWorldDate, poisonDate;
+    public Dictionary<int, Dictionary<int, string>> presetActorDate, presetGangDate, presetGangGroupDate, presetGangGroupDateValue, presetitemDate, qiValueStateDate, readBookDate;
+    public Dictionary<int, Dictionary<int, string>> resourceDate, scoreBootyDate, scoreValueDate, skillDate, solarTermsDate, storyBuffDate, storyEventDate, storyShopDate;
+    public Dictionary<int, Dictionary<int, string>> storyTerrain, studyDiskDate, talkDate, teachingDate, timeWorkBootyDate, tipsMassageDate, trunEventDate, villageNameDate;
+
+    // 存档数据：人物、物品、门派
+    public Dictionary<int, Dictionary<int, string>> actorsDate = new Dictionary<int, Dictionary<int, string>>();
+    public Dictionary<int, Dictionary<int, string>> itemsDate = new Dictionary<int, Dictionary<int, string>>();
+    public Dictionary<int, Dictionary<int, string>> gangDate = new Dictionary<int, Dictionary<int, string>>();
+    public Dictionary<int, Dictionary<int, int>> actorItemsDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, int>> actorInjuryDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, int[]>> actorGongFas = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> actorEquipGongFas = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, int[]> actorSkills = new Dictionary<int, int[]>();
+    public Dictionary<int, List<int[]>> actorStudyDate = new Dictionary<int, List<int[]>>();
+    public Dictionary<int, List<int>> actorBookDate = new Dictionary<int, List<int>>();
+    public Dictionary<int, Dictionary<int, int>> actorShopDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, List<int>>> actorLife = new Dictionary<int, Dictionary<int, List<int>>>();
+    public Dictionary<int, List<int[]>> actorLifeMassage = new Dictionary<int, List<int[]>>();
+    public Dictionary<int, Dictionary<int, List<int[]>>> actorGetScore = new Dictionary<int, Dictionary<int, List<int[]>>>();
+    public Dictionary<int, List<int>> actorsFeatureCache = new Dictionary<int, List<int>>();
+    public Dictionary<int, int> actorTalkFavor = new Dictionary<int, int>();
+    public Dictionary<int, int[]> actorsPlaceData = new Dictionary<int, int[]>();
+    public Dictionary<int, string> actorStateDate = new Dictionary<int, string>();
+    public Dictionary<int, Dictionary<int, int>> giveItemsDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, int>> itemsChangeDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, int[]> gongFaBookPages = new Dictionary<int, int[]>();
+    public Dictionary<int, int[]> skillBookPages = new Dictionary<int, int[]>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> gangGroupDate = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, int[]> missionDate = new Dictionary<int, int[]>();
+    public Dictionary<int, int[]> cricketBoxDate = new Dictionary<int, int[]>();
+    public List<int> acotrTeamDate = new List<int>();
+    public List<int> actorFamilyDate = new List<int>();
+    public List<int> itemSortLists = new List<int>();
+    public List<int> lateDeleteItems = new List<int>();
+    public List<string[]> tipsTextList = new List<string[]>();
+    public Dictionary<int, bool[]> socialOnly;
+
+    // 战斗
+    public List<int> actorBattlerIdDate = new List<int>();
+    public List<int> enemyBattlerIdDate = new List<int>();
+    public Dictionary<int, Dictionary<int, int[]>> battleActorsInjurys = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, int[]> battleActorsPoisons = new Dictionary<int, int[]>();
+    public Dictionary<int, int> battleActorsMianQi = new Dictionary<int, int>();
+    public Dictionary<int, int[]> battleActorsDate = new Dictionary<int, int[]>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> battlerStates = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, int> enemyFavor = new Dictionary<int, int>();
+    public int[] battleEndDate;
+    public bool battleStart, battleEndEvent, inToBattle, bgChange, showDamage;
+    public int battlePeopleTyp = -1;
+    public int grabActorTyp;
+    public int gameSpeed = 1;
+
+    // 世界
+    public Dictionary<int, Dictionary<int, Dictionary<int, string>>> newWorldDate = new Dictionary<int, Dictionary<int, Dictionary<int, string>>>();
+    public Dictionary<int, Dictionary<int, int[]>> baseWorldDate = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int>> baseHomeDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, int>> mapPlaceShowDate = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, int[]>> placeResource = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> worldMapState = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int>> worldMapWorkState = new Dictionary<int, Dictionary<int, int>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, dynamic>>> placeObjectDate = new Dictionary<int, Dictionary<int, Dictionary<int, dynamic>>>();
+    public List<int> xxEnemyAtPlace = new List<int>();
+    public List<int> xxList = new List<int>();
+    public List<int> xxPartIds = new List<int>();
+    public Dictionary<int, int[]> xxPointValue = new Dictionary<int, int[]>();
+    public int xxComeTyp, xxLevel;
+    public Dictionary<int, int> storyBuffs = new Dictionary<int, int>();
+    public Dictionary<int, int> storyDebuffs = new Dictionary<int, int>();
+    public Dictionary<int, int> storyShopLevel = new Dictionary<int, int>();
+    public Dictionary<int, int> storyShopMoney = new Dictionary<int, int>();
+
+    // 人力与资源
+    public Dictionary<int, Dictionary<int, int[]>> manpowerUseList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> backManpowerList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> manpowerHomeUseList = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> manpowerHomeUpList = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> manpowerHomeRemoveList = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, Dictionary<int, int[]>> foodUPList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> woodUPList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> stoneUPList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> silkUPList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> herbalUPList = new Dictionary<int, Dictionary<int, int[]>>();
+    public Dictionary<int, Dictionary<int, int[]>> moneyUPList = new Dictionary<int, Dictionary<int, int[]>>();
+
+    // 太吾村
+    public Dictionary<int, Dictionary<int, Dictionary<int, int[]>>> homeBuildingsDate = new Dictionary<int, Dictionary<int, Dictionary<int, int[]>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, int>>> actorsWorkingDate = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, List<int[]>>>> homeShopBootysDate = new Dictionary<int, Dictionary<int, Dictionary<int, List<int[]>>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, List<string[]>>>> homeShopMassagesDate = new Dictionary<int, Dictionary<int, Dictionary<int, List<string[]>>>>();
+    public Dictionary<int, Dictionary<int, Dictionary<int, List<string[]>>>> homeShopSaveMassagesDate = new Dictionary<int, Dictionary<int, Dictionary<int, List<string[]>>>>();
+    public int[] recorderHomeSystemDate = new int[4];
+    public int homeTypId, homeFavorAdd, taiWuShop;
+
+    // 时间与状态
+    public int mianActorId, mianPartId, mianPlaceId, mianWorldId, oldMianActorId = -1, chooseNewActor = -1, calcingActorID;
+    public int year = 1, dayTime, dayTrun, samsara, gameLine;
+    public int enemyBorn, enemySize, ageTime, randomHeir, worldResource, birthWorldId;
+    public int teachingOpening, teachingId;
+    public bool teachingOff, openGame, gameOver, setNewMianActor, showTrunChange, showTaiwuName, needUpdateFace;
+    public bool doMapMoveing, playerMoveing, playerInBattleMap, dontChangeSort, makePower, readPower;
+    public bool mapHealing1 = true, mapHealing2 = true;
+    public int playerMovePartId, playerMovePlaceId, nowSceneEffectID, showSave;
+    public int gongFaExperienceP, addGongFaStudyValue, addSkillStudyValue, buyStudyValue, getQuquTrun;
+    public int mianActorEquipGongFaIndex;
+    public int[] gongFaUniversa = new int[4];
+    public int[][] GongFaPowerPart, GongFaPowerPartIcon, GongFaPowerValue;
+    public string gameVersion = "1.0";
+    public string playTime = "";
+    public string killActorName = "";
+    public WaitForEndOfFrame waitForFrame = new WaitForEndOfFrame();
+    public KeyCode[] massageKeyCode = new KeyCode[] { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3, KeyCode.Alpha4, KeyCode.Alpha5, KeyCode.Alpha6, KeyCode.Alpha7, KeyCode.Alpha8, KeyCode.Alpha9 };
+
+    // 新游戏设定
+    public string newActorName = "", newActorSurname = "";
+    public int newActorGender = 1, newActorGenderChange, newActorAge = 16, newActorAgeTime, newActorBirthday, newActorBirthPlaceId = 1;
+    public int newActorBodyTyp, newActorClothesIndex, newActorGoodnessVaule = 500, newActorHomeTypId;
+    public int newActorEnemyBorn, newActorEnemySize, newActorXXLevel, newActorRandomHeir, newActorWorldResource;
+    public int[] newActorFaceDate, newActorFaceColorDate;
+    public bool newActorHairColorLock, newActorBeardColorLock, newActorEyebrowsColorLock;
+
+    // 颜色
+    public Color[] levelColor;
+    public Color[][] faceColor;
+
+    // 系统设置与声音
+    public bool BGMOff, SEOff, fullScreen;
+    public float BGMVolume = 1f, SEVolume = 1f;
+    public int screenWidth, screenheight;
+    public List<Resolution> gameResolutions = new List<Resolution>();
+    public AudioSource audioBGM;
+    public AudioClip[] SolarTermsSE;
+    public AudioClip[] randBattleBGM;
+    public int setBgmTyp = -1, setBgmIndex = -1;
+}
