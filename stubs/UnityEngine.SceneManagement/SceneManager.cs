@@ -52,7 +52,7 @@ namespace UnityEngine.SceneManagement
             int index = pending.Value;
             pending = null;
             if (!scenes.TryGetValue(index, out (string name, Action build) scene)) throw new ArgumentException("Scene " + index + " is not registered");
-            foreach (GameObject root in Engine.Roots().Where(r => !r.keepOnLoad)) Object.Destroy(root);
+            foreach (GameObject root in Engine.Roots().Where(r => !r.keepOnLoad)) Object.DestroyImmediate(root);
             active = new Scene { name = scene.name, buildIndex = index };
             scene.build();
             foreach (AsyncOperation op in loads) { op.progress = 1f; op.isDone = true; }

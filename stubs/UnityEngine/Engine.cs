@@ -16,6 +16,7 @@ namespace UnityEngine
         private static readonly List<GameObject> roots = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         private static readonly List<Timer> timers = new List<Timer>();
+        private static readonly List<Object> doomed = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         /// <summary>Called once a frame after the scripts' Update, with the scaled and unscaled step (tweens, animations).</summary>
         internal static event Action<float, float> Ticked;
@@ -35,7 +36,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in roots.ToArray()) go.DestroyTree();
-            roots.Clear(); behaviours.Clear(); timers.Clear(); Errors.Clear();
+            roots.Clear(); behaviours.Clear(); timers.Clear(); doomed.Clear(); Errors.Clear();
             Ticked = null;
             Resetting?.Invoke();
             Resetting = null;
@@ -95,6 +96,14 @@ namespace UnityEngine
             behaviours.Remove(mb);
         }
 
+        internal static void DestroyLater(Object o) { if (!doomed.Contains(o)) doomed.Add(o); }
+        private static void DestroyDoomed()
+        {
+            Object[] now = doomed.ToArray();
+            doomed.Clear();
+            foreach (Object o in now) Object.DestroyImmediate(o);
+        }
+
         internal static Timer After(float seconds, Action action, string method = null, float repeat = -1f)
         {
             Timer t = new Timer { due = Time.time + seconds, action = action, method = method, repeat = repeat };
@@ -132,6 +141,8 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start for new scripts, Update, coroutines, timers, tweens and animations, LateUpdate.</summary>
         public static void Frame()
         {
+            // A frame takes time: background work the game started (its loading and saving threads) goes on meanwhile.
+            System.Threading.Thread.Sleep(1);
             Time.Advance(FrameStep);
             SceneManagement.SceneManager.LoadPending();
             MonoBehaviour[] live = behaviours.ToArray();
@@ -155,6 +166,7 @@ namespace UnityEngine
                 foreach (Coroutine c in mb.coroutines.ToArray()) c.Step();
             try { Ticked?.Invoke(Time.deltaTime, Time.unscaledDeltaTime); } catch (Exception e) { Report(e); }
             foreach (MonoBehaviour mb in live) if (Running(mb)) Call(mb, "LateUpdate");
+            DestroyDoomed();
         }
         private static bool Running(MonoBehaviour mb)
         {

@@ -54,16 +54,21 @@ namespace UnityEngine
         internal virtual Object ShallowCopy() { return (Object)MemberwiseClone(); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
+        /// <summary>As in Unity, the object goes at the end of the frame (or after t seconds), not at once.</summary>
         public static void Destroy(Object obj, float t)
         {
             if (IsNull(obj)) return;
-            if (t > 0f) { Engine.After(t, () => Destroy(obj)); return; }
+            if (t > 0f) Engine.After(t, () => Destroy(obj));
+            else Engine.DestroyLater(obj);
+        }
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsNull(obj)) return;
             if (obj is GameObject go) go.DestroyTree();
             else if (obj is Transform tr) tr.gameObject.DestroyTree();
             else if (obj is Component c) c.gameObject.RemoveComponent(c);
             else obj.destroyed = true;
         }
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -12,7 +12,8 @@ namespace UnityEngine
 {
     public static class Placeholders
     {
-        /// <summary>How many blank elements a wired array gets.</summary>
+        /// <summary>How many blank elements a wired array of objects gets; an array of assets (sprites, clips,
+        /// textures) gets as many as Resources.LoadAll gives.</summary>
         public const int ArraySize = 16;
         private const int MaxDepth = 12;
 
@@ -49,7 +50,8 @@ namespace UnityEngine
                 if (Above(c.transform, ft.IsArray ? ft.GetElementType() : ft)) continue;
                 if (ft.IsArray && IsWired(ft.GetElementType()))
                 {
-                    Array array = Array.CreateInstance(ft.GetElementType(), depth > MaxDepth ? 0 : ArraySize);
+                    bool asset = !typeof(Component).IsAssignableFrom(ft.GetElementType()) && ft.GetElementType() != typeof(GameObject);
+                    Array array = Array.CreateInstance(ft.GetElementType(), depth > MaxDepth ? 0 : asset ? Resources.LoadAllCount : ArraySize);
                     for (int i = 0; i < array.Length; i++) array.SetValue(Make(ft.GetElementType(), c.transform, f.Name + "_" + i), i);
                     f.SetValue(c, array);
                 }

@@ -1,0 +1,205 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Unity's part, and no more: the objects that live across scenes, a builder for each scene the game loads, the
+/// frame loop, and the commands a player types (a button wired in the scene, a field the UI sets, time passing,
+/// the screen's texts).
+/// </summary>
+public static class Start
+{
+    /// <summary>The scripts that live across scenes, in the order the scene would wake them.</summary>
+    static readonly Type[] kept =
+    {
+        typeof(GetSprites), typeof(DateFile), typeof(SaveDateFile), typeof(Loading), typeof(YesOrNoWindow),
+        typeof(OnClick), typeof(TipsWindow), typeof(SystemSetting), typeof(Teaching),
+    };
+    /// <summary>The menu scene (LoadingScene(1, ...)).</summary>
+    static readonly Type[] menu = { typeof(MainMenu), typeof(NewGame) };
+    /// <summary>The world scene (LoadingScene(3, ...)), which BattleSystem.4.cs loads as "Main".</summary>
+    static readonly Type[] world =
+    {
+        typeof(WorldMapSystem), typeof(UIDate), typeof(UIMove), typeof(WindowManage), typeof(MassageWindow),
+        typeof(GetItemWindow), typeof(GetActorWindow), typeof(MissionSystem), typeof(HomeSystem), typeof(ActorMenu),
+        typeof(ActorScore), typeof(AgeChanage), typeof(PeopleLifeAI), typeof(BattleSystem), typeof(BattleVaule),
+        typeof(StartBattle), typeof(SkillBattleSystem), typeof(SelectDate), typeof(MessageIcon), typeof(GUIManager),
+        typeof(StorySystem), typeof(ShopSystem), typeof(BookShopSystem), typeof(MakeSystem), typeof(ReadBook),
+        typeof(StudyWindow), typeof(Warehouse), typeof(QuquBox), typeof(GetQuquWindow), typeof(QuquBattleSystem),
+        typeof(OnToggle),
+    };
+
+    /// <summary>Starts the game: a fresh engine, the kept objects, the scenes registered, the menu loaded.</summary>
+    public static void Boot()
+    {
+        Engine.Reset();
+        SceneManager.Register(1, "Menu", () => Build(menu));
+        SceneManager.Register(3, "Main", () => Build(world));
+        foreach (GameObject go in Build(kept)) UnityEngine.Object.DontDestroyOnLoad(go);
+        SceneManager.LoadScene(1);
+        Engine.Frame();
+    }
+
+    static List<GameObject> Build(Type[] scripts)
+    {
+        List<GameObject> made = new List<GameObject>();
+        foreach (Type t in scripts)
+        {
+            GameObject go = Placeholders.Blank(t.Name);
+            go.AddComponent(t);
+            made.Add(go);
+        }
+        return made;
+    }
+
+    /// <summary>Carries out one typed line and runs a frame after it, as a click happens within a frame.</summary>
+    public static void Execute(string line, TextWriter output)
+    {
+        line = line.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return;
+        try
+        {
+            if (line == "show") { Show(output); return; }
+            if (line.StartsWith("wait ")) { Engine.Run(float.Parse(line.Substring(5))); return; }
+            int eq = line.IndexOf(" = ", StringComparison.Ordinal);
+            if (eq > 0) Set(line.Substring(0, eq).Trim(), line.Substring(eq + 3).Trim());
+            else Call(line);
+        }
+        catch (Exception e)
+        {
+            if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            output.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
+        }
+        Engine.Frame();
+    }
+
+    /// <summary>The texts of the active Text components, as the screen shows them (without their colour tags).</summary>
+    public static void Show(TextWriter output)
+    {
+        foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+        {
+            string text = Regex.Replace(t.text ?? "", "<[^>]+>", "").Trim();
+            if (text.Length > 0) output.WriteLine(PathOf(t.transform) + ": " + text.Replace("\n", " / "));
+        }
+    }
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    static void Call(string line)
+    {
+        List<string> words = Words(line);
+        string path = words[0];
+        int dot = path.LastIndexOf('.');
+        if (dot < 0) throw new ArgumentException("unknown command: " + line);
+        object target = Resolve(path.Substring(0, dot), out Type type);
+        string name = path.Substring(dot + 1);
+        List<string> args = words.Skip(1).ToList();
+        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(x => x.Name == name && x.GetParameters().Length >= args.Count
+                && x.GetParameters().Skip(args.Count).All(p => p.HasDefaultValue))
+            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+        if (m == null) throw new MissingMethodException(type.Name + " has no public method " + name + " taking " + args.Count + " argument(s)");
+        ParameterInfo[] ps = m.GetParameters();
+        object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        object result = m.Invoke(m.IsStatic ? null : target, values);
+        if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+    }
+
+    static void Set(string path, string value)
+    {
+        int dot = path.LastIndexOf('.');
+        object target = Resolve(path.Substring(0, dot), out Type type);
+        string name = path.Substring(dot + 1);
+        Match indexed = Regex.Match(name, @"^(\w+)\[(\d+)\]$");
+        if (indexed.Success)
+        {
+            IList list = (IList)Member(target, type, indexed.Groups[1].Value, out Type listType);
+            Type element = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+            list[int.Parse(indexed.Groups[2].Value)] = Convert(value, element);
+            return;
+        }
+        FieldInfo f = type.GetField(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+        if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
+        PropertyInfo p = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+        if (p == null || !p.CanWrite) throw new MissingMemberException(type.Name + " has no public field " + name);
+        p.SetValue(target, Convert(value, p.PropertyType));
+    }
+
+    /// <summary>"Type.a.b[2]": the live object of the type (its instance, or the one live object), then each member.</summary>
+    static object Resolve(string path, out Type type)
+    {
+        string[] parts = path.Split('.');
+        type = FindType(parts[0]);
+        object current = Live(type);
+        foreach (string part in parts.Skip(1))
+        {
+            Match indexed = Regex.Match(part, @"^(\w+)\[(\d+)\]$");
+            current = Member(current, type, indexed.Success ? indexed.Groups[1].Value : part, out type);
+            if (indexed.Success)
+            {
+                current = ((IList)current)[int.Parse(indexed.Groups[2].Value)];
+                type = current.GetType();
+            }
+            if (current == null) throw new NullReferenceException(part + " is null");
+            type = current.GetType();
+        }
+        return current;
+    }
+
+    static object Member(object target, Type type, string name, out Type memberType)
+    {
+        const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+        FieldInfo f = type.GetField(name, flags);
+        if (f != null) { memberType = f.FieldType; return f.GetValue(target); }
+        PropertyInfo p = type.GetProperty(name, flags);
+        if (p != null) { memberType = p.PropertyType; return p.GetValue(target); }
+        throw new MissingMemberException(type.Name + " has no public member " + name);
+    }
+
+    static Type FindType(string name)
+    {
+        foreach (Assembly a in new[] { typeof(DateFile).Assembly, typeof(GameObject).Assembly })
+        {
+            Type t = a.GetTypes().FirstOrDefault(x => x.Name == name && x.IsPublic);
+            if (t != null) return t;
+        }
+        throw new ArgumentException("unknown type: " + name);
+    }
+
+    static object Live(Type type)
+    {
+        foreach (string n in new[] { "instance", "Instance" })
+        {
+            FieldInfo f = type.GetField(n, BindingFlags.Public | BindingFlags.Static);
+            if (f != null && f.GetValue(null) is UnityEngine.Object o && o) return o;
+        }
+        if (!typeof(Component).IsAssignableFrom(type)) return null;
+        Component[] live = UnityEngine.Object.FindObjectsOfType<Component>().Where(type.IsInstanceOfType).ToArray();
+        if (live.Length == 1) return live[0];
+        if (live.Length == 0) throw new InvalidOperationException("no live " + type.Name);
+        throw new InvalidOperationException(live.Length + " live objects of type " + type.Name);
+    }
+
+    static object Convert(string value, Type type)
+    {
+        if (type == typeof(string)) return value;
+        if (type.IsEnum) return Enum.Parse(type, value);
+        if (type == typeof(bool)) return bool.Parse(value);
+        return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    static List<string> Words(string line)
+    {
+        return Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Cast<Match>()
+            .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
+    }
+}
