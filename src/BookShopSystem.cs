@@ -174,7 +174,7 @@ public class BookShopSystem : MonoBehaviour
 		int useItemSize = ActorMenu.instance.GetUseItemSize(actorId);
 		this.actorItemSizeText.text = string.Format("{0}{3}{1} / {2}</color>", new object[]
 		{
-			ActorMenu.instance.Color8((float)useItemSize, (float)num3),
+			ActorMenu.instance.Color8(useItemSize, num3),
 			((float)useItemSize / 100f).ToString("f1"),
 			((float)num3 / 100f).ToString("f1"),
 			DateFile.instance.massageDate[807][2].Split('|')[this.changeItemTyp]

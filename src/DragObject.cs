@@ -1,9 +1,55 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-public class DragObject : MonoBehaviour
+// 可拖动的图标: 拖动时亮起它能放下的目标 (dragDes), 交给 DragColor 在松开时复原颜色并通知 DateFile.DragObjectEnd
+public class DragObject : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public List<Image> dragDes = new List<Image>();
+    public int dragObjectTyp;
+    public Color dragDesColor = new Color(1f, 0.85f, 0.4f, 1f);
+
+    private GameObject dragIcon;
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        if (dragDes.Count == 0)
+        {
+            return;
+        }
+        Image image = GetComponent<Image>();
+        dragIcon = new GameObject("DragIcon");
+        dragIcon.transform.SetParent(transform.root, false);
+        Image iconImage = dragIcon.AddComponent<Image>();
+        iconImage.sprite = image != null ? image.sprite : null;
+        iconImage.raycastTarget = false;
+        dragIcon.transform.position = eventData.position;
+
+        List<Color> normalColor = new List<Color>();
+        for (int i = 0; i < dragDes.Count; i++)
+        {
+            normalColor.Add(dragDes[i].color);
+            dragDes[i].color = dragDesColor;
+        }
+        new GameObject("DragColor").AddComponent<DragColor>().SetColor(dragObjectTyp, dragDes, normalColor);
+    }
+
+    public void OnDrag(PointerEventData eventData)
+    {
+        if (dragIcon != null)
+        {
+            dragIcon.transform.position = eventData.position;
+        }
+    }
+
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        if (dragIcon != null)
+        {
+            Destroy(dragIcon);
+            dragIcon = null;
+        }
+    }
 }

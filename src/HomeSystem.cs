@@ -609,7 +609,7 @@ public partial class HomeSystem : MonoBehaviour
             }
             else
             {
-                List<int> nieghbors = GetBuildingNeighbor(partId, placeId, buildingIndex, 2);
+                List<int> nieghbors = new List<int>(GetBuildingNeighbor(partId, placeId, buildingIndex, 2));
                 foreach (int nieghbor in nieghbors)
                 {
                     if(nowPlaceDates.ContainsKey(nieghbor))

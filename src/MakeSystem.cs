@@ -565,7 +565,7 @@ public class MakeSystem : MonoBehaviour
             return 0;
         }
         int value = 0;
-        List<int> indexs = HomeSystem.instance.GetBuildingNeighbor(partId, placeId, buildingIndex, 1);
+        List<int> indexs = new List<int>(HomeSystem.instance.GetBuildingNeighbor(partId, placeId, buildingIndex, 1));
         foreach (int bindex in indexs)
         {
             if (DateFile.instance.homeBuildingsDate[partId][placeId].ContainsKey(bindex))
@@ -1445,7 +1445,7 @@ public class MakeSystem : MonoBehaviour
         DateFile.instance.SetHomeBuildingValue(mapPart, mapPlace, buildingIndex, (int)EBuildingValue.MakeItemTyp, makeItemTyp);
 
         bool useDoor = false;
-        List<int> indexs = HomeSystem.instance.GetBuildingNeighbor(mapPart, mapPlace, buildingIndex, 1);
+        List<int> indexs = new List<int>(HomeSystem.instance.GetBuildingNeighbor(mapPart, mapPlace, buildingIndex, 1));
         foreach (int bindex in indexs)
         {
             if (DateFile.instance.homeBuildingsDate[mapPart][mapPlace].ContainsKey(bindex))

@@ -118,7 +118,7 @@ public class ReadBook : MonoBehaviour
 		int num = 10;
 		int num2 = DateFile.instance.MianActorID();
 		int num3 = int.Parse(DateFile.instance.GetItemDate(HomeSystem.instance.readBookId, 32));
-		UIDate.instance.ChangeTime(arg1: false, num);
+		UIDate.instance.ChangeTime(changeTrun: false, num);
 		haveSameLevel = false;
 		int num4 = 0;
 		int num5 = 501;
@@ -867,7 +867,7 @@ public class ReadBook : MonoBehaviour
 		if (DateFile.instance.teachingOpening != 0)
 		{
 			startRead = false;
-			YesOrNoWindow.instance.SetYesOrNoWindow(902, DateFile.instance.massageDate[8012][0].Split('|')[0], DateFile.instance.massageDate[8012][0].Split('|')[1], twoButton: false, clear: false);
+			YesOrNoWindow.instance.SetYesOrNoWindow(902, DateFile.instance.massageDate[8012][0].Split('|')[0], DateFile.instance.massageDate[8012][0].Split('|')[1], backMask: false, canClose: false);
 		}
 	}
 

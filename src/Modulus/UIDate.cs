@@ -1620,7 +1620,7 @@ public class UIDate : MonoBehaviour
                         }
                         //满级建筑向相邻空地扩展
                         if (int.Parse(DateFile.instance.basehomePlaceDate[homeBuildingDate[0]][42]) > 0 && homeBuildingDate[1]>=int.Parse(DateFile.instance.basehomePlaceDate[homeBuildingDate[0]][1])) {
-                            List<int> neighborList=HomeSystem.instance.GetBuildingNeighbor(partId,placeId,index,1);
+                            List<int> neighborList=new List<int>(HomeSystem.instance.GetBuildingNeighbor(partId,placeId,index,1));
                             for (int i = 0; i < neighborList.Count; i++) {
                                 if (DateFile.instance.homeBuildingsDate[partId][placeId].ContainsKey(neighborList[i])) {
                                     int[] newPlaceBuildingDate=DateFile.instance.homeBuildingsDate[partId][placeId][neighborList[i]];

@@ -208,7 +208,7 @@ public partial class ActorMenu : MonoBehaviour
     public UnityEngine.UI.Text actorMassageText;
     public UnityEngine.UI.Scrollbar actorMassageScrollbar;
     public UnityEngine.UI.Text pagSizeText;
-    const int maxMassageSize = 40;
+    readonly int maxMassageSize = 40;
     public UnityEngine.UI.Toggle mianActorToggle;
     public ActorFace mianActorPeopleFace;
     public UnityEngine.GameObject actorPeopleFace;
@@ -364,7 +364,7 @@ public partial class ActorMenu : MonoBehaviour
             }
             this.isEnemy = enemy;
             this.actorTeamToggle.interactable = !enemy;
-            TipsWindow.instance.showTipsTime = -100f;
+            TipsWindow.instance.showTipsTime = -100;
             if (StorySystem.instance.itemWindowIsShow)
             {
                 StorySystem.instance.CloseItemWindow();
@@ -407,7 +407,7 @@ public partial class ActorMenu : MonoBehaviour
     public void CloseActorMenu()
     {
         this.isEnemy = false;
-        TipsWindow.instance.showTipsTime = -100f;
+        TipsWindow.instance.showTipsTime = -100;
         if (!DateFile.instance.battleStart)
         {
             UIMove.instance.ShowGUI();

@@ -91,7 +91,7 @@ public class StudyWindow : MonoBehaviour
 			.SetDelay(1f);
 		startStudyImage[2].DOColor(new Color(1f, 1f, 1f, 1f), 1f).SetUpdate(isIndependentUpdate: true)
 			.SetDelay(1f);
-		UIDate.instance.ChangeTime(isLong: false, 20);
+		UIDate.instance.ChangeTime(changeTrun: false, 20);
 		if (DateFile.instance.teachingOpening != 0)
 		{
 			DateFile.instance.teachingOpening = 403;
@@ -483,7 +483,7 @@ public class StudyWindow : MonoBehaviour
 		}
 		UpdateStudyGameobject();
 		UpdateStudy();
-		if (ActorMenu.instance.Hp(actorId, isActorSet: false) >= ActorMenu.instance.MaxHp(actorId) || ActorMenu.instance.Sp(actorId, isActorSet: false) >= ActorMenu.instance.MaxSp(actorId))
+		if (ActorMenu.instance.Hp(actorId, battle: false) >= ActorMenu.instance.MaxHp(actorId) || ActorMenu.instance.Sp(actorId, battle: false) >= ActorMenu.instance.MaxSp(actorId))
 		{
 			if (DateFile.instance.teachingOpening != 0)
 			{

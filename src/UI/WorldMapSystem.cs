@@ -168,7 +168,7 @@ public class WorldMapSystem : MonoBehaviour
     }
 
     //世界地图
-    public void MoveToMap(int worldId, int partId, int placeId, bool noNeed, bool showLoading, bool showYesOrNo, int eventId = 0)
+    public void MoveToMap(int worldId, int partId, int placeId, bool noNeed = false, bool showLoading = true, bool showYesOrNo = true, int eventId = 0)
     {
         if (DateFile.instance.doMapMoveing == true)
         {

@@ -16,6 +16,11 @@ public partial class ActorMenu : MonoBehaviour {
     }
     SortActorList ();
   }
+  public void SetActorList (List<int> actors, int chooseIndex) {
+    showActors = actors;
+    SetActorList ();
+    listActorsHolder.GetChild (chooseIndex).GetComponent<Toggle> ().isOn = true;
+  }
   public void SortActorList () {
     int childIndex =0;
     List<int> actors = new List<int>();
