@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -4460,6 +4461,204 @@ public class PeopleLifeAI : MonoBehaviour
 
 	private void DoYearAIChange(int actorId, int partId, int placeId)
 	{
+	}
+
+	// 换季时所有人的行动 (UIDate.TrunChange): 各地的人按 DoTrunAIChange 行动, 再把收集的变化施加下去
+	public IEnumerator DoPeopleTrunChange()
+	{
+		int mianActorId = DateFile.instance.MianActorID();
+		this.aiTrunEvents = new List<int[]>();
+		this.actorMoodChange.Clear();
+		this.actorFameChange.Clear();
+		this.actorNeedMove.Clear();
+		this.actorNeedChangeGong.Clear();
+		this.actorNeedChangeGongLevel.Clear();
+		this.eventDate.Clear();
+		this.cantMoveActor.Clear();
+		this.cantDoEventActor.Clear();
+		this.getRActorId.Clear();
+		this.loseRActorId.Clear();
+		this.getGongFaId.Clear();
+		this.needUpdatePlace.Clear();
+		UIDate.instance.doEquipActors = new Dictionary<int, List<int>>();
+		Dictionary<int, List<int>> mianActorItem = this.GetMianActorItem(mianActorId);
+		List<int> partIds = new List<int>(DateFile.instance.newWorldDate.Keys);
+		for (int i = 0; i < partIds.Count; i++)
+		{
+			int partId = partIds[i];
+			int worldId = this.GetPartWorldId(partId);
+			List<int> equipActors = new List<int>();
+			List<int> placeIds = new List<int>(DateFile.instance.newWorldDate[partId].Keys);
+			for (int j = 0; j < placeIds.Count; j++)
+			{
+				int placeId = placeIds[j];
+				this.baseActors = new List<int>();
+				this.dieActors = new List<int>();
+				List<int> placeActors = DateFile.instance.GetPlaceActors(partId, placeId);
+				for (int k = 0; k < placeActors.Count; k++)
+				{
+					if (int.Parse(DateFile.instance.GetActorDate(placeActors[k], 26, false)) > 0)
+					{
+						this.dieActors.Add(placeActors[k]);
+					}
+					else
+					{
+						this.baseActors.Add(placeActors[k]);
+					}
+				}
+				for (int k = 0; k < this.baseActors.Count; k++)
+				{
+					int actorId = this.baseActors[k];
+					UIDate.instance.allActors.Add(actorId);
+					if (actorId != mianActorId)
+					{
+						this.DoTrunAIChange(actorId, partId, placeId, mianActorId, worldId, mianActorItem);
+						equipActors.Add(actorId);
+					}
+				}
+			}
+			UIDate.instance.doEquipActors.Add(UIDate.instance.doEquipActors.Count, equipActors);
+			yield return DateFile.instance.waitForFrame;
+		}
+		foreach (KeyValuePair<int, int> mood in this.actorMoodChange)
+		{
+			DateFile.instance.SetActorMood(mood.Key, mood.Value, 100, false);
+		}
+		foreach (KeyValuePair<int, List<int[]>> fame in this.actorFameChange)
+		{
+			for (int i = 0; i < fame.Value.Count; i++)
+			{
+				DateFile.instance.SetActorFameList(fame.Key, fame.Value[i][0], fame.Value[i][1], -1);
+			}
+		}
+		foreach (KeyValuePair<int, List<int[]>> gong in this.actorNeedChangeGong)
+		{
+			for (int i = 0; i < gong.Value.Count; i++)
+			{
+				DateFile.instance.actorsDate[gong.Key][19] = gong.Value[i][2].ToString();
+				DateFile.instance.actorsDate[gong.Key][20] = gong.Value[i][3].ToString();
+			}
+		}
+		foreach (KeyValuePair<int, int[]> gongLevel in this.actorNeedChangeGongLevel)
+		{
+			DateFile.instance.actorsDate[gongLevel.Key][20] = gongLevel.Value[2].ToString();
+		}
+		for (int i = 0; i < this.getRActorId.Count; i++)
+		{
+			int[] getR = this.getRActorId[i];
+			UIDate.instance.ChangeResource(getR[0], getR[1], this.ResourceSize(getR[0], getR[1], 10, 20), false);
+		}
+		for (int i = 0; i < this.loseRActorId.Count; i++)
+		{
+			int[] loseR = this.loseRActorId[i];
+			UIDate.instance.ChangeResource(loseR[0], loseR[1], -this.ResourceSize(loseR[0], loseR[1], 10, 20), false);
+		}
+		foreach (KeyValuePair<int, int[]> move in this.actorNeedMove)
+		{
+			if (this.cantMoveActor.Contains(move.Key))
+			{
+				continue;
+			}
+			DateFile.instance.MoveToPlace(move.Value[0], move.Value[1], move.Key, false);
+			if (move.Value[2] > 0)
+			{
+				DateFile.instance.SetMoveToActor(move.Key, move.Value[2], 0);
+			}
+		}
+		// 每类给主角的事件, 取一人的一件
+		foreach (KeyValuePair<int, Dictionary<int, List<int[]>>> events in this.eventDate)
+		{
+			List<int> eventActors = new List<int>(events.Value.Keys);
+			eventActors.RemoveAll((int actorId) => this.cantDoEventActor.Contains(actorId));
+			if (eventActors.Count > 0)
+			{
+				List<int[]> actorEvents = events.Value[eventActors[UnityEngine.Random.Range(0, eventActors.Count)]];
+				UIDate.instance.aiEventDate.Add(actorEvents[UnityEngine.Random.Range(0, actorEvents.Count)]);
+			}
+		}
+		this.maxXXValue = DateFile.instance.xxPartIds.Count;
+		if (this.needUpdatePlace.Count > 0)
+		{
+			WorldMapSystem.instance.UpdateWorldMap();
+		}
+		UIDate.instance.doAIChange = false;
+	}
+
+	private int GetPartWorldId(int partId)
+	{
+		foreach (KeyValuePair<int, Dictionary<int, int[]>> world in DateFile.instance.baseWorldDate)
+		{
+			if (world.Value.ContainsKey(partId))
+			{
+				return world.Key;
+			}
+		}
+		return DateFile.instance.mianWorldId;
+	}
+
+	// 主角可被人求取的物品, 按 DoTrunAIChange 所用的类别: 17 功法书, 30 毒, 34 35 37 心情物品, 11 12 13 39 61~66 药, 0 其他
+	private Dictionary<int, List<int>> GetMianActorItem(int mianActorId)
+	{
+		Dictionary<int, List<int>> items = new Dictionary<int, List<int>>();
+		int[] keys = new int[] { 0, 11, 12, 13, 17, 30, 34, 35, 37, 39, 61, 62, 63, 64, 65, 66 };
+		for (int i = 0; i < keys.Length; i++)
+		{
+			items.Add(keys[i], new List<int>());
+		}
+		List<int> itemIds = new List<int>(DateFile.instance.actorItemsDate[mianActorId].Keys);
+		for (int i = 0; i < itemIds.Count; i++)
+		{
+			int itemId = itemIds[i];
+			if (itemId <= 0 || int.Parse(DateFile.instance.GetItemDate(itemId, 3, true)) == 0)
+			{
+				continue;
+			}
+			int itemTyp = int.Parse(DateFile.instance.GetItemDate(itemId, 5, true));
+			switch (itemTyp)
+			{
+			case 21:
+				if (int.Parse(DateFile.instance.GetItemDate(itemId, 31, true)) == 17)
+				{
+					items[17].Add(itemId);
+				}
+				break;
+			case 30:
+			case 34:
+			case 35:
+			case 37:
+				items[itemTyp].Add(itemId);
+				break;
+			case 31:
+				if (int.Parse(DateFile.instance.GetItemDate(itemId, 11, true)) < 0)
+				{
+					items[11].Add(itemId);
+				}
+				if (int.Parse(DateFile.instance.GetItemDate(itemId, 12, true)) < 0)
+				{
+					items[12].Add(itemId);
+				}
+				if (int.Parse(DateFile.instance.GetItemDate(itemId, 13, true)) > 0)
+				{
+					items[13].Add(itemId);
+				}
+				if (int.Parse(DateFile.instance.GetItemDate(itemId, 39, true)) < 0)
+				{
+					items[39].Add(itemId);
+				}
+				for (int j = 0; j < 6; j++)
+				{
+					if (int.Parse(DateFile.instance.GetItemDate(itemId, 61 + j, true)) < 0)
+					{
+						items[61 + j].Add(itemId);
+					}
+				}
+				break;
+			default:
+				items[0].Add(itemId);
+				break;
+			}
+		}
+		return items;
 	}
 
 	public static PeopleLifeAI instance;
