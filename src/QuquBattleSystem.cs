@@ -72,7 +72,7 @@ public class QuquBattleSystem : MonoBehaviour
             }
             else
             {
-                enemyQuquId[i] = DateFile.instance.MakRandQuqu(10 - Mathf.Abs(int.Parse(DateFile.instance.GetActorDate(enemyId, 20, false))));
+                enemyQuquId[i] = DateFile.instance.MakRandQuqu((9 - Mathf.Abs(int.Parse(DateFile.instance.GetActorDate(enemyId, 20, false)))) * 3);
                 DateFile.instance.GetItem(enemyId, enemyQuquId[i], 1, false, -1, 0);
             }
         }
