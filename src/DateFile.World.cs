@@ -80,7 +80,14 @@ public partial class DateFile
     public class NewGameSetting { public void FillDate() { throw new NotImplementedException(); } }
     public class PlaceResource { public void FillDate() { throw new NotImplementedException(); } }
     public class PlaceShowDate { public void FillDate() { throw new NotImplementedException(); } }
-    public class SystemSetting { public void FillDate() { throw new NotImplementedException(); } }
+    public class SystemSetting
+    {
+        public bool _BGMOff, _SEOff, _fullScreen, _showDamage, _showTaiwuName, _teachingOff;
+        public float _BGMVolume, _SEVolume;
+        public int _screenWidth, _screenheight, _teachingId;
+        public List<int> _itemSortLists;
+        public void FillDate() { throw new NotImplementedException(); }
+    }
     public class WorldDate { public void FillDate() { throw new NotImplementedException(); } }
     public class WorldMapState { public void FillDate() { throw new NotImplementedException(); } }
     public class WorldMapWorkState { public void FillDate() { throw new NotImplementedException(); } }

@@ -17,6 +17,8 @@ public partial class DateFile : MonoBehaviour
     public Dictionary<int, Dictionary<int, string>> presetActorDate, presetGangDate, presetGangGroupDate, presetGangGroupDateValue, presetitemDate, qiValueStateDate, readBookDate;
     public Dictionary<int, Dictionary<int, string>> resourceDate, scoreBootyDate, scoreValueDate, skillDate, solarTermsDate, storyBuffDate, storyEventDate, storyShopDate;
     public Dictionary<int, Dictionary<int, string>> storyTerrain, studyDiskDate, talkDate, teachingDate, timeWorkBootyDate, tipsMassageDate, trunEventDate, villageNameDate;
+    // 按性别分好的名字（SetActorNameDate 由 actorNameDate 整理）
+    public Dictionary<int, List<string>> actorNameList = new Dictionary<int, List<string>>();
 
     // 存档数据：人物、物品、门派
     public Dictionary<int, Dictionary<int, string>> actorsDate = new Dictionary<int, Dictionary<int, string>>();
@@ -128,7 +130,7 @@ public partial class DateFile : MonoBehaviour
 
     // 新游戏设定
     public string newActorName = "", newActorSurname = "";
-    public int newActorGender = 1, newActorGenderChange, newActorAge = 16, newActorAgeTime, newActorBirthday, newActorBirthPlaceId = 1;
+    public int newActorGender = 1, newActorGenderChange, newActorAge = 16, newActorAgeTime, newActorBirthday = 1, newActorBirthPlaceId = 1;
     public int newActorBodyTyp, newActorClothesIndex, newActorGoodnessVaule = 500, newActorHomeTypId;
     public int newActorEnemyBorn, newActorEnemySize, newActorXXLevel, newActorRandomHeir, newActorWorldResource;
     public int[] newActorFaceDate, newActorFaceColorDate;
@@ -147,4 +149,44 @@ public partial class DateFile : MonoBehaviour
     public AudioClip[] SolarTermsSE;
     public AudioClip[] randBattleBGM;
     public int setBgmTyp = -1, setBgmIndex = -1;
+    // 场景里接好的音源与声音（BGM：地点、主菜单、新游戏、特别；音效：系统、攻击、受击）
+    public AudioSource audioSE;
+    public AudioClip[] placeBGM, menuBGM, newGameBGM, specialBGM;
+    public AudioClip[] systemSE, attackSE, battleHitSE;
+
+    private void Awake()
+    {
+        instance = this;
+        DontDestroyOnLoad(gameObject);
+        // 没有别处读入的表
+        GetSprites.instance.GetDate("Massage_Date", massageDate, -1);
+        storyBuffDate = new Dictionary<int, Dictionary<int, string>>();
+        GetSprites.instance.GetDate("StoryBuff_Date", storyBuffDate, -1);
+        // 功法四档品阶（1-3、4-5、6-7、8-9）各自的进度分段、分段标记与各段威力
+        Dictionary<int, Dictionary<int, string>> gongFaPowerDate = new Dictionary<int, Dictionary<int, string>>();
+        GetSprites.instance.GetDate("GongFaPower_Date", gongFaPowerDate, -1);
+        GongFaPowerPart = new int[gongFaPowerDate.Count][];
+        GongFaPowerPartIcon = new int[gongFaPowerDate.Count][];
+        GongFaPowerValue = new int[gongFaPowerDate.Count][];
+        for (int i = 0; i < gongFaPowerDate.Count; i++)
+        {
+            GongFaPowerPart[i] = Array.ConvertAll(gongFaPowerDate[i][1].Split('|'), int.Parse);
+            GongFaPowerPartIcon[i] = Array.ConvertAll(gongFaPowerDate[i][2].Split('|'), int.Parse);
+            GongFaPowerValue[i] = Array.ConvertAll(gongFaPowerDate[i][3].Split('|'), int.Parse);
+        }
+        // 物品品级 1-9 的颜色即文字颜色 20002-20010
+        levelColor = new Color[9];
+        for (int i = 0; i < levelColor.Length; i++)
+        {
+            levelColor[i] = CodeColor(GetSprites.instance.textColor[20002 + i][0]);
+        }
+        screenWidth = Screen.width;
+        screenheight = Screen.height;
+        fullScreen = Screen.fullScreen;
+    }
+
+    private void Start()
+    {
+        SetGameSystemSetting();
+    }
 }

@@ -65,7 +65,7 @@ public class GetSprites: MonoBehaviour
     public Dictionary<int, Dictionary<int, Sprite[]>> childFaceSmall;
     public Dictionary<int, Sprite[]> cricketImage;
 
-    Dictionary<int, Dictionary<int, string>> textColor;
+    public Dictionary<int, Dictionary<int, string>> textColor;
     List<int> textColorKeys;
 
     string dataPath;
