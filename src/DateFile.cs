@@ -84,6 +84,10 @@ public partial class DateFile : MonoBehaviour
     public Dictionary<int, int> storyDebuffs = new Dictionary<int, int>();
     public Dictionary<int, int> storyShopLevel = new Dictionary<int, int>();
     public Dictionary<int, int> storyShopMoney = new Dictionary<int, int>();
+    // 地格上的人物（[地区][地格] → 人物，按走进的先后）、主角所在之名、留到 DoEventTrun 的事件
+    public Dictionary<int, Dictionary<int, List<int>>> placeActorsDate = new Dictionary<int, Dictionary<int, List<int>>>();
+    public string playerSeatName = "";
+    public List<int[]> waitEventDate = new List<int[]>();
 
     // 人力与资源
     public Dictionary<int, Dictionary<int, int[]>> manpowerUseList = new Dictionary<int, Dictionary<int, int[]>>();
