@@ -596,11 +596,11 @@ public partial class BattleSystem : MonoBehaviour
 	private void BattlerInAttack(bool isActor, int index, int weaponId)
 	{
 		StopAttackTime(true);
-		BattlerIn(inAttack: false, isActor, index, weaponId);
+		BattlerIn(false, isActor, index, weaponId);
 		List<int> target = new List<int>(HelpBattlers(!isActor, 35));
 		if (target.Count > 0)
 		{
-			BattlerIn(inAttack: true, !isActor, target[Random.Range(0, target.Count)], -1);
+			BattlerIn(true, !isActor, target[Random.Range(0, target.Count)], -1);
 		}
 		StartCoroutine(OtherAttack(0.6f, isActor, weaponId));
 	}

@@ -231,7 +231,7 @@ public partial class BattleSystem : MonoBehaviour
             this.playingDoc = false;
             DateFile.instance.ShowMassageBox(1017, new List<int>(), delegate ()
             {
-                base.StartCoroutine(this.BattleEndDone(0.75f));
+                base.StartCoroutine(this.CloseBattleEnd(0.75f));
             }, DateFile.instance.massageDate[1017][2], DateFile.instance.massageDate[1017][3]);
         }
         else
@@ -241,7 +241,7 @@ public partial class BattleSystem : MonoBehaviour
                 DateFile.instance.MoveInPlace(DateFile.instance.playerMovePartId, DateFile.instance.playerMovePlaceId, this.mianEnemyId, -1, false, false);
                 DateFile.instance.MoveInPlace(this.playerPId, DateFile.instance.mianPlaceId, DateFile.instance.MianActorID(), -1, false, false);
             }
-            base.StartCoroutine(this.BattleEndDone(0f));
+            base.StartCoroutine(this.CloseBattleEnd(0f));
         }
         yield break;
     }
@@ -964,7 +964,7 @@ public partial class BattleSystem : MonoBehaviour
         this.GetGongFaScore(isActor);
     }
 
-    private void AI_SetDef(bool isActor, int power, int typ)
+    private void AI_SetDef(bool isActor, int power, int typ = 0)
     {
         if (isActor)
         {

@@ -17,7 +17,7 @@ public partial class BattleSystem : MonoBehaviour
 
 	private const int minDamagePower = 25;
 	private const int maxAttackPower = 200;
-	private const int maxGongFaPower = 300;
+	private int maxGongFaPower = 300;
 	public Dictionary<int, int[]> battlerDpValue;
 	public Image actorDpBar;
 	public Image enemyDpBar;
@@ -33,6 +33,7 @@ public partial class BattleSystem : MonoBehaviour
 
 	bool battleFirst = false;
 	bool battleEnd;
+	bool isFreeze = false;
 
 	public bool timePause = false;
 	private float baseTimeScale = 1f;
@@ -65,11 +66,11 @@ public partial class BattleSystem : MonoBehaviour
 
 	public int battleRange = 0;
 	int showBattlerRange = 0;
-	private const float rangeSize = 350f;
+	private float rangeSize = 350f;
 	private readonly int rangeLineXSize = 10;
 
-	private const float moveTime = 0.2f;
-	private const float moveRunTime = 0.4f;
+	private float moveTime = 0.2f;
+	private float moveRunTime = 0.4f;
 
 	public int actorNeedRange = 60;
 	public int enemyNeedRange = 60;
@@ -85,8 +86,8 @@ public partial class BattleSystem : MonoBehaviour
 	public RectTransform BattleBottomBack;
 
 	private const float baseBattlerSize = 0.5f;
-	private const float baseFarSize = 0.8f;
-	private const float baseBackSize = 0.75f;
+	private float baseFarSize = 0.8f;
+	private float baseBackSize = 0.75f;
 
 	public GameObject actorMoveBackIcon;
 	public GameObject actorMoveGoinIcon;
@@ -245,7 +246,7 @@ public partial class BattleSystem : MonoBehaviour
 	int actorChooseAttackPart = -1;
 	int enemyChooseAttackPart = -1;
 	bool chooseAttack = false;
-	const int attackMaxPower = 100;
+	int attackMaxPower = 100;
 
 	int actorAttackTyp = 0;
 	int enemyAttackTyp = 0;
@@ -311,7 +312,7 @@ public partial class BattleSystem : MonoBehaviour
 	public Image enemyOtherDoImage;
 	public Image actorOtherDoBar;
 	public Image enemyOtherDoBar;
-	private const int maxDoOtherTime = 15;
+	private int maxDoOtherTime = 15;
 	private const int maxHealPower = 600;
 	int[] GongFaFEffect20007Goodness = new int[]
 	{ 0, 0, 125, 375, 375, 375, 625, 625, 625, 625, 625, 875, 875, 875, 875, 875 };
@@ -332,6 +333,7 @@ public partial class BattleSystem : MonoBehaviour
 	int maxEnemyHelpTime = 0;
 	int otherActorUseWeaponId = 0;
 	int otherEnemyUseWeaponId = 0;
+	public Transform[] saveBattlerTransform;
 	private readonly float smallSize = 1f;
 	private readonly float mediumSize = 1.6f;
 	private readonly float largeSize = 2.2f;
@@ -446,6 +448,23 @@ public partial class BattleSystem : MonoBehaviour
 	public GameObject battleBootyIcon;
 	public GameObject bootyIcon;
 	public ActorFace[] bootyActorFace;
+	public GameObject bookHolder;
+	public GameObject battleRatedIcon;
+	public bool hideSSH = false;
+	public GameObject spriteEff1;
+	public GameObject spriteEff2;
+	public GameObject spriteEff3;
+	public GameObject showBootyItemEff;
+	public RawImage textUpdateBackGround;
+	List<int> battleActors = new List<int>();
+	public List<GameObject> battleActorIcons = new List<GameObject>();
+	bool playingDoc = false;
+	int[] event20Battle;
+	// the battle's own actor, its enemy at the end, the player's part and the enemy team, as the other pieces hold them
+	int actorId { get { return ActorId(true, false); } }
+	int battleEndActor { get { return mianEnemyId; } }
+	int playerPId { get { return DateFile.instance.mianPartId; } }
+	List<int> enemyBattlerIdDate { get { return DateFile.instance.enemyBattlerIdDate; } }
 
 	List<int> AI_NeedCost;
 	int AI_Will;
@@ -539,9 +558,9 @@ public partial class BattleSystem : MonoBehaviour
     const int gongFaDamageScore = 5000;
     const int gongFaDefScore = 2500;
     const int qiDamageScore = 1000;
-    const int defBaseDefScore = 10;
-    const int defDefScore = 10000;
-    const int defBaseDetackScore = 50;
+    int defBaseDefScore = 10;
+    int defDefScore = 10000;
+    int defBaseDetackScore = 50;
     const int defDetackScore = 2000;
 
     const int defScore = 5000;
@@ -558,15 +577,15 @@ public partial class BattleSystem : MonoBehaviour
 	int actorBattleTrun = 0;
 	int enemyBattleTrun = 0;
 
-	public int ActorId(bool isActor, bool otherActor = true)
+	public int ActorId(bool isActor, bool doneAny = true)
     {
 		if (isActor)
         {
-			return otherActor && otherActorIndex != -1 ? DateFile.instance.actorBattlerIdDate[otherActorIndex] : DateFile.instance.actorBattlerIdDate[0];
+			return doneAny && otherActorIndex != -1 ? DateFile.instance.actorBattlerIdDate[otherActorIndex] : DateFile.instance.actorBattlerIdDate[0];
 		}
 		else
         {
-			return otherActor && otherEnemyIndex != -1 ? DateFile.instance.enemyBattlerIdDate[otherEnemyIndex] : DateFile.instance.enemyBattlerIdDate[0];
+			return doneAny && otherEnemyIndex != -1 ? DateFile.instance.enemyBattlerIdDate[otherEnemyIndex] : DateFile.instance.enemyBattlerIdDate[0];
 		}
 	}
 	public void BaseInitialize()

@@ -557,8 +557,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield return new WaitForSeconds(waitTime);
 		if (other)
 		{
-			PlayAnimation(1, DateFile.instance.attackTypDate[otherActorCost][3 + int.Parse(DateFile.instance.GetItemDate(otherActorWeaponId, 9))], false, true, false);
-			PlayAnimation(1, DateFile.instance.attackTypDate[otherEnemyCost][3 + int.Parse(DateFile.instance.GetItemDate(otherEnemyWeaponId, 9))], false, false, false);
+			PlayAnimation(1, DateFile.instance.attackTypDate[isActor ? actorAttackTyp : enemyAttackTyp][3 + int.Parse(DateFile.instance.GetItemDate(isActor ? actorAttackWeaponId : enemyAttackWeaponId, 9))], false, isActor, true);
 		}
 		else
 		{
@@ -807,7 +806,7 @@ public partial class BattleSystem : MonoBehaviour
 				// 重置攻击距离
 				ChangeAttackRange(battleRange, isActor, moveTime);
 			}
-			BattlerIn(false, isActor, index);
+			BattlerOut(isActor, index);
 		}
 		yield break;
 	}

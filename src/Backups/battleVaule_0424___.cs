@@ -14,7 +14,7 @@ using static JSONClass.TraitValue;
 
 public partial class BattleSystem : MonoBehaviour
 {
-    private void UpdateBattlerMagicAndStrength(bool isActor, int power)
+    private void UpdateBattlerMagicAndStrength(bool isActor, float power)
     {
         int actorId = ActorId(isActor);
         if (isActor)

@@ -18,12 +18,12 @@ public partial class BattleSystem : MonoBehaviour
 		Image component = gameObject.transform.Find("ItemBack").GetComponent<Image>();
 		component.sprite = GetSprites.instance.itemBackSprites[int.Parse(DateFile.instance.GetItemDate(itemId, 4, true))];
 		component.color = ActorMenu.instance.LevelColor(int.Parse(DateFile.instance.GetItemDate(itemId, 8, true)));
-		gameObject.GetComponent<Rigidbody2D>().AddForce(new Vector2(UnityEngine.Random.Range(240f, 340f) * (float)((UnityEngine.Random.Range(0, BattleSystem.attackMaxPower) < BattleSystem.defBaseDetackScore) ? -1 : 1), UnityEngine.Random.Range(440f, 540f)));
+		gameObject.GetComponent<Rigidbody2D>().AddForce(new Vector2(UnityEngine.Random.Range(240f, 340f) * (float)((UnityEngine.Random.Range(0, this.attackMaxPower) < this.defBaseDetackScore) ? -1 : 1), UnityEngine.Random.Range(440f, 540f)));
 		UnityEngine.Object.Destroy(gameObject, destroyTime);
 		yield break;
 	}
 
-	private IEnumerator BattleX(int index)
+	private IEnumerator SetNewEnemy(int index)
 	{
 		yield return new WaitForSeconds(2.4f);
 		int num = DateFile.instance.enemyBattlerIdDate[0];
@@ -43,7 +43,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator ChangeComputer(float waitTime)
+	private IEnumerator TeachingMove(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime + 0.5f);
 		this.TimePause(0f, true, 0f);
@@ -56,7 +56,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator UnYield(float waitTime)
+	private IEnumerator TeachingAttackDef(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 		this.TimePause(0f, true, 0f);
@@ -69,7 +69,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator ToArtificial(float waitTime)
+	private IEnumerator TeachingStartGongFa(float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 		this.TimePause(0f, true, 0f);
@@ -177,13 +177,13 @@ public partial class BattleSystem : MonoBehaviour
 			{
 				if (BattleVaule.instance.actorMoveCosts.Count < 3)
 				{
-					this.AddMoveCost(isActor, 0, BattleSystem.attackMaxPower);
+					this.AddMoveCost(isActor, 0, this.attackMaxPower);
 					this.ShowBattleState(260, isActor);
 				}
 			}
 			else if (BattleVaule.instance.enemyMoveCosts.Count < 3)
 			{
-				this.AddMoveCost(isActor, 0, BattleSystem.attackMaxPower);
+				this.AddMoveCost(isActor, 0, this.attackMaxPower);
 				this.ShowBattleState(260, isActor);
 			}
 		}
@@ -210,7 +210,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator BattleEnd(float waitTime, int enemyLevel)
+	private IEnumerator BattleEndWindow(float waitTime, int enemyLevel)
 	{
 		yield return new WaitForSeconds(waitTime);
 		this.battleEndTypImage.sprite = GetSprites.instance.battleEndTypImage[this.battleEndTyp];

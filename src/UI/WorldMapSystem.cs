@@ -768,6 +768,11 @@ public class WorldMapSystem : MonoBehaviour
             }
         }
     }
+    // the actor's entry in the place's list, with its favorability, is drawn again
+    public void SetFavorabilityText(int actorId)
+    {
+        UpdatePlaceActor(actorId);
+    }
     void RemoveActor()
     {
         for (int i = 0; i < actorHolder.childCount; i++)

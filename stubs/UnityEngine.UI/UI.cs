@@ -34,6 +34,10 @@ namespace UnityEngine.UI
         public bool preserveAspect;
         public void SetNativeSize() { }
     }
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+    }
 
     public class Selectable : UIBehaviour
     {

@@ -18,7 +18,7 @@ public partial class BattleSystem : MonoBehaviour
 		{
 			float waitTime = smallSize;
 			string zeroText = DateFile.instance.SetColoer(20002, "0");
-			base.StartCoroutine(UpdateDamageText(!isActor, 0, zeroText, waitTime, isWeapon: true));
+			base.StartCoroutine(UpdateDamageText(!isActor, 0, zeroText, waitTime, true));
 		}
 		else
 		{
@@ -108,7 +108,7 @@ public partial class BattleSystem : MonoBehaviour
 						switch (armorEffect)
 						{
 						case 301:
-							armorHardness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, addDef: true) / 2;
+							armorHardness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, true) / 2;
 							break;
 						case 304:
 							armorHardness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, true, 1) / 2;
@@ -137,7 +137,7 @@ public partial class BattleSystem : MonoBehaviour
 						switch (armorEffect)
 						{
 						case 305:
-							armorToughness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, addDef: true) / 2;
+							armorToughness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, true) / 2;
 							break;
 						case 308:
 							armorToughness += BattleVaule.instance.GetDeferDefuse(isActor, defenderId, true, 1) / 2;
@@ -315,7 +315,7 @@ public partial class BattleSystem : MonoBehaviour
 			if (totalStrengthDamage <= 0 && totalMagicDamage <= 0)
 			{
 				string zeroText = DateFile.instance.SetColoer(20002, "0");
-				base.StartCoroutine(UpdateDamageText(!isActor, 0, zeroText, textSize, isWeapon: true));
+				base.StartCoroutine(UpdateDamageText(!isActor, 0, zeroText, textSize, true));
 				return;
 			}
 			int qiDamageNeed = int.Parse(DateFile.instance.gongFaDate[gongFaId][37]);
@@ -413,7 +413,7 @@ public partial class BattleSystem : MonoBehaviour
 					}
 				}
 				AttackEndActorDoRun(!isActor);
-				SetDamage(!isActor, 0, injuryId, damage, defenderId, attackerId, textSize, isAddBuff: true);
+				SetDamage(!isActor, 0, injuryId, damage, defenderId, attackerId, textSize, true);
 			}
 			if (totalMagicDamage > 0)
 			{
@@ -458,7 +458,7 @@ public partial class BattleSystem : MonoBehaviour
 					}
 				}
 				AttackEndActorDoRun(!isActor);
-				SetDamage(!isActor, 1, injuryId, damage, defenderId, attackerId, textSize, isAddBuff: true);
+				SetDamage(!isActor, 1, injuryId, damage, defenderId, attackerId, textSize, true);
 			}
 			DateFile.instance.PlayeBattleHitSE(int.Parse(DateFile.instance.GetItemDate(weaponId, 508)));
 		}
@@ -471,6 +471,12 @@ public partial class BattleSystem : MonoBehaviour
 			base.StartCoroutine(DefGongFaBattlerOut(0.5f, !isActor));
 		}
 		base.StartCoroutine(CloseGongFaNameWindow(isActor));
+	}
+
+	// the helper who came in to take the gongfa leaves again
+	private System.Collections.IEnumerator DefGongFaBattlerOut(float waitTime, bool isActor)
+	{
+		return OtherBattlerOut(isActor, isActor ? otherActorIndex : otherEnemyIndex, waitTime, false);
 	}
 
 	public void ActorDoRun(bool isActor)
@@ -614,7 +620,7 @@ public partial class BattleSystem : MonoBehaviour
 			actorOtherDoImage.sprite = GetSprites.instance.battleUseImage[actorDoOtherTyp - 1];
 			actorOtherDoBar.fillAmount = 0f;
 			int spSize = Mathf.Clamp(Mathf.CeilToInt(30000f / (actorMagic + actorStrength)), 1, 3);
-			actorDoOtherPower = Mathf.Min(100 - 35 * (spSize - RandChangeSp(isActor, spSize, add: true)), 100);
+			actorDoOtherPower = Mathf.Min(100 - 35 * (spSize - RandChangeSp(isActor, spSize, true)), 100);
 			actorDoOtherMaxTime = 15;
 			actorDoOtherTime = 0f;
 		}
@@ -625,7 +631,7 @@ public partial class BattleSystem : MonoBehaviour
 			enemyOtherDoImage.sprite = GetSprites.instance.battleUseImage[enemyDoOtherTyp - 1];
 			enemyOtherDoBar.fillAmount = 0f;
 			int spSize = Mathf.Clamp(Mathf.CeilToInt(30000f / (enemyMagic + enemyStrength)), 1, 3);
-			enemyDoOtherPower = Mathf.Min(100 - 35 * (spSize - RandChangeSp(isActor, spSize, add: true)), 100);
+			enemyDoOtherPower = Mathf.Min(100 - 35 * (spSize - RandChangeSp(isActor, spSize, true)), 100);
 			enemyDoOtherMaxTime = 15;
 			enemyDoOtherTime = 0f;
 		}

@@ -93,7 +93,7 @@ public class BattleVaule : MonoBehaviour
 		return Mathf.Clamp(num * Mathf.Max(0, int.Parse(DateFile.instance.GetActorDate(key, 22, true))) / 100, 0, 5000);
 	}
 
-	public int GetMagicSpeed(bool isActor, int actorId, bool inBattle, int typ)
+	public int GetMagicSpeed(bool isActor, int actorId, bool inBattle, int typ = 0)
 	{
 		int num = int.Parse(DateFile.instance.GetActorDate(actorId, 1101 + typ, true));
 		if (num == 0)
@@ -137,7 +137,12 @@ public class BattleVaule : MonoBehaviour
 		return Mathf.Max(10, num);
 	}
 
-	public int GetDeferDefuse(bool isActor, int actorId, bool inBattle, int typ, int addValue)
+	public int GetDeferDefuse(bool isActor, int actorId, bool isTeamAttack, int typ)
+	{
+		return this.GetDeferDefuse(isActor, actorId, isTeamAttack, typ, 0);
+	}
+
+	public int GetDeferDefuse(bool isActor, int actorId, bool inBattle, int typ = 0, int addValue = 0)
 	{
 		int num = DateFile.instance.DefAttr(actorId, typ, addValue);
 		int maxGongFaSp = DateFile.instance.GetMaxGongFaSp(actorId, 2, true);
@@ -605,7 +610,7 @@ public class BattleVaule : MonoBehaviour
 		return value;
 	}
 
-	public bool HaveMoveCost(bool isActor, bool inBattle, bool noBadCost = false, bool isMoveGongFa = false)
+	public bool HaveMoveCost(bool isActor, bool inBattle = true, bool noBadCost = false, bool isMoveGongFa = false)
 	{
 		if (!inBattle)
 		{
@@ -826,7 +831,7 @@ public class BattleVaule : MonoBehaviour
 		return Mathf.Max(0, num / 10);
 	}
 
-	public int SetGongFaValue(bool isActor, int actorId, bool inBattle, int gongFaId, int index, int weaponId)
+	public int SetGongFaValue(bool isActor, int actorId, bool inBattle, int gongFaId, int index, int weaponId = -1)
 	{
 		int num = 0;
 		float num2 = float.Parse(DateFile.instance.gongFaDate[gongFaId][index]);

@@ -212,7 +212,7 @@ public partial class BattleSystem : MonoBehaviour
 		return list;
 	}
 
-	private void SetRealDamage(bool isActor, int damageTyp, int injuryId, int injuryPower, int actorId, float damageMassageSize, bool getWin)
+	private void SetRealDamage(bool isActor, int damageTyp, int injuryId, int injuryPower, int actorId, float damageMassageSize, bool getWin = false)
 	{
 		this.AddBattleInjury(isActor, actorId, injuryId, injuryPower);
 		int damage = Mathf.Max(1, int.Parse(DateFile.instance.injuryDate[injuryId][damageTyp + 1]) * injuryPower / 100);

@@ -372,7 +372,7 @@ public partial class BattleSystem : MonoBehaviour {
 			DateFile.instance.battlerStates [actorId] [typ] [stateId] = DateFile.instance.battlerStates [actorId] [typ] [stateId] * power / attackMaxPower;
 		}
 	}
-	private void ReChangeBattleState (int actorId, int typ, int size) {
+	private void ReChangeBattleState (int actorId, int typ, int size = 1) {
 		int typ2 = (typ != 1) ? 1 : 2;
 		for (int i = 0; i < size; i++) {
 			List<int> list = new List<int> (DateFile.instance.battlerStates [actorId] [typ].Keys);
@@ -386,7 +386,7 @@ public partial class BattleSystem : MonoBehaviour {
 		}
 		UpdateBattleStateIcon ();
 	}
-	private void RandRemoveBattleState (int actorId, int typ, int size) {
+	private void RandRemoveBattleState (int actorId, int typ, int size = 1) {
 		for (int i = 0; i < size; i++) {
 			List<int> list = new List<int> (DateFile.instance.battlerStates [actorId] [typ].Keys);
 			if (list.Count > 0) {

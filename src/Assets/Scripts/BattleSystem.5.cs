@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public partial class BattleSystem : MonoBehaviour
 {
-	private IEnumerator WaitToHide(bool isActor)
+	private IEnumerator CloseGongFaNameWindow(bool isActor)
 	{
 		useGongFaMask.CrossFadeAlpha(0f, 1f, true);
 		yield return new WaitForSeconds(1.2f);
@@ -61,7 +61,7 @@ public partial class BattleSystem : MonoBehaviour
 		StopGongFaTime(false);
 	}
 
-	private IEnumerator WaitToShowAttAndDefValue(float waitTime, bool isActor, int aBaseStr, int aBaseRel, int aBaseEve, int aStr, int aRel, int aEve, int eBaseStr, int eBaseRel, int eBaseEve, int eStr, int eRel, int eEve)
+	private IEnumerator AttAndDefValueChange(bool isActor, float waitTime, int aBaseStr, int aBaseRel, int aBaseEve, int eBaseStr, int eBaseRel, int eBaseEve, int aStr, int aRel, int aEve, int eStr, int eRel, int eEve)
 	{
 		yield return new WaitForSeconds(waitTime);
 		if (isActor)
@@ -78,13 +78,13 @@ public partial class BattleSystem : MonoBehaviour
 		}
 	}
 
-	private IEnumerator PlayStartAnimation(float waitTime, bool isActor, int gongFaId)
+	private IEnumerator GongFaGoReady(bool isActor, int gongFaId, float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 		PlayAnimation(0, GetGongFaStartAnimation(isActor, gongFaId, "_1_1"), false, isActor, false);
 	}
 
-	private IEnumerator PlayUseAnimation(float waitTime, bool isActor, int gongFaId)
+	private IEnumerator GongFaGo(bool isActor, int gongFaId, float waitTime)
 	{
 		yield return new WaitForSeconds(waitTime);
 		int weaponId = GetWeaponId(isActor, -1, false);

@@ -91,6 +91,21 @@ public class StartBattle : MonoBehaviour
 
     public int battleGetExp = 0;
 
+    // the enemy the last battle ended with
+    public static int battleEndActor;
+
+    // the battle map's row of DateFile.battleMapDate while a battle is fought on the map
+    public Dictionary<int, string> battleMapData;
+
+    public int monsterSetTime = 0;
+
+    // battles follow each other without the player: each end goes back to the start window
+    public bool automaticBattle = false;
+
+    public Sprite[] battleBackgroundSprites;
+
+    public Sprite[] battleBackgroundWhiteSprites;
+
     private List<int> mianEnemyIds = new List<int>();
 
     private List<int> otherEnemyIds = new List<int>();
@@ -947,6 +962,20 @@ public class StartBattle : MonoBehaviour
             DateFile.instance.ChangeItemHp(num2, this.enemyUseItemId, -1, 0, true);
         }
         BattleSystem.instance.ShowBattleWindow();
+    }
+
+    public void HideBattleSystemButtons()
+    {
+        this.battleTypButton1.SetActive(false);
+        this.battleTypButton2.SetActive(false);
+        this.useItemButton.gameObject.SetActive(false);
+        this.removeItemButton.gameObject.SetActive(false);
+    }
+
+    // back to the start window of the same battle, for the next one
+    public void BackSelect()
+    {
+        this.ShowStartBattleWindow(this.enemyTeamId, this.battleTyp, this.battleMapTyp, this.mianEnemyIds, this.otherEnemyIds, this.mianActorIds);
     }
 
     private void Awake()

@@ -12,7 +12,7 @@ using Spine.Unity;
 public partial class BattleSystem : MonoBehaviour
 {
     // 防御功法触发效果
-    private void DefGongfaEffect(bool isActor, int defActorId, int attackerId, int defTyp, bool reAttack, bool deAttack)
+    private void DefGongfaEffect(bool isActor, int defActorId, int attackerId, int defTyp = 0, bool reAttack = false, bool deAttack = false)
     {
         int effectId = NowDefEffectId(!isActor, defActorId);
         if (effectId == 0)

@@ -542,27 +542,50 @@ public partial class BattleSystem : MonoBehaviour
 		yield break;
 	}
 
-	private void PlayAnimation(int index, string animationName, bool loop, bool isActor, bool other = false)
+	// a hit of the gongfa moves the fight to the range its data gives for that hit (typ: 502-504), if any
+	private void ActionEventUseGongFa(bool isActor, bool move, int actorId, int typ)
+	{
+		int gongFaId = isActor ? this.actorNowUseingGongFa : this.enemyNowUseingGongFa;
+		int range = int.Parse(DateFile.instance.gongFaDate[gongFaId][typ]);
+		if (range != 0 && range != this.battleRange)
+		{
+			this.ChangeAttackRange(range, isActor, this.moveRunTime, move, false);
+		}
+	}
+
+	// shows the gongfa's hit on its target and gives the hit sound of the weapon it is used with
+	private int ShowGongFaEffect(int spriteId, bool isActor, bool shake)
+	{
+		base.StartCoroutine(this.UpdateDamageText(!isActor, spriteId, "", this.smallSize, shake));
+		return int.Parse(DateFile.instance.GetItemDate(this.GetWeaponId(isActor, -1, false), 508, true));
+	}
+
+	private void PlayeGongFaEffectSE(int se, bool isActor)
+	{
+		DateFile.instance.PlayeBattleHitSE(se);
+	}
+
+	private void PlayAnimation(int index, string animationName, bool hurt = false, bool isActor = false, bool other = false)
 	{
 		this.ClearAllAnimation(isActor, other, 0);
 		if (isActor)
 		{
 			if (other)
 			{
-				this.otherActor.AnimationState.SetAnimation(index, animationName, loop);
+				this.otherActor.AnimationState.SetAnimation(index, animationName, hurt);
 			}
 			else
 			{
-				this.actor.AnimationState.SetAnimation(index, animationName, loop);
+				this.actor.AnimationState.SetAnimation(index, animationName, hurt);
 			}
 		}
 		else if (other)
 		{
-			this.otherEnemy.AnimationState.SetAnimation(index, animationName, loop);
+			this.otherEnemy.AnimationState.SetAnimation(index, animationName, hurt);
 		}
 		else
 		{
-			this.enemy.AnimationState.SetAnimation(index, animationName, loop);
+			this.enemy.AnimationState.SetAnimation(index, animationName, hurt);
 		}
 		if (index == 1)
 		{
@@ -575,7 +598,7 @@ public partial class BattleSystem : MonoBehaviour
 		}
 	}
 
-	private void ClearAllAnimation(bool isActor, bool other = false, int track = -1)
+	private void ClearAllAnimation(bool isActor = false, bool other = false, int track = -1)
 	{
 		if (isActor)
 		{
@@ -794,7 +817,7 @@ public partial class BattleSystem : MonoBehaviour
 		}
 	}
 
-	private void UpdateMove(bool isActor, int power = 100)
+	private void UpdateMove(bool isActor, float power = 100)
 	{
 		if (isActor)
 		{

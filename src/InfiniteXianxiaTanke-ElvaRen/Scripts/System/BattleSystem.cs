@@ -675,7 +675,7 @@ public partial class BattleSystem : MonoBehaviour
 		this.UpdateBattlerIn(false);
 	}
 
-	private void ChangeActorSp(bool isActor, int index, int value)
+	private void ChangeActorSp(bool isActor, int index, int value = 1)
 	{
 		int actorId = this.ActorId(isActor, false);
 		int defEffectId = this.NowDefEffectId(isActor, actorId);

@@ -51,6 +51,13 @@ public partial class BattleSystem : MonoBehaviour
 		UnityEngine.Object.Destroy(go_damageText);
 	}
 
+	// puts a new damage text over those still shown and gives how long it shows
+	private float SetOrderInLayer(GameObject go_damageText, int spriteId, float addTime)
+	{
+		go_damageText.transform.SetAsLastSibling();
+		return damageTextDestroyTime + addTime;
+	}
+
 	private IEnumerator ThrowDamageText(bool isActor, GameObject go_damageText, float waitTime)
 	{
 		yield return new WaitForSecondsRealtime(0.1f * (float)DateFile.instance.gameSpeed);
@@ -156,7 +163,7 @@ public partial class BattleSystem : MonoBehaviour
 		}
 	}
 
-	private void ChangeQiDamagePart(bool isActor, int attackerId, int deferId, int typ, int value)
+	private void ChangeQiDamagePart(bool isActor, int attackerId, int deferId, int typ, int value = 1)
 	{
 		switch (NowDefEffectId(isActor, deferId))
 		{

@@ -64,6 +64,16 @@ public class GetSprites: MonoBehaviour
     public Dictionary<int, Dictionary<int, Sprite[]>> childFace;
     public Dictionary<int, Dictionary<int, Sprite[]>> childFaceSmall;
     public Dictionary<int, Sprite[]> cricketImage;
+    public GameObject createActionIcon;
+    public Sprite[] partIconSprites;
+    public Sprite[] actorSmallSprites;
+    public Sprite[] actorSmallBackSprites;
+    // the text language: names are shown in English or Romanji, with the fonts named in FontNameList
+    public bool showEnglish = false;
+    public bool showRomanji = false;
+    public string language = "";
+    public string systemLanguage = "";
+    public List<string> FontNameList = new List<string>();
 
     Dictionary<int, Dictionary<int, string>> textColor;
     List<int> textColorKeys;
