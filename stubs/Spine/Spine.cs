@@ -36,10 +36,10 @@ namespace Spine
         public bool Loop { get; set; }
         /// <summary>The entry queued after this one: none is ever queued here.</summary>
         public TrackEntry Next { get; internal set; }
-        /// <summary>Seconds played since the entry started (grows past the length when it loops).</summary>
+        /// <summary>Seconds played since the entry started (grows past the length while it loops).</summary>
         public float TrackTime { get; set; }
         public float TimeScale { get; set; } = 1f;
-        internal int raised;
+        internal int raised, completed;
     }
 
     public delegate void TrackEntryDelegate(TrackEntry trackEntry);
@@ -76,19 +76,19 @@ namespace Spine
                 if (GetCurrent(entry.TrackIndex) != entry) continue;
                 Animation a = entry.Animation;
                 entry.TrackTime += delta * TimeScale * entry.TimeScale;
-                float local = a.Duration <= 0f ? 0f : entry.Loop ? entry.TrackTime % a.Duration : Math.Min(entry.TrackTime, a.Duration);
+                int loops = a.Duration <= 0f ? 1 : (int)(entry.TrackTime / a.Duration);
+                if (!entry.Loop) loops = Math.Min(loops, 1);
+                float local = a.Duration <= 0f || loops >= 1 && !entry.Loop ? a.Duration : entry.TrackTime - loops * a.Duration;
+                while (entry.completed < loops && GetCurrent(entry.TrackIndex) == entry)
+                {
+                    while (entry.raised < a.events.Length && GetCurrent(entry.TrackIndex) == entry) Event?.Invoke(entry, a.events[entry.raised++]);
+                    entry.completed++;
+                    entry.raised = 0;
+                    if (GetCurrent(entry.TrackIndex) == entry) Complete?.Invoke(entry);
+                    if (!entry.Loop && GetCurrent(entry.TrackIndex) == entry) tracks.Remove(entry.TrackIndex);
+                }
                 while (entry.raised < a.events.Length && a.events[entry.raised].Time <= local && GetCurrent(entry.TrackIndex) == entry)
                     Event?.Invoke(entry, a.events[entry.raised++]);
-                if (GetCurrent(entry.TrackIndex) != entry || entry.TrackTime < a.Duration) continue;
-                if (entry.Loop)
-                {
-                    entry.TrackTime -= a.Duration;
-                    entry.raised = 0;
-                    Complete?.Invoke(entry);
-                    continue;
-                }
-                Complete?.Invoke(entry);
-                if (GetCurrent(entry.TrackIndex) == entry) tracks.Remove(entry.TrackIndex);
             }
         }
     }
@@ -108,8 +108,13 @@ namespace Spine.Unity
     {
         /// <summary>Seconds each placeholder animation lasts.</summary>
         public static float AnimationLength = 1f;
-        /// <summary>The events a placeholder animation raises, by its name's first part.</summary>
-        public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>();
+        /// <summary>The events a placeholder animation raises, by its name's first part: the plainest skeleton data
+        /// a battle runs on (an attack "A_..." strikes once; a gongfa "S_..." gathers three times, then strikes).</summary>
+        public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>
+        {
+            { "A", new[] { "act0" } },
+            { "S", new[] { "act3", "act2", "act1", "act4" } },
+        };
 
         public float timeScale = 1f;
         public bool loop;
