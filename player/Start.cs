@@ -36,14 +36,16 @@ public static class Start
         typeof(OnToggle),
     };
 
-    /// <summary>Starts the game: a fresh engine, the kept objects, the scenes registered, the menu loaded.</summary>
+    /// <summary>Starts the game as its first scene would: a fresh engine, the kept objects, the scenes registered,
+    /// then the menu scene loaded through Loading (which reads the base data on the way).</summary>
     public static void Boot()
     {
         Engine.Reset();
         SceneManager.Register(1, "Menu", () => Build(menu));
         SceneManager.Register(3, "Main", () => Build(world));
         foreach (GameObject go in Build(kept)) UnityEngine.Object.DontDestroyOnLoad(go);
-        SceneManager.LoadScene(1);
+        Engine.Frame();
+        Loading.instance.LoadingScene(1, 0);
         Engine.Frame();
     }
 
