@@ -118,8 +118,14 @@ public partial class DateFile : MonoBehaviour
     public int playerMovePartId, playerMovePlaceId, nowSceneEffectID, showSave;
     public int gongFaExperienceP, addGongFaStudyValue, addSkillStudyValue, buyStudyValue, getQuquTrun;
     public int mianActorEquipGongFaIndex;
+    public Dictionary<int, Dictionary<int, int[]>> mianActorEquipGongFas = new Dictionary<int, Dictionary<int, int[]>>(); // 主角的各套功法装备(0~4 装备，5 心法通用点)
+    private bool calcCacheOn; // StartCalcCache/StopCalcCache 期间缓存 GetActorDate
+    private Dictionary<long, string> calcCache = new Dictionary<long, string>();
     public int[] gongFaUniversa = new int[4];
-    public int[][] GongFaPowerPart, GongFaPowerPartIcon, GongFaPowerValue;
+    // 功法威力分段(按品级 1~3、4~5、6~7、8~9)：修习%的分界、分界的图标、各段的威力%
+    public int[][] GongFaPowerPart = new int[][] { new int[] { 50 }, new int[] { 30, 70 }, new int[] { 25, 50, 75 }, new int[] { 20, 40, 60, 80 } };
+    public int[][] GongFaPowerPartIcon = new int[][] { new int[] { 4 }, new int[] { 2, 6 }, new int[] { 1, 4, 6 }, new int[] { 1, 3, 5, 7 } };
+    public int[][] GongFaPowerValue = new int[][] { new int[] { 50, 100 }, new int[] { 40, 70, 100 }, new int[] { 30, 55, 80, 100 }, new int[] { 20, 40, 60, 80, 100 } };
     public string gameVersion = "1.0";
     public string playTime = "";
     public string killActorName = "";
