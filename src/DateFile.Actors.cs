@@ -2031,10 +2031,10 @@ public partial class DateFile
         return this.TableInt(this.gongFaDate, gongFaId, 2, 0) * this.GetGongFaLevel(actorId, gongFaId)[0] / 10;
     }
 
-    // 施展所需内力%(功法第9列)，每读一篇少 5%
+    // 施展所需内力%(功法第15列)，每读一篇少 5%
     public int GetGongFaUseNeed(int actorId, int gongFaId)
     {
-        int need = this.TableInt(this.gongFaDate, gongFaId, 9, 0);
+        int need = this.TableInt(this.gongFaDate, gongFaId, 15, 0);
         need -= need * this.GetGongFaFLevel(actorId, gongFaId, false) / 20;
         return Mathf.Clamp(need, 0, 100);
     }
