@@ -15,8 +15,10 @@ public class DataTableTests
         Directory.CreateDirectory(Path.Combine(root, "Data"));
         File.WriteAllText(Path.Combine(root, "Data", "TextColor_Date.txt"), "#,0\n10001,<color=#FFFFFFFF>\n");
         File.WriteAllText(Path.Combine(root, "Data", "Sample_Date.txt"), "#,0,#,1\r\n7,C_10001nameC_D,skipped,a\\nb\r\n#,ignored,row,x\r\n");
+        string dataPath = Application.dataPath;
         Application.dataPath = root;
         GetSprites sprites = Placeholders.Blank("GetSprites").AddComponent<GetSprites>();
+        Application.dataPath = dataPath;
         var table = new Dictionary<int, Dictionary<int, string>>();
 
         sprites.GetDate("Sample_Date", table);
