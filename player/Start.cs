@@ -36,6 +36,55 @@ public static class Start
         typeof(OnToggle),
     };
 
+    /// <summary>How many elements the scene wires into an array where the code counts on that number (the texts a
+    /// data row fills part by part, the five places of a team); every other wired array keeps the stand-in's number.</summary>
+    static readonly Dictionary<string, int> counts = new Dictionary<string, int>
+    {
+        { "SystemSetting.windowText", 9 }, { "MainMenu.buttonText", 6 },
+        { "NewGame.faceColorToggle1", 10 }, { "NewGame.faceColorToggle2", 10 }, { "NewGame.faceColorToggle3", 10 },
+        { "NewGame.faceColorToggle4", 10 }, { "NewGame.faceColorToggle5", 10 }, { "NewGame.faceColorToggle6", 10 },
+        { "NewGame.faceColorToggle7", 10 }, { "NewGame.faceColorToggle8", 10 }, { "NewGame.toggleNameText", 6 },
+        { "NewGame.nameText", 8 }, { "NewGame.goodnessNameText", 5 }, { "NewGame.mapPlaceText", 15 },
+        { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 },
+        { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
+        { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
+        { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
+        { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
+        { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
+        { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
+        { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
+        { "BookShopSystem.shopUiText", 5 }, { "MakeSystem.uiTitle", 4 }, { "ReadBook.pageNameText", 10 },
+        { "StudyWindow.uiTitles", 4 },
+        { "StartBattle.firstLevelUse1", 4 }, { "StartBattle.firstLevelUse2", 4 },
+        { "StartBattle.firstBattleTyp1", 4 }, { "StartBattle.firstBattleTyp2", 4 },
+        { "BattleSystem.battleEndName", 4 }, { "BattleSystem.actorPoisonTrunText", 2 }, { "BattleSystem.enemyPoisonTrunText", 2 },
+        { "BattleSystem.actorPoisonIcon", 2 }, { "BattleSystem.enemyPoisonIcon", 2 },
+        { "BattleSystem.actorMaxSpText", 4 }, { "BattleSystem.enemyMaxSpText", 4 },
+        { "BattleSystem.actorActorFace", 5 }, { "BattleSystem.enemyActorFace", 5 }, { "BattleSystem.teamActors", 5 },
+        { "BattleSystem.teamEnemys", 5 }, { "BattleSystem.teamActorName", 5 }, { "BattleSystem.teamEnemyName", 5 },
+        { "BattleSystem.teamActorAttackStarHolder", 5 }, { "BattleSystem.teamActorDefStarHolder", 5 },
+        { "BattleSystem.teamEnemyAttackStarHolder", 5 }, { "BattleSystem.teamEnemyDefStarHolder", 5 },
+        { "BattleSystem.teamActorHpBar", 5 }, { "BattleSystem.teamActorSpBar", 5 }, { "BattleSystem.teamEnemyHpBar", 5 },
+        { "BattleSystem.teamEnemySpBar", 5 }, { "BattleSystem.teamActorActionIcon", 5 }, { "BattleSystem.teamEnemyActionIcon", 5 },
+        { "BattleSystem.teamActorActionCdMask", 5 }, { "BattleSystem.teamEnemyActionCDMask", 5 },
+    };
+
+    /// <summary>What else the scene sets on its objects that the code counts on: slider ranges, objects it holds
+    /// hidden until the code shows them.</summary>
+    static readonly Dictionary<Type, Action<Component>> wiring = new Dictionary<Type, Action<Component>>
+    {
+        { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
+        { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
+        { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
+        { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+    };
+    static void Range(Slider slider, float min, float max)
+    {
+        slider.minValue = min;
+        slider.maxValue = max;
+        slider.wholeNumbers = true;
+    }
+
     /// <summary>Starts the game as its first scene would: a fresh engine, the kept objects, the scenes registered,
     /// then the menu scene loaded through Loading (which reads the base data on the way).</summary>
     public static void Boot()
@@ -55,10 +104,31 @@ public static class Start
         foreach (Type t in scripts)
         {
             GameObject go = Placeholders.Blank(t.Name);
-            go.AddComponent(t);
+            go.SetActive(false);
+            Component script = go.AddComponent(t);
+            Count(script);
+            if (wiring.TryGetValue(t, out Action<Component> wire)) wire(script);
             made.Add(go);
         }
+        foreach (GameObject go in made) go.SetActive(true);
         return made;
+    }
+
+    /// <summary>Cuts the wired arrays the scene holds fewer of down to the scene's number, before the script wakes.</summary>
+    static void Count(Component script)
+    {
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (!counts.TryGetValue(script.GetType().Name + "." + f.Name, out int n) || !(f.GetValue(script) is Array all)) continue;
+            Array kept = Array.CreateInstance(f.FieldType.GetElementType(), n);
+            Array.Copy(all, kept, n);
+            for (int i = n; i < all.Length; i++)
+            {
+                UnityEngine.Object extra = (UnityEngine.Object)all.GetValue(i);
+                UnityEngine.Object.DestroyImmediate(extra is Component c ? c.gameObject : extra);
+            }
+            f.SetValue(script, kept);
+        }
     }
 
     /// <summary>Carries out one typed line and runs a frame after it, as a click happens within a frame.</summary>

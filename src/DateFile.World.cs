@@ -626,7 +626,7 @@ public partial class DateFile
         actorsDate = new Dictionary<int, Dictionary<int, string>>();
         itemsDate = new Dictionary<int, Dictionary<int, string>>();
         gangDate = new Dictionary<int, Dictionary<int, string>>();
-        actorItemsDate = new Dictionary<int, Dictionary<int, int>>();
+        actorItemsDate = new Dictionary<int, Dictionary<int, int>> { { -999, new Dictionary<int, int>() } };
         actorInjuryDate = new Dictionary<int, Dictionary<int, int>>();
         actorGongFas = new Dictionary<int, Dictionary<int, int[]>>();
         actorEquipGongFas = new Dictionary<int, Dictionary<int, int[]>>();

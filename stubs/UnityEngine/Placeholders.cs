@@ -1,6 +1,7 @@
 // Stand-in for what the scene and the prefabs would have wired: blank placeholder objects. A script added to a
 // placeholder gets each null public field of a Unity object type filled with a blank object named after the field
-// (arrays: a fixed number of blank elements; lists: empty, as Unity's serializer leaves them), and Instantiate
+// (arrays: a fixed number of blank elements, element i named "field,i" as the game names what it numbers; lists:
+// empty, as Unity's serializer leaves them), and Instantiate
 // copies the serialized fields of a copied object's scripts, pointing references inside the copy at the copy.
 using System;
 using System.Collections;
@@ -52,7 +53,7 @@ namespace UnityEngine
                 {
                     bool asset = !typeof(Component).IsAssignableFrom(ft.GetElementType()) && ft.GetElementType() != typeof(GameObject);
                     Array array = Array.CreateInstance(ft.GetElementType(), depth > MaxDepth ? 0 : asset ? Resources.LoadAllCount : ArraySize);
-                    for (int i = 0; i < array.Length; i++) array.SetValue(Make(ft.GetElementType(), c.transform, f.Name + "_" + i), i);
+                    for (int i = 0; i < array.Length; i++) array.SetValue(Make(ft.GetElementType(), c.transform, f.Name + "," + i), i);
                     f.SetValue(c, array);
                 }
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsWired(ft.GetGenericArguments()[0]))

@@ -59,7 +59,7 @@ namespace UnityEngine
             if (index < children.Count) return children[index];
             if (gameObject.placeholder && index >= 0)
             {
-                while (children.Count <= index) Placeholders.Child(this, gameObject.name + "_" + children.Count);
+                while (children.Count <= index) Placeholders.Child(this, gameObject.name + "," + children.Count);
                 return children[index];
             }
             throw new UnityException("Transform child out of bounds");
