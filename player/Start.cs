@@ -49,6 +49,9 @@ public static class Start
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
+        { "HomeSystem.needResource", 7 }, { "HomeSystem.needResourceText", 7 }, { "HomeSystem.buildingUpNeedResource", 7 },
+        { "HomeSystem.buildingUpNeedResourceText", 7 }, { "HomeSystem.buildingRemoveGetResource", 7 },
+        { "HomeSystem.buildingRemoveGetResourceText", 7 }, { "HomeSystem.buildingTyp", 5 }, { "HomeSystem.removeToggle", 2 },
         { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
         { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
@@ -74,10 +77,32 @@ public static class Start
     static readonly Dictionary<Type, Action<Component>> wiring = new Dictionary<Type, Action<Component>>
     {
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
+        { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
+            Hold(h.buildingState.gameObject, h.buildingLevelText.gameObject, h.buildingLevelUPText.gameObject, h.buildingLevelMoveText.gameObject,
+                h.gongFaIcon, h.levelUPIcon, h.readBookIcon); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(WorldMapSystem), c => ((WorldMapSystem)c).partWorldMapWindow.SetActive(false) },
     };
+    /// <summary>Objects the scene keeps each in its own holder, which the code shows, hides or names through their parent.</summary>
+    static void Hold(params GameObject[] parts)
+    {
+        foreach (GameObject part in parts)
+        {
+            GameObject holder = new GameObject(part.name + "Holder");
+            holder.transform.SetParent(part.transform.parent, false);
+            part.transform.SetParent(holder.transform, false);
+        }
+    }
+    /// <summary>A toggle of a list item (a prefab) wired to an OnToggle call on its own object.</summary>
+    static void Listen(GameObject item, Action<OnToggle> call)
+    {
+        OnToggle target = item.AddComponent<OnToggle>();
+        item.GetComponent<Toggle>().onValueChanged.AddListener(on => call(target));
+    }
     static void Range(Slider slider, float min, float max)
     {
         slider.minValue = min;

@@ -326,6 +326,11 @@ public partial class HomeSystem : MonoBehaviour
     IEnumerator HomeSystemOpend(bool baseHome, float waitTime) 
     {
         yield return new WaitForSeconds(waitTime);
+        isShowHomeSystem = false;
+        if(baseHome) SetHomeList(); else SetMapChooseList();
+        homeSystem.SetActive(true);
+        WorldMapSystem.instance.worldMapSystemHolder.gameObject.SetActive(false);
+        UIMove.instance.HomeListUimove(true);
         if(baseHome)
         {
             ShowBuildingWindow(1, DateFile.instance.recorderHomeSystemDate[3] > 0 ? DateFile.instance.recorderHomeSystemDate[3] : 12, 0);

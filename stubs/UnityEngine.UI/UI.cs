@@ -98,7 +98,7 @@ namespace UnityEngine.UI
         internal void NotifyToggleOn(Toggle on)
         {
             foreach (Toggle t in toggles.ToArray())
-                if (t != on && t.isOn)
+                if (t != null && t != on && t.isOn)
                 {
                     bool keep = allowSwitchOff;
                     allowSwitchOff = true;
@@ -112,7 +112,7 @@ namespace UnityEngine.UI
         {
             bool keep = allowSwitchOff;
             allowSwitchOff = true;
-            foreach (Toggle t in toggles.ToArray()) t.isOn = false;
+            foreach (Toggle t in toggles.ToArray()) if (t != null) t.isOn = false;
             allowSwitchOff = keep;
         }
     }

@@ -2,7 +2,8 @@
 // placeholder gets each null public field of a Unity object type filled with a blank object named after the field
 // (arrays: a fixed number of blank elements, element i named "field,i" as the game names what it numbers; lists:
 // empty, as Unity's serializer leaves them), and Instantiate
-// copies the serialized fields of a copied object's scripts, pointing references inside the copy at the copy.
+// copies the serialized fields of a copied object's scripts (and their events' listeners), pointing references
+// inside the copy at the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -104,6 +105,8 @@ namespace UnityEngine
                     foreach (object e in (IList)v) dst.Add(Remap(e, map));
                     f.SetValue(to, dst);
                 }
+                else if (v is Events.UnityEventBase calls && f.GetValue(to) is Events.UnityEventBase copyCalls)
+                    copyCalls.CopyListeners(calls, o => Remap(o, map));
             }
         }
         private static bool IsPlain(Type t)
