@@ -47,6 +47,7 @@ public static class Start
         { "NewGame.nameText", 8 }, { "NewGame.goodnessNameText", 5 }, { "NewGame.mapPlaceText", 15 },
         { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 },
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
+        { "WorldMapSystem.worldMapPlaces", 25 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
         { "HomeSystem.needResource", 7 }, { "HomeSystem.needResourceText", 7 }, { "HomeSystem.buildingUpNeedResource", 7 },
@@ -57,7 +58,25 @@ public static class Start
         { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
         { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
         { "BookShopSystem.shopUiText", 5 }, { "MakeSystem.uiTitle", 4 }, { "ReadBook.pageNameText", 10 },
+        { "ReadBook.pageStateHolder", 10 }, { "ReadBook.pageIcon", 10 }, { "ReadBook.readedPageText", 10 }, { "ReadBook.getExpName", 2 },
+        { "ReadBook.startReadImage", 3 }, { "ReadBook.endReadImage", 3 }, { "ReadBook.intPowerButton", 3 }, { "ReadBook.intPowerIntText", 3 },
+        { "HomeSystem.pageIcon", 10 }, { "HomeSystem.readedPageText", 10 },
+        { "HomeSystem.studyWindowName", 4 }, { "HomeSystem.mianActorAgeText", 2 }, { "HomeSystem.levelUPNameText", 2 },
+        { "HomeSystem.studyWindowImage", 3 }, { "HomeSystem.studyWindowBack", 3 },
+        { "MakeSystem.makeToggle", 4 }, { "MakeSystem.makeMassageWindowName", 4 }, { "MakeSystem.makeSystemWindows", 4 },
+        { "MakeSystem.makeStateText", 4 }, { "MakeSystem.makeStateBack", 4 }, { "MakeSystem.fixStateText", 4 }, { "MakeSystem.fixStateBack", 4 },
+        { "MakeSystem.changeStateText", 4 }, { "MakeSystem.changeStateBack", 4 }, { "MakeSystem.poisonStateText", 4 }, { "MakeSystem.poisonStateBack", 4 },
+        { "MakeSystem.useResource", 6 }, { "MakeSystem.useResourceText", 6 }, { "MakeSystem.fixUseResource", 6 }, { "MakeSystem.fixUseResourceText", 6 },
+        { "MakeSystem.changeUseResource", 6 }, { "MakeSystem.changeUseResourceText", 6 }, { "MakeSystem.poisonUseResource", 6 },
+        { "MakeSystem.poisonUseResourceText", 6 }, { "MakeSystem.useResourceLevelHolder", 4 }, { "MakeSystem.useResourceLevelText", 4 },
+        { "MakeSystem.addResourceLevelButton", 4 }, { "MakeSystem.removeResourceLevelButton", 4 }, { "MakeSystem.startWorkButton", 4 },
+        { "MakeSystem.thirdItemHolder", 2 }, { "MakeSystem.changeThirdItemIdIcon", 3 }, { "MakeSystem.changeMassage", 3 },
+        { "MakeSystem.changeMassageIcon", 3 }, { "MakeSystem.thirdItemDragDes", 3 }, { "MakeSystem.poisonThirdItemIdIcon", 3 },
+        { "MakeSystem.poisonMassage", 3 }, { "MakeSystem.poisonMassageIcon", 3 }, { "MakeSystem.poisonThirdItemDragDes", 3 },
         { "StudyWindow.uiTitles", 4 },
+        { "StudyWindow.startStudyImage", 3 }, { "StudyWindow.endStudyImage", 3 }, { "StudyWindow.studyGameobject", 98 },
+        { "StudyWindow.chooseButton", 98 }, { "StudyWindow.chooseImage", 98 }, { "StudyWindow.studyGamgeobjectNameText", 98 },
+        { "StudyWindow.studyObbsText", 98 }, { "StudyWindow.studyPowerText", 98 },
         { "StartBattle.firstLevelUse1", 4 }, { "StartBattle.firstLevelUse2", 4 },
         { "StartBattle.firstBattleTyp1", 4 }, { "StartBattle.firstBattleTyp2", 4 },
         { "BattleSystem.battleEndName", 4 }, { "BattleSystem.actorPoisonTrunText", 2 }, { "BattleSystem.enemyPoisonTrunText", 2 },
@@ -83,10 +102,36 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
         { typeof(WorldMapSystem), c => ((WorldMapSystem)c).partWorldMapWindow.SetActive(false) },
     };
+    /// <summary>The study disk's tiles as the scene names them: "tile,i|" and the sides (StudyWindow.GetStudyGameobjectNeighbor:
+    /// 0 left, 3 right, 1/2 below, 4/5 above) that lie off the board, -1 for none. Tiles 0..55 are 7 rows of 8, tiles 56..97 the
+    /// 6 rows of 7 between them.</summary>
+    static void NameStudyDisk(GameObject[] tiles)
+    {
+        for (int i = 0; i < tiles.Length; i++)
+        {
+            List<int> off = new List<int>();
+            if (i < 56)
+            {
+                int r = i / 8, c = i % 8;
+                if (c == 0) off.AddRange(new[] { 0, 1, 5 });
+                if (c == 7) off.AddRange(new[] { 3, 2, 4 });
+                if (r == 6) off.AddRange(new[] { 1, 2 });
+                if (r == 0) off.AddRange(new[] { 4, 5 });
+            }
+            else
+            {
+                int c = (i - 56) % 7;
+                if (c == 0) off.Add(0);
+                if (c == 6) off.Add(3);
+            }
+            tiles[i].name = "tile," + i + "|" + (off.Count > 0 ? string.Join(",", off.Distinct()) : "-1");
+        }
+    }
     /// <summary>Objects the scene keeps each in its own holder, which the code shows, hides or names through their parent.</summary>
     static void Hold(params GameObject[] parts)
     {
@@ -139,14 +184,22 @@ public static class Start
         return made;
     }
 
-    /// <summary>Cuts the wired arrays the scene holds fewer of down to the scene's number, before the script wakes.</summary>
+    /// <summary>Cuts the wired arrays the scene holds fewer of down to the scene's number (and fills those it holds more
+    /// of with copies of the first, named "field,i"), before the script wakes.</summary>
     static void Count(Component script)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             if (!counts.TryGetValue(script.GetType().Name + "." + f.Name, out int n) || !(f.GetValue(script) is Array all)) continue;
             Array kept = Array.CreateInstance(f.FieldType.GetElementType(), n);
-            Array.Copy(all, kept, n);
+            Array.Copy(all, kept, Math.Min(n, all.Length));
+            for (int i = all.Length; i < n; i++)
+            {
+                UnityEngine.Object first = (UnityEngine.Object)all.GetValue(0);
+                UnityEngine.Object more = UnityEngine.Object.Instantiate(first, first is Component fc ? fc.transform.parent : ((GameObject)first).transform.parent);
+                more.name = f.Name + "," + i;
+                kept.SetValue(more, i);
+            }
             for (int i = n; i < all.Length; i++)
             {
                 UnityEngine.Object extra = (UnityEngine.Object)all.GetValue(i);
