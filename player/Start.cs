@@ -49,7 +49,7 @@ public static class Start
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
-        { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
+        { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 }, { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
         { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
         { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
@@ -77,7 +77,15 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(ActorMenu), c => { ActorMenu a = (ActorMenu)c; foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform); } },
     };
+    /// <summary>Puts a wired object into a holder of its own, as the scene holds it (the code shows and hides its parent).</summary>
+    static void Holder(Transform t)
+    {
+        Transform holder = Placeholders.Blank(t.name + "Back").transform;
+        holder.SetParent(t.parent, false);
+        t.SetParent(holder, false);
+    }
     static void Range(Slider slider, float min, float max)
     {
         slider.minValue = min;

@@ -376,10 +376,10 @@ public partial class ActorMenu : MonoBehaviour
             if (!DateFile.instance.battleStart)
             {
                 UIMove.instance.CloseGUI();
-                base.StartCoroutine(this.ActorMenuOpend(0.2f));
+                base.StartCoroutine(this.WaitAShow(0.2f));
                 return;
             }
-            base.StartCoroutine(this.ActorMenuOpend(0f));
+            base.StartCoroutine(this.WaitAShow(0f));
         }
     }
 
