@@ -33,7 +33,7 @@ public static class Start
         typeof(StartBattle), typeof(SkillBattleSystem), typeof(SelectDate), typeof(MessageIcon), typeof(GUIManager),
         typeof(StorySystem), typeof(ShopSystem), typeof(BookShopSystem), typeof(MakeSystem), typeof(ReadBook),
         typeof(StudyWindow), typeof(Warehouse), typeof(QuquBox), typeof(GetQuquWindow), typeof(QuquBattleSystem),
-        typeof(OnToggle),
+        typeof(OnToggle), typeof(DropUpdate),
     };
 
     /// <summary>How many elements the scene wires into an array where the code counts on that number (the texts a
@@ -77,8 +77,60 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
-        { typeof(ActorMenu), c => { ActorMenu a = (ActorMenu)c; foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform); } },
+        { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
     };
+    /// <summary>The actor menu as the scene holds it: the change texts in holders, the item prefabs dragged by their
+    /// icon, the twelve equipment places (slots 301..312) and the take-off place that take a drop, the equipped
+    /// items that can be dragged off, the places an item can be used on.</summary>
+    static void ActorMenuScene(ActorMenu a)
+    {
+        foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform);
+        foreach (GameObject prefab in new[] { a.equip, a.itemIcon, a.itemIconNoToggle, a.itemIconNoDrag })
+        {
+            SetItem item = prefab.GetComponent<SetItem>();
+            item.itemDrag = item.itemIcon.gameObject.AddComponent<DragObject>();
+        }
+        for (int i = 0; i < 12; i++) a.equipDes.Add(DropPlace(a.transform, "Equip," + (301 + i), 0).containerImage);
+        Drop(a.equipOffBack, 1);
+        for (int i = 0; i < 12; i++)
+        {
+            a.equipDropDes[i].name = "EquipDrag," + (301 + i) + "," + (301 + i);
+            a.equipDropDes[i].dragDes.Add(a.equipOffBack);
+        }
+        for (int i = 0; i < 7; i++) a.useItemDes.Add(Place(a.transform, "useItemDes," + i).AddComponent<Image>());
+        OnToggle pick = a.listActor.AddComponent<OnToggle>();
+        a.listActor.GetComponent<Toggle>().onValueChanged.AddListener(on => pick.ActorAttrOnToggle());
+        // the menu's pages: the toggle of each calls ActorToggleName with its page (0 team, 1 attributes, 2 equipment, 5 gongfa, 6 life, 7 people)
+        Toggle[] pages = { a.actorTeamToggle, a.actorAttrToggle, a.actorEquipToggle, a.actorGongFaToggle, a.actorMassageToggle, a.actorPeopleToggle };
+        int[] page = { 0, 1, 2, 5, 6, 7 };
+        ToggleGroup group = a.actorMenu.AddComponent<ToggleGroup>();
+        foreach (Toggle t in pages) t.group = group;
+        a.actorAttrToggle.isOn = true;
+        for (int i = 0; i < pages.Length; i++)
+        {
+            OnToggle name = pages[i].gameObject.AddComponent<OnToggle>();
+            int typ = page[i];
+            pages[i].onValueChanged.AddListener(on => name.ActorToggleName(typ));
+        }
+    }
+    static DropObject DropPlace(Transform parent, string name, int typ)
+    {
+        return Drop(Place(parent, name).AddComponent<Image>(), typ);
+    }
+    static GameObject Place(Transform parent, string name)
+    {
+        GameObject place = Placeholders.Blank(name);
+        place.transform.SetParent(parent, false);
+        return place;
+    }
+    static DropObject Drop(Image image, int typ)
+    {
+        DropObject drop = image.gameObject.AddComponent<DropObject>();
+        drop.dropObjectTyp = typ;
+        drop.dropDesImage = drop.containerImage = image;
+        return drop;
+    }
+
     /// <summary>Puts a wired object into a holder of its own, as the scene holds it (the code shows and hides its parent).</summary>
     static void Holder(Transform t)
     {
@@ -183,15 +235,30 @@ public static class Start
         object target = Resolve(path.Substring(0, dot), out Type type);
         string name = path.Substring(dot + 1);
         List<string> args = words.Skip(1).ToList();
-        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .Where(x => x.Name == name && x.GetParameters().Length >= args.Count
-                && x.GetParameters().Skip(args.Count).All(p => p.HasDefaultValue))
-            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+        MethodInfo m = Find(type, name, args.Count);
+        if (m == null && (target as Component ?? (object)(target as GameObject)) != null)
+        {
+            // as a pointer event reaches the scripts on the object under the pointer (a drop place, a dragged icon)
+            GameObject go = target as GameObject ?? ((Component)target).gameObject;
+            foreach (Component script in go.GetComponents<Component>())
+            {
+                m = Find(script.GetType(), name, args.Count);
+                if (m != null) { target = script; break; }
+            }
+        }
         if (m == null) throw new MissingMethodException(type.Name + " has no public method " + name + " taking " + args.Count + " argument(s)");
         ParameterInfo[] ps = m.GetParameters();
         object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object result = m.Invoke(m.IsStatic ? null : target, values);
         if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+    }
+
+    static MethodInfo Find(Type type, string name, int count)
+    {
+        return type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(x => x.Name == name && x.GetParameters().Length >= count
+                && x.GetParameters().Skip(count).All(p => p.HasDefaultValue))
+            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
     }
 
     static void Set(string path, string value)
@@ -265,6 +332,9 @@ public static class Start
         if (!typeof(Component).IsAssignableFrom(type)) return null;
         Component[] live = UnityEngine.Object.FindObjectsOfType<Component>().Where(type.IsInstanceOfType).ToArray();
         if (live.Length == 1) return live[0];
+        // the scene's own object (at its top) before the ones that windows and lists hold
+        Component[] top = live.Where(c => c.transform.parent == null).ToArray();
+        if (top.Length == 1) return top[0];
         if (live.Length == 0) throw new InvalidOperationException("no live " + type.Name);
         throw new InvalidOperationException(live.Length + " live objects of type " + type.Name);
     }
@@ -274,7 +344,16 @@ public static class Start
         if (type == typeof(string)) return value;
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(bool)) return bool.Parse(value);
+        if (type == typeof(UnityEngine.EventSystems.PointerEventData)) return new UnityEngine.EventSystems.PointerEventData { pointerDrag = Named(value) };
         return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The one live object of that name (what the pointer drags).</summary>
+    static GameObject Named(string name)
+    {
+        GameObject[] found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ToArray();
+        if (found.Length != 1) throw new ArgumentException(found.Length + " live objects named " + name);
+        return found[0];
     }
 
     static List<string> Words(string line)

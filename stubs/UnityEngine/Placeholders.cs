@@ -92,6 +92,8 @@ namespace UnityEngine
                 object v = f.GetValue(from);
                 if (v == null) { if (!ft.IsValueType) f.SetValue(to, null); continue; }
                 if (IsPlain(ft)) f.SetValue(to, Remap(v, map));
+                else if (v.GetType().GetMethod("CopyTo", BindingFlags.Instance | BindingFlags.NonPublic) is MethodInfo copyTo && f.GetValue(to) != null)
+                    copyTo.Invoke(v, new object[] { f.GetValue(to), (Func<Delegate, Delegate>)(d => Rebind(d, map)) });
                 else if (ft.IsArray && IsPlain(ft.GetElementType()))
                 {
                     Array src = (Array)v, dst = Array.CreateInstance(ft.GetElementType(), src.Length);
@@ -105,6 +107,23 @@ namespace UnityEngine
                     f.SetValue(to, dst);
                 }
             }
+        }
+        /// <summary>A listener that calls into the copied objects, pointed at their copies (a lambda: its closure
+        /// copied with them); none for a listener that calls elsewhere.</summary>
+        private static Delegate Rebind(Delegate d, Dictionary<object, object> map)
+        {
+            object target = d.Target;
+            if (target == null) return null;
+            if (map.TryGetValue(target, out object copy)) return Delegate.CreateDelegate(d.GetType(), copy, d.Method);
+            if (target is Object) return null;
+            object closure = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+            bool bound = false;
+            foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                object v = f.GetValue(target);
+                if (v != null && map.TryGetValue(v, out object c)) { f.SetValue(closure, c); bound = true; }
+            }
+            return bound ? Delegate.CreateDelegate(d.GetType(), closure, d.Method) : null;
         }
         private static bool IsPlain(Type t)
         {
