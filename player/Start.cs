@@ -51,7 +51,8 @@ public static class Start
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
         { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 }, { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
-        { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
+        { "ActorScore.scoreBootyName", 6 }, { "ActorScore.getImageName", 6 }, { "ActorScore.getImageMassage", 6 },
+        { "ActorScore.scoreBootyValue", 6 }, { "ActorScore.scoreBootyButton", 6 }, { "ActorScore.getImage", 6 },
         { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
         { "BookShopSystem.shopUiText", 5 }, { "MakeSystem.uiTitle", 4 }, { "ReadBook.pageNameText", 10 },
         { "StudyWindow.uiTitles", 4 },
@@ -344,6 +345,7 @@ public static class Start
         if (type == typeof(string)) return value;
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(bool)) return bool.Parse(value);
+        if (type == typeof(List<int>)) return value.Split(',').Select(int.Parse).ToList();
         if (type == typeof(UnityEngine.EventSystems.PointerEventData)) return new UnityEngine.EventSystems.PointerEventData { pointerDrag = Named(value) };
         return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
     }

@@ -460,6 +460,7 @@ public partial class ActorMenu : MonoBehaviour
     public void NewMianActor()
     {
         DateFile.instance.SetNewMianActor(false);
+        ActorScore.instance.ShowActorScoreWindow(DateFile.instance.oldMianActorId);
         DateFile.instance.SetEvent(new int[]
         {
             0,

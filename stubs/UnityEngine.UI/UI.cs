@@ -98,7 +98,7 @@ namespace UnityEngine.UI
         internal void NotifyToggleOn(Toggle on)
         {
             foreach (Toggle t in toggles.ToArray())
-                if (t != on && t.isOn)
+                if (t != null && t != on && t.isOn)
                 {
                     bool keep = allowSwitchOff;
                     allowSwitchOff = true;

@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 11, 18 and 20 (the actor menu; getting an item or an actor; score and rebirth), run as a user types
+/// them in one new game, in the order a life goes: what each step showed and left is kept for the tests.</summary>
+public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
+{
+    public class OneLife
+    {
+        public readonly string gotItem, gotActor, menu, people, rebirth;
+        public readonly int mian, itemId, actorId, heir, strength, strengthEquipped, strengthOff, slot301, slot301Off;
+        public readonly string strengthChange;
+        public readonly bool twinFistEquipable, plainFistEquipable, backGone;
+        public readonly int equipped, removed, inSet1, backInSet0, provisions, forgotten;
+        public readonly string score, scoreLeft;
+        public readonly List<System.Exception> errors;
+
+        public OneLife()
+        {
+            Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowStartGameWindow",
+                "NewGame.inputSurname.text = Li", "NewGame.inputName.text = Ann", "NewGame.ToNewGame", "wait 1",
+                "OnClick.Index", "wait 40");
+            DateFile df = DateFile.instance;
+            mian = df.MianActorID();
+            actorId = df.actorsDate.Keys.First(id => !df.actorFamilyDate.Contains(id));
+            back = df.actorsDate.Keys.First(id => id != actorId && !df.actorFamilyDate.Contains(id));
+
+            // job 18: an item and an actor got, each shown in its window
+            gotItem = Play.Then($"DateFile.GetItem {mian} 10003 1 true 0 0", "wait 1", "show", "GetItemWindow.CloseWindow", "wait 1");
+            itemId = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 999) == "10003");
+            gotActor = Play.Then($"DateFile.GetActor {actorId},{back} 0", "wait 1", "show", "GetActorWindow.CloseWindow", "wait 1");
+
+            // job 11: the menu on the main actor, the people page, an item dropped on a weapon place and taken off
+            menu = Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "show");
+            people = Play.Then("ActorMenu.actorPeopleToggle.isOn = true", "show");
+            Play.Then("ActorMenu.actorEquipToggle.isOn = true");
+            strength = int.Parse(ActorMenu.instance.strText.text);
+            Play.Then($"ActorMenu.equipDes[0].OnPointerEnter EquipIcon,{itemId}");
+            strengthChange = ActorMenu.instance.baseAttChangeText[0].text;
+            Play.Then($"ActorMenu.equipDes[0].OnPointerExit EquipIcon,{itemId}", $"ActorMenu.equipDes[0].OnDrop EquipIcon,{itemId}");
+            strengthEquipped = int.Parse(ActorMenu.instance.strText.text);
+            slot301 = int.Parse(df.GetActorDate(mian, 301, false));
+            Play.Then("ActorMenu.equipOffBack.OnDrop EquipDrag,301,301");
+            strengthOff = int.Parse(ActorMenu.instance.strText.text);
+            slot301Off = int.Parse(df.GetActorDate(mian, 301, false));
+
+            // gongfa learnt (Plain Fist, and Twin Fist that takes two slots), then the first attack slot clicked
+            Play.Then($"DateFile.ChangeActorGongFa {mian} 101 100", $"DateFile.ChangeActorGongFa {mian} 107 100",
+                "ActorMenu.actorGongFaToggle.isOn = true", "ActorMenu.SetGongFaViewTyp 101", "ActorMenu.SetEquipGongFaTyp 1",
+                "ActorMenu.ShowGongFaView true", "ActorMenu.UpdateGongFaInformation 107");
+            twinFistEquipable = ActorMenu.instance.equipGongFaViewButton.GetComponent<Button>().interactable;
+            Play.Then("ActorMenu.UpdateGongFaInformation 101");
+            plainFistEquipable = ActorMenu.instance.equipGongFaViewButton.GetComponent<Button>().interactable;
+            Play.Then("ActorMenu.EquipGongFaButton");
+            equipped = df.GetActorEquipGongFa(mian)[1][0];
+            Play.Then("ActorMenu.SetGongFaViewTyp 101", "ActorMenu.SetEquipGongFaTyp 1", "ActorMenu.ShowGongFaView true",
+                "ActorMenu.RemoveEquipGongFaButton");
+            removed = df.GetActorEquipGongFa(mian)[1][0];
+            // a second set of equipped gongfa: it starts as the first, is emptied, and the first comes back
+            Play.Then("ActorMenu.SetGongFaViewTyp 101", "ActorMenu.SetEquipGongFaTyp 1", "ActorMenu.ShowGongFaView true",
+                "ActorMenu.UpdateGongFaInformation 101", "ActorMenu.EquipGongFaButton", "ActorMenu.ChangeEquipGongFa 1",
+                "ActorMenu.SetGongFaViewTyp 101", "ActorMenu.SetEquipGongFaTyp 1", "ActorMenu.ShowGongFaView true",
+                "ActorMenu.RemoveEquipGongFaButton");
+            inSet1 = df.GetActorEquipGongFa(mian)[1][0];
+            Play.Then("ActorMenu.ChangeEquipGongFa 0");
+            backInSet0 = df.GetActorEquipGongFa(mian)[1][0];
+
+            // an actor sent back (702)
+            Play.Then($"ActorMenu.SetActorAttr {back}", "ActorMenu.SetActorBack", "wait 1", "OnClick.Index", "wait 1");
+            backGone = !df.actorFamilyDate.Contains(back);
+
+            // job 20: deeds of a life, the main actor dies, the heir chosen (701), booty taken (802, 803), rebirth (805)
+            Play.Then($"DateFile.ChangeActorGongFa {actorId} 101 100", "DateFile.AddActorScore 103 4", "DateFile.AddActorScore 103 4",
+                "DateFile.AddActorScore 601 100", "DateFile.AddActorScore 401 30", $"DateFile.RemoveActor {mian} true true", "wait 1",
+                "GetActorWindow.CloseWindow", "ActorMenu.ShowActorMenu false", "wait 1", $"ActorMenu.SetActorAttr {actorId}",
+                "ActorMenu.SetNewMianActor", "wait 1", "OnClick.Index", "wait 1");
+            heir = df.MianActorID();
+            score = ActorScore.instance.getScoreMassageText.text;
+            Play.Then("ActorScore.GetScoreBooty 6", "wait 1", "OnClick.Index", "wait 1", "ActorScore.ShowEndMassage", "wait 1", "OnClick.Index", "wait 1");
+            provisions = int.Parse(df.GetActorDate(heir, 706, false));
+            Play.Then("ActorScore.GetScoreBooty 1", "wait 1", "ActorScore.SetGongFa 0", "ActorScore.UpdateGongFaInformation 101",
+                "ActorScore.RemoveChooseGongFa", "wait 1", "OnClick.Index", "wait 1");
+            forgotten = df.actorGongFas[heir][101][0];
+            scoreLeft = ActorScore.instance.allGetScoreText.text;
+            rebirth = Play.Then("ActorScore.ShowEndMassage", "wait 1", "OnClick.Index", "wait 1",
+                "ActorScore.CloseActorScoreWindow", "wait 1", "OnClick.Index", "wait 1", "show");
+            errors = new List<System.Exception>(Engine.Errors);
+        }
+        readonly int back;
+    }
+
+    readonly OneLife life;
+    public ActorJobsTests(OneLife life) { this.life = life; }
+
+    [Fact]
+    public void GettingAnItemOrAnActorShowsItAndAddsIt()
+    {
+        Assert.Contains("GetItemWindow/itemNameText,0: Heavy Sword", life.gotItem);
+        Assert.Contains("GetItemWindow/getTypText,0: Found", life.gotItem);
+        Assert.Contains("GetActorWindow/actorNameText,0: " + DateFile.instance.GetActorName(life.actorId), life.gotActor);
+        Assert.Contains("GetActorWindow/getTypText,0: Joined", life.gotActor);
+        Assert.True(life.itemId >= 1000000);
+        Assert.Empty(life.errors);
+    }
+
+    [Fact]
+    public void ActorMenuShowsTheActorItemsGongfaAndTeam()
+    {
+        Assert.Contains("ActorMenu/actorNameText: LiAnn", life.menu);
+        Assert.Contains("ActorMenu/healthText: ", life.menu);
+        Assert.Contains("ActorMenu/hpText: ", life.menu);
+        Assert.Contains("ActorMenu/poisonText,0: 0", life.menu);
+        Assert.Contains("ActorMenu/listActorsHolder/Actor," + life.actorId + "/listActorNameText: ", life.menu);
+        Assert.Contains("ActorMenu/teamActorName,0: LiAnn", life.menu);
+        Assert.Contains("ActorMenu/peopleNameText,0: Kin (0)", life.people);
+        Assert.Equal(life.itemId, life.slot301);
+        Assert.Equal(0, life.slot301Off);
+        Assert.Equal(101, life.equipped);
+        Assert.Equal(0, life.removed);
+        Assert.Equal(0, life.inSet1);
+        Assert.Equal(101, life.backInSet0);
+        Assert.True(life.backGone);
+        Assert.Empty(life.errors);
+    }
+
+    [Fact]
+    public void ScoreAndRebirthPassToTheHeir()
+    {
+        Assert.Equal(life.actorId, life.heir);
+        Assert.Equal(1, DateFile.instance.samsara);
+        Assert.True(life.provisions > 0);
+        Assert.Equal(0, life.forgotten);
+        Assert.False(ActorScore.instance.actorScoreWindow.activeSelf);
+        Assert.Empty(life.errors);
+    }
+
+    [Fact]
+    public void EquippingPastTheLimitIsRefused()
+    {
+        // no qi gongfa opens one attack slot: a gongfa of two slots does not fit there, one of one slot does
+        Assert.False(life.twinFistEquipable);
+        Assert.True(life.plainFistEquipable);
+    }
+
+    [Fact]
+    public void AnItemShowsAndMakesItsAttributeChange()
+    {
+        Assert.Contains("+10", life.strengthChange);
+        Assert.Equal(life.strength + 10, life.strengthEquipped);
+        Assert.Equal(life.strength, life.strengthOff);
+    }
+
+    [Fact]
+    public void TheScoreOfALifeCountsEachKindOfDeedUpToItsMost()
+    {
+        // fights 4 + 4; travels 100, home 30, each kind counted up to 10
+        Assert.Contains("Fights8", life.score);
+        Assert.Contains("Travels10", life.score);
+        Assert.Contains("Home10", life.score);
+        Assert.Contains("Total score: 28", life.score);
+        Assert.EndsWith("8</color>", life.scoreLeft);
+    }
+}
