@@ -49,8 +49,10 @@ public static class Start
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
-        { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 }, { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamListToggle1Name", 3 },
+        { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
+        { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 },
+        { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamDragDes", 4 },
         { "ActorScore.scoreBootyName", 6 }, { "ActorScore.getImageName", 6 }, { "ActorScore.getImageMassage", 6 },
         { "ActorScore.scoreBootyValue", 6 }, { "ActorScore.scoreBootyButton", 6 }, { "ActorScore.getImage", 6 },
         { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
@@ -99,6 +101,14 @@ public static class Start
             a.equipDropDes[i].dragDes.Add(a.equipOffBack);
         }
         for (int i = 0; i < 7; i++) a.useItemDes.Add(Place(a.transform, "useItemDes," + i).AddComponent<Image>());
+        // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
+        for (int i = 0; i < a.teamDragDes.Length; i++) Drop(a.teamDragDes[i], 5).gameObject.name = "TeamPlace," + (i + 1);
+        Drop(a.teamOffBack, 6);
+        for (int i = 1; i < 5; i++)
+        {
+            a.teamDropDes[i].name = "TeamDrag," + i;
+            a.teamDropDes[i].dragDes.Add(a.teamOffBack);
+        }
         OnToggle pick = a.listActor.AddComponent<OnToggle>();
         a.listActor.GetComponent<Toggle>().onValueChanged.AddListener(on => pick.ActorAttrOnToggle());
         // the menu's pages: the toggle of each calls ActorToggleName with its page (0 team, 1 attributes, 2 equipment, 5 gongfa, 6 life, 7 people)

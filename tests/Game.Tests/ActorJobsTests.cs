@@ -14,6 +14,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         public readonly int mian, itemId, actorId, heir, strength, strengthEquipped, strengthOff, slot301, slot301Off;
         public readonly string strengthChange;
         public readonly bool twinFistEquipable, plainFistEquipable, backGone;
+        public readonly int inTeam, offTeam;
         public readonly int equipped, removed, inSet1, backInSet0, provisions, forgotten;
         public readonly string score, scoreLeft;
         public readonly List<System.Exception> errors;
@@ -36,6 +37,11 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             // job 11: the menu on the main actor, the people page, an item dropped on a weapon place and taken off
             menu = Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "show");
             people = Play.Then("ActorMenu.actorPeopleToggle.isOn = true", "show");
+            // an actor dragged from the team list onto team place 1, then off the team
+            Play.Then($"ActorMenu.teamDragDes[0].OnDrop ActorDargIcon,{actorId}");
+            inTeam = df.acotrTeamDate[1];
+            Play.Then("ActorMenu.teamOffBack.OnDrop TeamDrag,1");
+            offTeam = df.acotrTeamDate[1];
             Play.Then("ActorMenu.actorEquipToggle.isOn = true");
             strength = int.Parse(ActorMenu.instance.strText.text);
             Play.Then($"ActorMenu.equipDes[0].OnPointerEnter EquipIcon,{itemId}");
@@ -116,6 +122,8 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         Assert.Contains("ActorMenu/listActorsHolder/Actor," + life.actorId + "/listActorNameText: ", life.menu);
         Assert.Contains("ActorMenu/teamActorName,0: LiAnn", life.menu);
         Assert.Contains("ActorMenu/peopleNameText,0: Kin (0)", life.people);
+        Assert.Equal(life.actorId, life.inTeam);
+        Assert.Equal(-1, life.offTeam);
         Assert.Equal(life.itemId, life.slot301);
         Assert.Equal(0, life.slot301Off);
         Assert.Equal(101, life.equipped);
