@@ -41,6 +41,7 @@ public static class Start
     static readonly Dictionary<string, int> counts = new Dictionary<string, int>
     {
         { "SystemSetting.windowText", 9 }, { "MainMenu.buttonText", 6 },
+        { "MainMenu.loadSetText1", 6 }, { "MainMenu.loadSetText2", 6 }, { "MainMenu.loadSetText3", 6 },
         { "NewGame.faceColorToggle1", 10 }, { "NewGame.faceColorToggle2", 10 }, { "NewGame.faceColorToggle3", 10 },
         { "NewGame.faceColorToggle4", 10 }, { "NewGame.faceColorToggle5", 10 }, { "NewGame.faceColorToggle6", 10 },
         { "NewGame.faceColorToggle7", 10 }, { "NewGame.faceColorToggle8", 10 }, { "NewGame.toggleNameText", 6 },
@@ -77,6 +78,9 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(WorldMapSystem), c => ((WorldMapSystem)c).partWorldMapWindow.SetActive(false) },
     };
     static void Range(Slider slider, float min, float max)
     {

@@ -571,14 +571,10 @@ public partial class DateFile
             surname = this.actorSurnameDate[surnameId][0];
         }
         string name = "";
-        if (this.actorNameDate != null && this.actorNameDate.Count > 0)
+        if (this.actorNameList.ContainsKey(gender))
         {
-            List<int> nameIds = new List<int>(this.actorNameDate.Keys);
-            Dictionary<int, string> nameDate = this.actorNameDate[nameIds[UnityEngine.Random.Range(0, nameIds.Count)]];
-            if (!nameDate.TryGetValue(gender, out name))
-            {
-                name = nameDate.ContainsKey(0) ? nameDate[0] : "";
-            }
+            List<string> names = this.actorNameList[gender];
+            name = names[UnityEngine.Random.Range(0, names.Count)];
         }
         return new string[] { surnameId.ToString(), getRealName ? (surname + name) : name };
     }

@@ -269,7 +269,7 @@ public partial class DateFile
         window.SetYesOrNoWindow(-1, massageDate[massageId][0], string.Format(massageDate[massageId][1], args), false, true);
     }
 
-    // 选存档位：有存档则读档进世界，否则进新游戏
+    // 选存档位：有存档则读档进世界，否则在此位开新游戏（主菜单的开新游戏窗口）
     public void Initialize(int index)
     {
         SaveDateFile.instance.dateId = index;
@@ -279,7 +279,7 @@ public partial class DateFile
         }
         else
         {
-            Loading.instance.LoadingScene(2, 0, false, true);
+            MainMenu.instance.ShowStartGameWindow();
         }
     }
 

@@ -810,7 +810,7 @@ public class NewGame : MonoBehaviour
             return;
         }
         this.showSettingMassage = true;
-        string file = string.Format("{0}/SaveFiles{1}{2}.tw", Application.dataPath, SaveDateFile.instance.GetSaveFilesSuffix(), "/New_Setting");
+        string file = string.Format("{0}/SaveFiles{1}{2}.twV0", Application.dataPath, SaveDateFile.instance.GetSaveFilesSuffix(), "/New_Setting");
         if (!File.Exists(file))
         {
             YesOrNoWindow.instance.SetYesOrNoWindow(-1, DateFile.instance.massageDate[8013][1].Split('|')[0], DateFile.instance.massageDate[8013][1].Split('|')[1], false, false);

@@ -165,7 +165,7 @@ public class MainMenu : MonoBehaviour {
 	}
 
 	public void ShowStartGameWindow() {
-		string path = string.Format("{0}/SaveFiles{1}{2}.tw", Application.dataPath, SaveDateFile.instance.GetSaveFilesSuffix(), "/New_Setting");
+		string path = string.Format("{0}/SaveFiles{1}{2}.twV0", Application.dataPath, SaveDateFile.instance.GetSaveFilesSuffix(), "/New_Setting");
 		if(!File.Exists(path)) {
 			YesOrNoWindow.instance.SetYesOrNoWindow(-1, DateFile.instance.massageDate[8012][3].Split(new char[]{ '|' })[0], DateFile.instance.massageDate[8012][3].Split(new char[]{ '|' })[1], false, true);
 		}
