@@ -192,6 +192,7 @@ public static class Start
 
     static void Set(string path, string value)
     {
+        if (value.Length >= 2 && value.StartsWith("\"") && value.EndsWith("\"")) value = value.Substring(1, value.Length - 2);
         int dot = path.LastIndexOf('.');
         object target = Resolve(path.Substring(0, dot), out Type type);
         string name = path.Substring(dot + 1);
