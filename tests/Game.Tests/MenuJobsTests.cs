@@ -43,7 +43,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         public readonly int birthWorldId, homeTypId, eventId;
         public readonly int[] settings;
         public readonly bool eventShown;
-        public readonly string scene, errors;
+        public readonly string scene, errors, savingErrors;
 
         public NewGameInSlot1()
         {
@@ -77,6 +77,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
             Play.Then("Input.Press Alpha1", "wait 0.5", "Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 1",
                 "UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10");
             saved = GameState();
+            savingErrors = string.Join("\n", Engine.Errors);
         }
     }
 
@@ -228,6 +229,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
     [Fact]
     public void SaveAndLoadJob_TheSlotListsTheGameAndLoadingBringsItBack()
     {
+        Assert.Equal("", game.savingErrors);
         Assert.True(File.Exists(Path.Combine(Slot(1), "TW_Save_Date_0.twV0")));
         string menu = Restart(ToMenu.Concat(new[] { "show" }).ToArray());
         Assert.Contains("MainMenu/nameText1: LiAnn", menu);
