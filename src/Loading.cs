@@ -171,20 +171,20 @@ public class Loading : MonoBehaviour
     private void LoadGameDateStart1()
     {
         Thread thread = new Thread(new ThreadStart(this.LoadingDate1));
-        thread.Start();
         thread.IsBackground = true;
+        thread.Start();
     }
     private void LoadGameDateStart2()
     {
         Thread thread = new Thread(new ThreadStart(this.LoadingDate2));
-        thread.Start();
         thread.IsBackground = true;
+        thread.Start();
     }
     private void LoadGameBaseDateStart()
     {
         Thread thread = new Thread(new ThreadStart(this.LoadingBaseDate));
-        thread.Start();
         thread.IsBackground = true;
+        thread.Start();
     }
     private static readonly object lockDate1 = new object();
     private static readonly object lockDate2 = new object();
