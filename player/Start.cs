@@ -47,12 +47,15 @@ public static class Start
         { "NewGame.nameText", 8 }, { "NewGame.goodnessNameText", 5 }, { "NewGame.mapPlaceText", 15 },
         { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 },
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
+        { "WorldMapSystem.worldMapPlaces", 25 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
         { "HomeSystem.uiTitles", 4 }, { "HomeSystem.pageNameText", 10 },
         { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
         { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
-        { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
+        { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "StorySystem.useItems", 3 }, { "StorySystem.needItem", 3 }, { "StorySystem.need", 3 },
+        { "StorySystem.needIcon", 3 }, { "StorySystem.needNameText", 3 }, { "StorySystem.needText", 3 }, { "StorySystem.teamResourcesText", 7 },
+        { "StorySystem.useSkillText", 10 }, { "StorySystem.weatherText", 10 }, { "ShopSystem.shopUiText", 5 },
         { "BookShopSystem.shopUiText", 5 }, { "MakeSystem.uiTitle", 4 }, { "ReadBook.pageNameText", 10 },
         { "StudyWindow.uiTitles", 4 },
         { "StartBattle.firstLevelUse1", 4 }, { "StartBattle.firstLevelUse2", 4 },
@@ -77,6 +80,9 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
     };
     static void Range(Slider slider, float min, float max)
     {
@@ -114,14 +120,22 @@ public static class Start
         return made;
     }
 
-    /// <summary>Cuts the wired arrays the scene holds fewer of down to the scene's number, before the script wakes.</summary>
+    /// <summary>Cuts the wired arrays the scene holds fewer of down to the scene's number (and fills those it holds more
+    /// of with copies of the first, named "field,i"), before the script wakes.</summary>
     static void Count(Component script)
     {
         foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
             if (!counts.TryGetValue(script.GetType().Name + "." + f.Name, out int n) || !(f.GetValue(script) is Array all)) continue;
             Array kept = Array.CreateInstance(f.FieldType.GetElementType(), n);
-            Array.Copy(all, kept, n);
+            Array.Copy(all, kept, Math.Min(n, all.Length));
+            for (int i = all.Length; i < n; i++)
+            {
+                UnityEngine.Object first = (UnityEngine.Object)all.GetValue(0);
+                UnityEngine.Object more = UnityEngine.Object.Instantiate(first, first is Component fc ? fc.transform.parent : ((GameObject)first).transform.parent);
+                more.name = f.Name + "," + i;
+                kept.SetValue(more, i);
+            }
             for (int i = n; i < all.Length; i++)
             {
                 UnityEngine.Object extra = (UnityEngine.Object)all.GetValue(i);
@@ -206,7 +220,7 @@ public static class Start
         p.SetValue(target, Convert(value, p.PropertyType));
     }
 
-    /// <summary>"Type.a.b[2]": the live object of the type (its instance, or the one live object), then each member.</summary>
+    /// <summary>"Type.a.b[2]": the live object of the type (its instance, or the one live object), then each member (or a script the object holds, by its type name).</summary>
     static object Resolve(string path, out Type type)
     {
         string[] parts = path.Split('.');
@@ -234,6 +248,8 @@ public static class Start
         if (f != null) { memberType = f.FieldType; return f.GetValue(target); }
         PropertyInfo p = type.GetProperty(name, flags);
         if (p != null) { memberType = p.PropertyType; return p.GetValue(target); }
+        // a script or widget the object holds, by its type's name ("WorldMapSystem.partButton[1].Button.onClick.Invoke")
+        if (((target as Component)?.gameObject ?? target as GameObject)?.GetComponent(name) is Component held) { memberType = held.GetType(); return held; }
         throw new MissingMemberException(type.Name + " has no public member " + name);
     }
 

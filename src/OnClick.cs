@@ -61,7 +61,7 @@ public class OnClick : MonoBehaviour
                     StorySystem.instance.StartSotryMove();
                     break;
                 case 403:
-                    StorySystem.instance.SetPlanCost();
+                    StorySystem.instance.SetPlanCost(false);
                     break;
                 case 405:
                     ShopSystem.instance.ShopingEnd();

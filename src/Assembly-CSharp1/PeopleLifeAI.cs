@@ -4520,6 +4520,14 @@ public class PeopleLifeAI : MonoBehaviour
 			UIDate.instance.doEquipActors.Add(UIDate.instance.doEquipActors.Count, equipActors);
 			yield return DateFile.instance.waitForFrame;
 		}
+		// 主角与同道随主角 (不在地格名单上), 一样过季
+		foreach (int actorId in DateFile.instance.GetFamily(true, true))
+		{
+			if (!UIDate.instance.allActors.Contains(actorId))
+			{
+				UIDate.instance.allActors.Add(actorId);
+			}
+		}
 		foreach (KeyValuePair<int, int> mood in this.actorMoodChange)
 		{
 			DateFile.instance.SetActorMood(mood.Key, mood.Value, 100, false);

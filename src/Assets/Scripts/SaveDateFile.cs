@@ -462,20 +462,20 @@ public class SaveDateFile : MonoBehaviour
 	private void SaveThreadStart1()
 	{
 		System.Threading.Thread thread1 = new System.Threading.Thread(new System.Threading.ThreadStart(UpdateSave1));
-		thread1.Start();
 		thread1.IsBackground = true; 
+		thread1.Start();
 	}
 	private void SaveThreadStart2()
 	{
 		Thread thread2 = new Thread(new ThreadStart(UpdateSave2));
-		thread2.Start();
 		thread2.IsBackground = true; 
+		thread2.Start();
 	}
 	private void WorldThreadStart()
 	{
 		Thread thread2 = new Thread(new ThreadStart(UpdateWorld));
-		thread2.Start();
 		thread2.IsBackground = true;
+		thread2.Start();
 	} 
 
 	private void UpdateSave1()
