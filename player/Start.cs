@@ -77,6 +77,9 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(WorldMapSystem), c => ((WorldMapSystem)c).partWorldMapWindow.SetActive(false) },
     };
     static void Range(Slider slider, float min, float max)
     {

@@ -519,10 +519,10 @@ public partial class DateFile
         WorldMapSystem.instance.MoveToMap(mianWorldId, partId, placeId, noNeed, false, false);
     }
 
-    // 事件 { 0, 事件人物, 事件编号, 参数... } 交给事件窗口（显示中时由它排队）；showNow 为 false 时留到 DoEventTrun
+    // 事件 { 0, 事件人物, 事件编号, 参数... } 交给事件窗口（显示中时由它排队）；showNow 为 false 或尚无事件窗口（菜单中）时留到 DoEventTrun
     public void SetEvent(int[] eventDate, bool addToFirst = false, bool showNow = true)
     {
-        if (showNow)
+        if (showNow && MassageWindow.instance != null)
         {
             MassageWindow.instance.SetEventWindow(eventDate, addToFirst);
         }

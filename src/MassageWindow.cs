@@ -41,18 +41,16 @@ public class MassageWindow : MonoBehaviour
     private List<int[]> waitEvents = new List<int[]>();
     private int chooseEventId;
 
+    // 窗口在醒来时就藏起 (别处的 Start 可能已设了事件), 再显示还在菜单中时留下的事件 (如教学的第一个事件)
     private void Awake()
     {
         instance = this;
-    }
-
-    private void Start()
-    {
         massageWindow.SetActive(false);
         itemWindow.SetActive(false);
         actorWindow.SetActive(false);
         closeButton.SetActive(false);
         actorGoodIcon.SetActive(false);
+        DateFile.instance.DoEventTrun();
     }
 
     public void SetEventWindow(int[] eventDate, bool addToFirst = false)
