@@ -123,7 +123,8 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             ageAfterYear = int.Parse(df.GetItemDate(alive, 2007));
             for (int i = 0; i < 12; i++) Turn();
             lifeLeftAfterLife = int.Parse(df.GetItemDate(alive, 901));
-            errorsBeforeMove = Engine.Errors.Count;
+            // (the turn's save may trip on its own thread: SaveDateFile, not this job)
+            errorsBeforeMove = Engine.Errors.Count(e => !e.StackTrace.Contains("SaveDateFile"));
             // a new cricket caught, the hero goes home and puts it in the box
             Play.Then("GetQuquWindow.ShowGetQuquWindow", "wait 5", "GetQuquWindow.FastStart");
             Play.Then($"GetQuquWindow.GetQuquButton {Calling()}", "wait 1", "GetItemWindow.CloseWindow", "wait 6");
