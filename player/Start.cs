@@ -33,7 +33,7 @@ public static class Start
         typeof(StartBattle), typeof(SkillBattleSystem), typeof(SelectDate), typeof(MessageIcon), typeof(GUIManager),
         typeof(StorySystem), typeof(ShopSystem), typeof(BookShopSystem), typeof(MakeSystem), typeof(ReadBook),
         typeof(StudyWindow), typeof(Warehouse), typeof(QuquBox), typeof(GetQuquWindow), typeof(QuquBattleSystem),
-        typeof(OnToggle),
+        typeof(OnToggle), typeof(DropUpdate),
     };
 
     /// <summary>How many elements the scene wires into an array where the code counts on that number (the texts a
@@ -41,6 +41,7 @@ public static class Start
     static readonly Dictionary<string, int> counts = new Dictionary<string, int>
     {
         { "SystemSetting.windowText", 9 }, { "MainMenu.buttonText", 6 },
+        { "MainMenu.loadSetText1", 6 }, { "MainMenu.loadSetText2", 6 }, { "MainMenu.loadSetText3", 6 },
         { "NewGame.faceColorToggle1", 10 }, { "NewGame.faceColorToggle2", 10 }, { "NewGame.faceColorToggle3", 10 },
         { "NewGame.faceColorToggle4", 10 }, { "NewGame.faceColorToggle5", 10 }, { "NewGame.faceColorToggle6", 10 },
         { "NewGame.faceColorToggle7", 10 }, { "NewGame.faceColorToggle8", 10 }, { "NewGame.toggleNameText", 6 },
@@ -55,8 +56,13 @@ public static class Start
         { "HomeSystem.buildingRemoveGetResourceText", 7 }, { "HomeSystem.buildingTyp", 5 }, { "HomeSystem.removeToggle", 2 },
         { "ActorMenu.titleNameText", 7 }, { "ActorMenu.resourceName", 7 }, { "ActorMenu.teamListToggle1Name", 3 },
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
-        { "ActorScore.scoreBootyName", 3 }, { "ActorScore.getImageName", 3 }, { "ActorScore.getImageMassage", 3 },
-        { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "ShopSystem.shopUiText", 5 },
+        { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 },
+        { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamDragDes", 4 },
+        { "ActorScore.scoreBootyName", 6 }, { "ActorScore.getImageName", 6 }, { "ActorScore.getImageMassage", 6 },
+        { "ActorScore.scoreBootyValue", 6 }, { "ActorScore.scoreBootyButton", 6 }, { "ActorScore.getImage", 6 },
+        { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "StorySystem.useItems", 3 }, { "StorySystem.needItem", 3 }, { "StorySystem.need", 3 },
+        { "StorySystem.needIcon", 3 }, { "StorySystem.needNameText", 3 }, { "StorySystem.needText", 3 }, { "StorySystem.teamResourcesText", 7 },
+        { "StorySystem.useSkillText", 10 }, { "StorySystem.weatherText", 10 }, { "ShopSystem.shopUiText", 5 },
         { "BookShopSystem.shopUiText", 5 }, { "MakeSystem.uiTitle", 4 }, { "ReadBook.pageNameText", 10 },
         { "ReadBook.pageStateHolder", 10 }, { "ReadBook.pageIcon", 10 }, { "ReadBook.readedPageText", 10 }, { "ReadBook.getExpName", 2 },
         { "ReadBook.startReadImage", 3 }, { "ReadBook.endReadImage", 3 }, { "ReadBook.intPowerButton", 3 }, { "ReadBook.intPowerIntText", 3 },
@@ -97,16 +103,77 @@ public static class Start
     {
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
-            Hold(h.buildingState.gameObject, h.buildingLevelText.gameObject, h.buildingLevelUPText.gameObject, h.buildingLevelMoveText.gameObject,
-                h.gongFaIcon, h.levelUPIcon, h.readBookIcon); } },
+            foreach (Component t in new Component[] { h.buildingState, h.buildingLevelText, h.buildingLevelUPText, h.buildingLevelMoveText,
+                h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t.transform); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
         { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
-        { typeof(WorldMapSystem), c => ((WorldMapSystem)c).partWorldMapWindow.SetActive(false) },
+        { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
+        { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
     };
+    /// <summary>The actor menu as the scene holds it: the change texts in holders, the item prefabs dragged by their
+    /// icon, the twelve equipment places (slots 301..312) and the take-off place that take a drop, the equipped
+    /// items that can be dragged off, the places an item can be used on.</summary>
+    static void ActorMenuScene(ActorMenu a)
+    {
+        foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform);
+        foreach (GameObject prefab in new[] { a.equip, a.itemIcon, a.itemIconNoToggle, a.itemIconNoDrag })
+        {
+            SetItem item = prefab.GetComponent<SetItem>();
+            item.itemDrag = item.itemIcon.gameObject.AddComponent<DragObject>();
+        }
+        for (int i = 0; i < 12; i++) a.equipDes.Add(DropPlace(a.transform, "Equip," + (301 + i), 0).containerImage);
+        Drop(a.equipOffBack, 1);
+        for (int i = 0; i < 12; i++)
+        {
+            a.equipDropDes[i].name = "EquipDrag," + (301 + i) + "," + (301 + i);
+            a.equipDropDes[i].dragDes.Add(a.equipOffBack);
+        }
+        for (int i = 0; i < 7; i++) a.useItemDes.Add(Place(a.transform, "useItemDes," + i).AddComponent<Image>());
+        // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
+        for (int i = 0; i < a.teamDragDes.Length; i++) Drop(a.teamDragDes[i], 5).gameObject.name = "TeamPlace," + (i + 1);
+        Drop(a.teamOffBack, 6);
+        for (int i = 1; i < 5; i++)
+        {
+            a.teamDropDes[i].name = "TeamDrag," + i;
+            a.teamDropDes[i].dragDes.Add(a.teamOffBack);
+        }
+        OnToggle pick = a.listActor.AddComponent<OnToggle>();
+        a.listActor.GetComponent<Toggle>().onValueChanged.AddListener(on => pick.ActorAttrOnToggle());
+        // the menu's pages: the toggle of each calls ActorToggleName with its page (0 team, 1 attributes, 2 equipment, 5 gongfa, 6 life, 7 people)
+        Toggle[] pages = { a.actorTeamToggle, a.actorAttrToggle, a.actorEquipToggle, a.actorGongFaToggle, a.actorMassageToggle, a.actorPeopleToggle };
+        int[] page = { 0, 1, 2, 5, 6, 7 };
+        ToggleGroup group = a.actorMenu.AddComponent<ToggleGroup>();
+        foreach (Toggle t in pages) t.group = group;
+        a.actorAttrToggle.isOn = true;
+        for (int i = 0; i < pages.Length; i++)
+        {
+            OnToggle name = pages[i].gameObject.AddComponent<OnToggle>();
+            int typ = page[i];
+            pages[i].onValueChanged.AddListener(on => name.ActorToggleName(typ));
+        }
+    }
+    static DropObject DropPlace(Transform parent, string name, int typ)
+    {
+        return Drop(Place(parent, name).AddComponent<Image>(), typ);
+    }
+    static GameObject Place(Transform parent, string name)
+    {
+        GameObject place = Placeholders.Blank(name);
+        place.transform.SetParent(parent, false);
+        return place;
+    }
+    static DropObject Drop(Image image, int typ)
+    {
+        DropObject drop = image.gameObject.AddComponent<DropObject>();
+        drop.dropObjectTyp = typ;
+        drop.dropDesImage = drop.containerImage = image;
+        return drop;
+    }
+
     /// <summary>The study disk's tiles as the scene names them: "tile,i|" and the sides (StudyWindow.GetStudyGameobjectNeighbor:
     /// 0 left, 3 right, 1/2 below, 4/5 above) that lie off the board, -1 for none. Tiles 0..55 are 7 rows of 8, tiles 56..97 the
     /// 6 rows of 7 between them.</summary>
@@ -132,21 +199,18 @@ public static class Start
             tiles[i].name = "tile," + i + "|" + (off.Count > 0 ? string.Join(",", off.Distinct()) : "-1");
         }
     }
-    /// <summary>Objects the scene keeps each in its own holder, which the code shows, hides or names through their parent.</summary>
-    static void Hold(params GameObject[] parts)
-    {
-        foreach (GameObject part in parts)
-        {
-            GameObject holder = new GameObject(part.name + "Holder");
-            holder.transform.SetParent(part.transform.parent, false);
-            part.transform.SetParent(holder.transform, false);
-        }
-    }
     /// <summary>A toggle of a list item (a prefab) wired to an OnToggle call on its own object.</summary>
     static void Listen(GameObject item, Action<OnToggle> call)
     {
         OnToggle target = item.AddComponent<OnToggle>();
         item.GetComponent<Toggle>().onValueChanged.AddListener(on => call(target));
+    }
+    /// <summary>Puts a wired object into a holder of its own, as the scene holds it (the code shows and hides its parent).</summary>
+    static void Holder(Transform t)
+    {
+        Transform holder = Placeholders.Blank(t.name + "Back").transform;
+        holder.SetParent(t.parent, false);
+        t.SetParent(holder, false);
     }
     static void Range(Slider slider, float min, float max)
     {
@@ -253,10 +317,17 @@ public static class Start
         object target = Resolve(path.Substring(0, dot), out Type type);
         string name = path.Substring(dot + 1);
         List<string> args = words.Skip(1).ToList();
-        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .Where(x => x.Name == name && x.GetParameters().Length >= args.Count
-                && x.GetParameters().Skip(args.Count).All(p => p.HasDefaultValue))
-            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+        MethodInfo m = Find(type, name, args.Count);
+        if (m == null && (target as Component ?? (object)(target as GameObject)) != null)
+        {
+            // as a pointer event reaches the scripts on the object under the pointer (a drop place, a dragged icon)
+            GameObject go = target as GameObject ?? ((Component)target).gameObject;
+            foreach (Component script in go.GetComponents<Component>())
+            {
+                m = Find(script.GetType(), name, args.Count);
+                if (m != null) { target = script; break; }
+            }
+        }
         if (m == null) throw new MissingMethodException(type.Name + " has no public method " + name + " taking " + args.Count + " argument(s)");
         ParameterInfo[] ps = m.GetParameters();
         object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
@@ -264,8 +335,17 @@ public static class Start
         if (result is IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
 
+    static MethodInfo Find(Type type, string name, int count)
+    {
+        return type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .Where(x => x.Name == name && x.GetParameters().Length >= count
+                && x.GetParameters().Skip(count).All(p => p.HasDefaultValue))
+            .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+    }
+
     static void Set(string path, string value)
     {
+        if (value.Length >= 2 && value.StartsWith("\"") && value.EndsWith("\"")) value = value.Substring(1, value.Length - 2);
         int dot = path.LastIndexOf('.');
         object target = Resolve(path.Substring(0, dot), out Type type);
         string name = path.Substring(dot + 1);
@@ -284,7 +364,7 @@ public static class Start
         p.SetValue(target, Convert(value, p.PropertyType));
     }
 
-    /// <summary>"Type.a.b[2]": the live object of the type (its instance, or the one live object), then each member.</summary>
+    /// <summary>"Type.a.b[2]": the live object of the type (its instance, or the one live object), then each member (or a script the object holds, by its type name).</summary>
     static object Resolve(string path, out Type type)
     {
         string[] parts = path.Split('.');
@@ -312,6 +392,8 @@ public static class Start
         if (f != null) { memberType = f.FieldType; return f.GetValue(target); }
         PropertyInfo p = type.GetProperty(name, flags);
         if (p != null) { memberType = p.PropertyType; return p.GetValue(target); }
+        // a script or widget the object holds, by its type's name ("WorldMapSystem.partButton[1].Button.onClick.Invoke")
+        if (((target as Component)?.gameObject ?? target as GameObject)?.GetComponent(name) is Component held) { memberType = held.GetType(); return held; }
         throw new MissingMemberException(type.Name + " has no public member " + name);
     }
 
@@ -335,6 +417,9 @@ public static class Start
         if (!typeof(Component).IsAssignableFrom(type)) return null;
         Component[] live = UnityEngine.Object.FindObjectsOfType<Component>().Where(type.IsInstanceOfType).ToArray();
         if (live.Length == 1) return live[0];
+        // the scene's own object (at its top) before the ones that windows and lists hold
+        Component[] top = live.Where(c => c.transform.parent == null).ToArray();
+        if (top.Length == 1) return top[0];
         if (live.Length == 0) throw new InvalidOperationException("no live " + type.Name);
         throw new InvalidOperationException(live.Length + " live objects of type " + type.Name);
     }
@@ -344,7 +429,17 @@ public static class Start
         if (type == typeof(string)) return value;
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(bool)) return bool.Parse(value);
+        if (type == typeof(List<int>)) return value.Split(',').Select(int.Parse).ToList();
+        if (type == typeof(UnityEngine.EventSystems.PointerEventData)) return new UnityEngine.EventSystems.PointerEventData { pointerDrag = Named(value) };
         return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>The one live object of that name (what the pointer drags).</summary>
+    static GameObject Named(string name)
+    {
+        GameObject[] found = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).Select(t => t.gameObject).ToArray();
+        if (found.Length != 1) throw new ArgumentException(found.Length + " live objects named " + name);
+        return found[0];
     }
 
     static List<string> Words(string line)

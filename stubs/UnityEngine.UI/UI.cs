@@ -112,7 +112,7 @@ namespace UnityEngine.UI
         {
             bool keep = allowSwitchOff;
             allowSwitchOff = true;
-            foreach (Toggle t in toggles.ToArray()) if (t != null) t.isOn = false;
+            foreach (Toggle t in toggles.ToArray()) t.isOn = false;
             allowSwitchOff = keep;
         }
     }

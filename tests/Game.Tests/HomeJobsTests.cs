@@ -148,7 +148,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.Equal("29", D.GetItemDate(hammer, 901));
         Assert.True(M.getItemButton.interactable);
         Play.Then("MakeSystem.GetItem", "wait 1");
-        int knife = Home.Item(10003, 0);
+        int knife = Home.Item(10101, 0);
         Assert.Equal("Iron Knife", D.GetItemDate(knife, 0));
 
         // fix: the second hammer mends the first
@@ -298,13 +298,13 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
     [Fact]
     public void Rule_AnItemsChangedValueStandsOverItsPreset()
     {
-        int knife = D.MakeNewItem(10003, 0, 0, 50, 0);
+        int knife = D.MakeNewItem(10101, 0, 0, 50, 0);
         Assert.Equal("Iron Knife", D.GetItemDate(knife, 0));
         Assert.Equal("100", D.GetItemDate(knife, 601));
         D.ChangItemDate(knife, 601, 15);
         Assert.Equal("115", D.GetItemDate(knife, 601));
         Assert.Equal(15, D.itemsChangeDate[knife][601]);
-        Assert.Equal("100", D.GetItemDate(10003, 601));
+        Assert.Equal("100", D.GetItemDate(10101, 601));
         D.ChangItemDate(knife, 601, 40, false);
         Assert.Equal("40", D.GetItemDate(knife, 601));
         D.DeleteItemDate(knife);
@@ -322,9 +322,9 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.False(D.actorItemsDate[Hero].ContainsKey(40002));
 
         // an item of its own kind (no stacking) becomes a new item, and is let go when nobody holds it
-        int knife = D.GetItem(Hero, 10003, 1);
+        int knife = D.GetItem(Hero, 10101, 1);
         Assert.True(knife >= 1000000);
-        Assert.Equal("10003", D.GetItemDate(knife, 999));
+        Assert.Equal("10101", D.GetItemDate(knife, 999));
         Assert.Equal(1, D.GetItemNumber(Hero, knife));
         D.LoseItem(Hero, knife, 1);
         Assert.Equal(0, D.GetItemNumber(Hero, knife));

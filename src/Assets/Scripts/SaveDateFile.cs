@@ -462,13 +462,13 @@ public class SaveDateFile : MonoBehaviour
 	private void SaveThreadStart1()
 	{
 		System.Threading.Thread thread1 = new System.Threading.Thread(new System.Threading.ThreadStart(UpdateSave1));
-		thread1.IsBackground = true; 
+		thread1.IsBackground = true;
 		thread1.Start();
 	}
 	private void SaveThreadStart2()
 	{
 		Thread thread2 = new Thread(new ThreadStart(UpdateSave2));
-		thread2.IsBackground = true; 
+		thread2.IsBackground = true;
 		thread2.Start();
 	}
 	private void WorldThreadStart()
