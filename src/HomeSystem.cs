@@ -333,7 +333,7 @@ public partial class HomeSystem : MonoBehaviour
         UIMove.instance.HomeListUimove(true);
         if(baseHome)
         {
-            ShowBuildingWindow(1, DateFile.instance.recorderHomeSystemDate[3] > 0 ? DateFile.instance.recorderHomeSystemDate[3] : 12, 0);
+            ShowBuildingWindow(homeMapPartId, homeMapPlaceId, 0);
         }
         else
         {
