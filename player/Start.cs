@@ -103,8 +103,8 @@ public static class Start
     {
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
-            foreach (Component t in new Component[] { h.buildingState, h.buildingLevelText, h.buildingLevelUPText, h.buildingLevelMoveText,
-                h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t.transform); } },
+            foreach (Transform t in new[] { h.buildingState.transform, h.buildingLevelText.transform, h.buildingLevelUPText.transform,
+                h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
