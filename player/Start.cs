@@ -33,7 +33,7 @@ public static class Start
         typeof(StartBattle), typeof(SkillBattleSystem), typeof(SelectDate), typeof(MessageIcon), typeof(GUIManager),
         typeof(StorySystem), typeof(ShopSystem), typeof(BookShopSystem), typeof(MakeSystem), typeof(ReadBook),
         typeof(StudyWindow), typeof(Warehouse), typeof(QuquBox), typeof(GetQuquWindow), typeof(QuquBattleSystem),
-        typeof(OnToggle),
+        typeof(OnToggle), typeof(ResManager),
     };
 
     /// <summary>How many elements the scene wires into an array where the code counts on that number (the texts a
@@ -67,6 +67,9 @@ public static class Start
         { "BattleSystem.teamActorHpBar", 5 }, { "BattleSystem.teamActorSpBar", 5 }, { "BattleSystem.teamEnemyHpBar", 5 },
         { "BattleSystem.teamEnemySpBar", 5 }, { "BattleSystem.teamActorActionIcon", 5 }, { "BattleSystem.teamEnemyActionIcon", 5 },
         { "BattleSystem.teamActorActionCdMask", 5 }, { "BattleSystem.teamEnemyActionCDMask", 5 },
+        { "BattleSystem.actorDamagePart", 7 }, { "BattleSystem.otherActorDamagePart", 7 }, { "BattleSystem.enemyDamagePart", 7 },
+        { "BattleSystem.otherEnemyDamagePart", 7 }, { "BattleSystem.actorQiDamagePart", 7 }, { "BattleSystem.otherActorQiDamagePart", 7 },
+        { "BattleSystem.enemyQiDamagePart", 7 }, { "BattleSystem.otherEnemyQiDamagePart", 7 },
     };
 
     /// <summary>What else the scene sets on its objects that the code counts on: slider ranges, objects it holds
@@ -77,6 +80,7 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
         { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(BattleSystem), c => ((BattleSystem)c).useGongFaMask = ((BattleSystem)c).transform.Find("useGongFaMask").gameObject.AddComponent<Image>() },
     };
     static void Range(Slider slider, float min, float max)
     {

@@ -377,7 +377,11 @@ public partial class BattleSystem : MonoBehaviour
 		yield return new WaitForSecondsRealtime(waitTime);
 		if (!isFreeze)
 		{
-			UpdateAttack(true);
+			attackPartChooseMask.SetActive(false);
+			attackPartChooseWindow.SetActive(false);
+			chooseAttack = false;
+			TimeGo();
+			ActionEventAttack(true);
 		}
 		yield break;
 	}
@@ -789,6 +793,7 @@ public partial class BattleSystem : MonoBehaviour
 		yield return new WaitForSeconds(waitAttackTime);
 		if (!isFreeze)
 		{
+			StopAttackTime(false);
 			UpdateAttack(true);
 			UpdateAttack(false);
 		}
@@ -807,6 +812,7 @@ public partial class BattleSystem : MonoBehaviour
 				ChangeAttackRange(battleRange, isActor, moveTime);
 			}
 			BattlerOut(isActor, index);
+			StopAttackTime(false);
 		}
 		yield break;
 	}

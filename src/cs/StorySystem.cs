@@ -2504,6 +2504,7 @@ public class StorySystem : MonoBehaviour
         }
         useItemButton.gameObject.SetActive(false);
         removeItemButton.gameObject.SetActive(false);
+        ResetStoryBuff();
     }
 
     void Update()

@@ -268,6 +268,7 @@ public partial class BattleSystem : MonoBehaviour
 	{
 		this.timePause = false;
 		this.aotoPause = false;
+		this.battleGo = true;
 		this.timePauseBack.SetActive(false);
 		this.timePauseButton.GetComponent<Image>().sprite = GetSprites.instance.timePaseSprite[1];
 		Time.timeScale = this.baseTimeScale;
