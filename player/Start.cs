@@ -79,9 +79,29 @@ public static class Start
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
-        { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
-        { typeof(BattleSystem), c => ((BattleSystem)c).useGongFaMask = ((BattleSystem)c).transform.Find("useGongFaMask").gameObject.AddComponent<Image>() },
+        { typeof(SkillBattleSystem), c => SkillBattleWindow((SkillBattleSystem)c) },
+        { typeof(BattleSystem), c => BattleWindow((BattleSystem)c) },
     };
+    /// <summary>The battle window's gongfa mask is an image; its end window's close button shows once the end is shown.</summary>
+    static void BattleWindow(BattleSystem b)
+    {
+        b.useGongFaMask = b.transform.Find("useGongFaMask").gameObject.AddComponent<Image>();
+        b.closeBattleEndWindowButton.gameObject.SetActive(false);
+    }
+    /// <summary>The contest's question power runs 0..1000; each skill kind's icon holds its masks and its name (the
+    /// kind is read from the icon's name); the close button sits hidden in the end window.</summary>
+    static void SkillBattleWindow(SkillBattleSystem s)
+    {
+        Range(s.questionPowerSlider, 0, 1000);
+        s.closeBattleButton.transform.SetParent(s.battleEndWindow.transform, false);
+        s.closeBattleButton.SetActive(false);
+        for (int i = 0; i < s.skillTypIcons.Length; i++)
+        {
+            s.skillMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+            s.skillShowMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+            s.skillTypName[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+        }
+    }
     static void Range(Slider slider, float min, float max)
     {
         slider.minValue = min;

@@ -520,6 +520,7 @@ public partial class BattleSystem : MonoBehaviour
 				{
 					yield return new WaitForFixedUpdate();
 				}
+				this.actor.timeScale = 1f;
 			}
 			else
 			{
@@ -529,6 +530,7 @@ public partial class BattleSystem : MonoBehaviour
 				{
 					yield return new WaitForFixedUpdate();
 				}
+				this.enemy.timeScale = 1f;
 			}
 		}
 		if (this.battleEnd)
