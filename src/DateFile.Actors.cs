@@ -1522,7 +1522,10 @@ public partial class DateFile
             }
             return;
         }
-        int moveNumber = Mathf.Min(number, this.GetItemNumber(fromActorId, itemId));
+        int held = this.GetItemNumber(fromActorId, itemId);
+        // an item the actor wears (a beaten enemy's gear taken as booty) is held once
+        for (int slot = 301; held == 0 && slot <= 312; slot++) held = (DateInt(this.GetActorDate(fromActorId, slot, false)) == itemId) ? 1 : 0;
+        int moveNumber = Mathf.Min(number, held);
         if (moveNumber <= 0)
         {
             return;

@@ -34,12 +34,17 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
     {
         Engine.Errors.Clear();
         int experience = D.gongFaExperienceP;
+        // a charm got on the way, chosen in the start window's item window, is used up a little by the battle
+        Play.Then($"DateFile.GetItem {mian} 40004 1 true 0 0");
+        int charm = D.actorItemsDate[mian].Keys.First(id => D.GetItemDate(id, 999) == "40004");
         string start = Play.Then("StartBattle.ShowStartBattleWindow 1 0 1", "wait 1", "StartBattle.UpdateItems",
-            "StartBattle.CloseItemWindow", "StartBattle.UpdateBattlerTyp 0", "show");
+            "ActorMenu.UpdateItemInformation " + charm, "StartBattle.SetItem", "StartBattle.UpdateBattlerTyp 0", "show");
         Assert.Contains("StartBattle/actorName: LiAnn", start);
         Assert.Contains("StartBattle/enemyTeamBattler,0/StartBattleEnemyNameText: ", start);
+        Assert.Equal(charm, StartBattle.instance.actorUseItemId);
 
         Play.Then("StartBattle.OpenBattleWindow", "BattleSystem.autoBattle.isOn = true", "wait 3");
+        Assert.Equal("2", D.GetItemDate(charm, 901));
         int range = B.battleRange;
         bool moved = false;
         for (int i = 0; i < 30 && !B.closeBattleEndWindowButton.gameObject.activeSelf; i++)
@@ -55,6 +60,11 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         int shown = int.Parse(end.Split('\n').First(l => l.StartsWith("BattleSystem/getExperiencePText: ")).Split('+')[1]);
         Assert.True(shown > 0);
         Assert.Equal(experience + shown, D.gongFaExperienceP);
+
+        // the booty (if the enemy's gear fell to the player) is shown and in the player's bag
+        List<int[]> booty = Get<List<int[]>>(B, "battleBooty");
+        Assert.Equal(booty.Count, B.battleBootyHolder.childCount);
+        foreach (int[] item in booty) Assert.True(D.actorItemsDate[mian].ContainsKey(item[0]));
 
         Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
         Assert.False(B.battleWindow.activeSelf);
