@@ -207,6 +207,11 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         int held = B.GetActorCost(false).Values.Sum();
         Assert.Equal(gongFa, think());
         Assert.True(B.GetActorCost(false).Values.Sum() < held, "the gongfa spent its costs");
+        // once time goes on, the enemy performs it
+        Play.Then("BattleSystem.TimePauseButton");
+        for (int i = 0; i < 10 && Get<int>(B, "enemyUseGongFaMaxLevel") == 0; i++) Play.Then("wait 1");
+        Assert.Equal(int.Parse(D.gongFaDate[gongFa][2]), Get<int>(B, "enemyUseGongFaMaxLevel"));
+        if (!Get<bool>(B, "battleEnd")) Play.Then("BattleSystem.TimePauseButton");
         LeaveBattle();
         Assert.Empty(Engine.Errors);
     }
@@ -239,7 +244,7 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
     static void LeaveBattle()
     {
         Play.Then("BattleSystem.TimePauseButton");
-        Call(B, "BattleEnd", true, 2);
+        if (!Get<bool>(B, "battleEnd")) Call(B, "BattleEnd", true, 2);
         for (int i = 0; i < 20 && !B.closeBattleEndWindowButton.gameObject.activeSelf; i++) Play.Then("wait 1");
         Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
         Assert.False(B.battleWindow.activeSelf);
