@@ -33,7 +33,7 @@ public static class Start
         typeof(StartBattle), typeof(SkillBattleSystem), typeof(SelectDate), typeof(MessageIcon), typeof(GUIManager),
         typeof(StorySystem), typeof(ShopSystem), typeof(BookShopSystem), typeof(MakeSystem), typeof(ReadBook),
         typeof(StudyWindow), typeof(Warehouse), typeof(QuquBox), typeof(GetQuquWindow), typeof(QuquBattleSystem),
-        typeof(OnToggle), typeof(DropUpdate),
+        typeof(OnToggle), typeof(DropUpdate), typeof(ResManager),
     };
 
     /// <summary>How many elements the scene wires into an array where the code counts on that number (the texts a
@@ -95,6 +95,9 @@ public static class Start
         { "BattleSystem.teamActorHpBar", 5 }, { "BattleSystem.teamActorSpBar", 5 }, { "BattleSystem.teamEnemyHpBar", 5 },
         { "BattleSystem.teamEnemySpBar", 5 }, { "BattleSystem.teamActorActionIcon", 5 }, { "BattleSystem.teamEnemyActionIcon", 5 },
         { "BattleSystem.teamActorActionCdMask", 5 }, { "BattleSystem.teamEnemyActionCDMask", 5 },
+        { "BattleSystem.actorDamagePart", 7 }, { "BattleSystem.otherActorDamagePart", 7 }, { "BattleSystem.enemyDamagePart", 7 },
+        { "BattleSystem.otherEnemyDamagePart", 7 }, { "BattleSystem.actorQiDamagePart", 7 }, { "BattleSystem.otherActorQiDamagePart", 7 },
+        { "BattleSystem.enemyQiDamagePart", 7 }, { "BattleSystem.otherEnemyQiDamagePart", 7 },
     };
 
     /// <summary>What else the scene sets on its objects that the code counts on: slider ranges, objects it holds
@@ -107,13 +110,34 @@ public static class Start
                 h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
-        { typeof(SkillBattleSystem), c => Range(((SkillBattleSystem)c).questionPowerSlider, 0, 1000) },
+        { typeof(SkillBattleSystem), c => SkillBattleWindow((SkillBattleSystem)c) },
+        { typeof(BattleSystem), c => BattleWindow((BattleSystem)c) },
         { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
         { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
     };
+    /// <summary>The battle window's gongfa mask is an image; its end window's close button shows once the end is shown.</summary>
+    static void BattleWindow(BattleSystem b)
+    {
+        b.useGongFaMask = b.transform.Find("useGongFaMask").gameObject.AddComponent<Image>();
+        b.closeBattleEndWindowButton.gameObject.SetActive(false);
+    }
+    /// <summary>The contest's question power runs 0..1000; each skill kind's icon holds its masks and its name (the
+    /// kind is read from the icon's name); the close button sits hidden in the end window.</summary>
+    static void SkillBattleWindow(SkillBattleSystem s)
+    {
+        Range(s.questionPowerSlider, 0, 1000);
+        s.closeBattleButton.transform.SetParent(s.battleEndWindow.transform, false);
+        s.closeBattleButton.SetActive(false);
+        for (int i = 0; i < s.skillTypIcons.Length; i++)
+        {
+            s.skillMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+            s.skillShowMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+            s.skillTypName[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+        }
+    }
     /// <summary>The actor menu as the scene holds it: the change texts in holders, the item prefabs dragged by their
     /// icon, the twelve equipment places (slots 301..312) and the take-off place that take a drop, the equipped
     /// items that can be dragged off, the places an item can be used on.</summary>

@@ -268,6 +268,7 @@ public partial class BattleSystem : MonoBehaviour
 	{
 		this.timePause = false;
 		this.aotoPause = false;
+		this.battleGo = true;
 		this.timePauseBack.SetActive(false);
 		this.timePauseButton.GetComponent<Image>().sprite = GetSprites.instance.timePaseSprite[1];
 		Time.timeScale = this.baseTimeScale;
@@ -519,6 +520,7 @@ public partial class BattleSystem : MonoBehaviour
 				{
 					yield return new WaitForFixedUpdate();
 				}
+				this.actor.timeScale = 1f;
 			}
 			else
 			{
@@ -528,6 +530,7 @@ public partial class BattleSystem : MonoBehaviour
 				{
 					yield return new WaitForFixedUpdate();
 				}
+				this.enemy.timeScale = 1f;
 			}
 		}
 		if (this.battleEnd)
