@@ -19,6 +19,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
     /// <summary>A new run of the game on the save files there are.</summary>
     static string Restart(params string[] lines)
     {
+        Play.Settle();
         Start.Boot();
         return Play.Then(lines);
     }
@@ -264,6 +265,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         }
         finally
         {
+            Play.Settle();
             foreach (int slot in new[] { 2, 3 }) if (Directory.Exists(Slot(slot))) Directory.Delete(Slot(slot), true);
         }
     }
@@ -326,6 +328,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         }
         finally
         {
+            Play.Settle();
             if (Directory.Exists(Slot(2))) Directory.Delete(Slot(2), true);
         }
     }
