@@ -140,7 +140,7 @@ public static class Start
     }
     /// <summary>The actor menu as the scene holds it: the change texts in holders, the item prefabs dragged by their
     /// icon, the twelve equipment places (slots 301..312) and the take-off place that take a drop, the equipped
-    /// items that can be dragged off, the places an item can be used on.</summary>
+    /// items that can be dragged off, the places an item can be used on. What is dragged also sounds the drag's end.</summary>
     static void ActorMenuScene(ActorMenu a)
     {
         foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform);
@@ -148,6 +148,7 @@ public static class Start
         {
             SetItem item = prefab.GetComponent<SetItem>();
             item.itemDrag = item.itemIcon.gameObject.AddComponent<DragObject>();
+            item.itemIcon.gameObject.AddComponent<PointerDrag>();
         }
         for (int i = 0; i < 12; i++) a.equipDes.Add(DropPlace(a.transform, "Equip," + (301 + i), 0).containerImage);
         Drop(a.equipOffBack, 1);
@@ -155,6 +156,7 @@ public static class Start
         {
             a.equipDropDes[i].name = "EquipDrag," + (301 + i) + "," + (301 + i);
             a.equipDropDes[i].dragDes.Add(a.equipOffBack);
+            a.equipDropDes[i].gameObject.AddComponent<PointerDrag>();
         }
         for (int i = 0; i < 7; i++) a.useItemDes.Add(Place(a.transform, "useItemDes," + i).AddComponent<Image>());
         // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
@@ -344,15 +346,20 @@ public static class Start
         MethodInfo m = Find(type, name, args.Count);
         if (m == null && (target as Component ?? (object)(target as GameObject)) != null)
         {
-            // as a pointer event reaches the scripts on the object under the pointer (a drop place, a dragged icon)
+            // as a pointer event reaches every script on the object under the pointer that handles it (a drop place, a
+            // dragged icon); the mouse is held from the start of a drag until it is let go on a place or ends
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
-            foreach (Component script in go.GetComponents<Component>())
-            {
-                m = Find(script.GetType(), name, args.Count);
-                if (m != null) { target = script; break; }
-            }
+            Component[] scripts = go.GetComponents<Component>().Where(c => Find(c.GetType(), name, args.Count) != null).ToArray();
+            if (name == "OnBeginDrag" || name == "OnDrop" || name == "OnEndDrag") Input.Hold(0, name == "OnBeginDrag");
+            foreach (Component script in scripts) Invoke(Find(script.GetType(), name, args.Count), script, args);
+            if (scripts.Length > 0) return;
         }
         if (m == null) throw new MissingMethodException(type.Name + " has no public method " + name + " taking " + args.Count + " argument(s)");
+        Invoke(m, target, args);
+    }
+
+    static void Invoke(MethodInfo m, object target, List<string> args)
+    {
         ParameterInfo[] ps = m.GetParameters();
         object[] values = ps.Select((p, i) => i < args.Count ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         object result = m.Invoke(m.IsStatic ? null : target, values);
@@ -392,8 +399,10 @@ public static class Start
     static object Resolve(string path, out Type type)
     {
         string[] parts = path.Split('.');
+        // a path starts at a script (its type's name), or at an object on the screen by its name ("EquipIcon,1000001")
         type = FindType(parts[0]);
-        object current = Live(type);
+        object current = type != null ? Live(type) : Named(parts[0]);
+        type = type ?? typeof(GameObject);
         foreach (string part in parts.Skip(1))
         {
             Match indexed = Regex.Match(part, @"^(\w+)\[(\d+)\]$");
@@ -428,7 +437,7 @@ public static class Start
             Type t = a.GetTypes().FirstOrDefault(x => x.Name == name && x.IsPublic);
             if (t != null) return t;
         }
-        throw new ArgumentException("unknown type: " + name);
+        return null;
     }
 
     static object Live(Type type)

@@ -52,4 +52,10 @@ public class DragObject : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
             dragIcon = null;
         }
     }
+
+    // 放下后图标被收起 (如装备后), 拖动的结束不再传到它, 拖动的影子随之消去
+    private void OnDisable()
+    {
+        OnEndDrag(null);
+    }
 }

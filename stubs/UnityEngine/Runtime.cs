@@ -86,13 +86,16 @@ namespace UnityEngine
         LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, Mouse0, Mouse1, Mouse2, F1, F2, F3, F4, F5,
     }
 
-    /// <summary>No keyboard or mouse here: a key is down only in the frame after a host presses it.</summary>
+    /// <summary>No keyboard or mouse here: a key is down only in the frame after a host presses it; a mouse button is
+    /// down while a host holds it (a drag).</summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static int pressedFrame = -1;
+        private static readonly HashSet<int> held = new HashSet<int>();
         public static Vector3 mousePosition;
         public static void Press(KeyCode key) { pressed.Add(key); pressedFrame = Time.frameCount + 1; }
+        public static void Hold(int button, bool down) { if (down) held.Add(button); else held.Remove(button); }
         private static bool Down(KeyCode key)
         {
             if (Time.frameCount > pressedFrame) pressed.Clear();
@@ -101,7 +104,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return Down(key); }
         public static bool GetKeyDown(KeyCode key) { return Down(key); }
         public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButton(int button) { return held.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return false; }
         public static bool GetMouseButtonUp(int button) { return false; }
         public static bool anyKeyDown { get { return false; } }

@@ -14,6 +14,12 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         public readonly int mian, itemId, actorId, heir, strength, strengthEquipped, strengthOff, slot301, slot301Off;
         public readonly string strengthChange;
         public readonly bool twinFistEquipable, plainFistEquipable, backGone;
+        public readonly Color dragColor, placeLit, placeAfter;
+        public readonly int dragsLeft, endSound;
+        public readonly bool releaseShown;
+        public readonly string released, releasedFame;
+        public readonly bool releasedInFamily;
+        public readonly List<int> releasedAt, neighbours;
         public readonly int inTeam, offTeam;
         public readonly int equipped, removed, inSet1, backInSet0, provisions, forgotten;
         public readonly string score, scoreLeft;
@@ -26,13 +32,16 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
                 "OnClick.Index", "wait 40");
             DateFile df = DateFile.instance;
             mian = df.MianActorID();
-            actorId = df.actorsDate.Keys.First(id => !df.actorFamilyDate.Contains(id));
-            back = df.actorsDate.Keys.First(id => id != actorId && !df.actorFamilyDate.Contains(id));
+            oldMan = df.actorsDate.Keys.First(id => df.GetActorDate(id, 997, false) == "101");
+            actorId = df.actorsDate.Keys.First(id => id != oldMan && !df.actorFamilyDate.Contains(id));
+            back = df.actorsDate.Keys.First(id => id != oldMan && id != actorId && !df.actorFamilyDate.Contains(id));
+            // the first event answered: the hero leaves the shrine with a rice cake
+            Play.Then("Input.Press Alpha2", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
 
             // job 18: an item and an actor got, each shown in its window
             gotItem = Play.Then($"DateFile.GetItem {mian} 10003 1 true 0 0", "wait 1", "show", "GetItemWindow.CloseWindow", "wait 1");
             itemId = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 999) == "10003");
-            gotActor = Play.Then($"DateFile.GetActor {actorId},{back} 0", "wait 1", "show", "GetActorWindow.CloseWindow", "wait 1");
+            gotActor = Play.Then($"DateFile.GetActor {actorId},{back},{oldMan} 0", "wait 1", "show", "GetActorWindow.CloseWindow", "wait 1");
 
             // job 11: the menu on the main actor, the people page, an item dropped on a weapon place and taken off
             menu = Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "show");
@@ -42,14 +51,22 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             inTeam = df.acotrTeamDate[1];
             Play.Then("ActorMenu.teamOffBack.OnDrop TeamDrag,1");
             offTeam = df.acotrTeamDate[1];
+            // the sword dragged from the list onto its place (lit while it is dragged), then dragged off again
             Play.Then("ActorMenu.actorEquipToggle.isOn = true");
             strength = int.Parse(ActorMenu.instance.strText.text);
+            Play.Then($"EquipIcon,{itemId}.OnBeginDrag EquipIcon,{itemId}");
+            placeLit = ActorMenu.instance.equipDes[0].color;
+            dragColor = ActorMenu.instance.equip.GetComponent<SetItem>().itemDrag.dragDesColor;
             Play.Then($"ActorMenu.equipDes[0].OnPointerEnter EquipIcon,{itemId}");
             strengthChange = ActorMenu.instance.baseAttChangeText[0].text;
             Play.Then($"ActorMenu.equipDes[0].OnPointerExit EquipIcon,{itemId}", $"ActorMenu.equipDes[0].OnDrop EquipIcon,{itemId}");
             strengthEquipped = int.Parse(ActorMenu.instance.strText.text);
             slot301 = int.Parse(df.GetActorDate(mian, 301, false));
-            Play.Then("ActorMenu.equipOffBack.OnDrop EquipDrag,301,301");
+            placeAfter = ActorMenu.instance.equipDes[0].color;
+            dragsLeft = Object.FindObjectsOfType<DragColor>().Length + Object.FindObjectsOfType<Transform>().Count(t => t.name == "DragIcon");
+            Play.Then("EquipDrag,301,301.OnBeginDrag EquipDrag,301,301", "ActorMenu.equipOffBack.OnDrop EquipDrag,301,301",
+                "EquipDrag,301,301.OnEndDrag EquipDrag,301,301");
+            endSound = System.Array.IndexOf(df.systemSE, df.audioSE.clip);
             strengthOff = int.Parse(ActorMenu.instance.strText.text);
             slot301Off = int.Parse(df.GetActorDate(mian, 301, false));
 
@@ -74,6 +91,16 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             Play.Then("ActorMenu.ChangeEquipGongFa 0");
             backInSet0 = df.GetActorEquipGongFa(mian)[1][0];
 
+            // the village's old man, who lives in the main group, released (703)
+            Play.Then($"ActorMenu.SetActorAttr {oldMan}");
+            releaseShown = ActorMenu.instance.releaseActorButton.activeSelf;
+            released = Play.Then("ActorMenu.SetReleaseActor", "wait 1", "OnClick.Index", "wait 1", "show");
+            releasedInFamily = df.actorFamilyDate.Contains(oldMan);
+            releasedAt = df.GetActorAtPlace(oldMan);
+            neighbours = df.GetWorldMapNeighbor(df.mianPartId, df.mianPlaceId, 0);
+            mianPart = df.mianPartId;
+            releasedFame = df.GetActorDate(mian, 30, false);
+
             // an actor sent back (702)
             Play.Then($"ActorMenu.SetActorAttr {back}", "ActorMenu.SetActorBack", "wait 1", "OnClick.Index", "wait 1");
             backGone = !df.actorFamilyDate.Contains(back);
@@ -95,7 +122,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
                 "ActorScore.CloseActorScoreWindow", "wait 1", "OnClick.Index", "wait 1", "show");
             errors = new List<System.Exception>(Engine.Errors);
         }
-        readonly int back;
+        public readonly int oldMan, back, mianPart;
     }
 
     readonly OneLife life;
@@ -132,6 +159,29 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         Assert.Equal(101, life.backInSet0);
         Assert.True(life.backGone);
         Assert.Empty(life.errors);
+    }
+
+    [Fact]
+    public void AnActorOfTheMainGroupIsReleased()
+    {
+        Assert.True(life.releaseShown);
+        Assert.Contains("YesOrNoWindow/yesOrNoMassage: Send " + DateFile.instance.GetActorName(life.oldMan) + " away?", life.released);
+        Assert.Contains("MassageWindow/massageTitleText: Set free", life.released);
+        Assert.False(life.releasedInFamily);
+        Assert.Equal(life.mianPart, life.releasedAt[0]);
+        Assert.Contains(life.releasedAt[1], life.neighbours);
+        Assert.StartsWith("107&1&", life.releasedFame);
+        Assert.Empty(life.errors);
+    }
+
+    [Fact]
+    public void ADragLightsThePlacesThatTakeItUntilItEnds()
+    {
+        Assert.Equal(life.dragColor, life.placeLit);
+        Assert.NotEqual(life.dragColor, life.placeAfter);
+        Assert.Equal(Color.white, life.placeAfter);
+        Assert.Equal(0, life.dragsLeft);
+        Assert.Equal(1, life.endSound);
     }
 
     [Fact]

@@ -61,6 +61,12 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         Assert.Contains("UIDate/moveMapPlaceName: Pine / Pine Town", arrived);
         Assert.Contains("UIDate/placeFoodText: " + D.GetPlaceResource(2, station)[0], arrived);
         Assert.True(WorldMapSystem.instance.inToPlaceHomeButton.interactable);
+        // the place's home entered from the map (its list and first lot shown in place of the map), then left
+        string home = Play.Then("WorldMapSystem.InToPlaceHome", "wait 1", "show");
+        Assert.Contains($"HomeSystem/homeListHolder/ListHome,2,{station}/ListHomeNameText: Pine Town", home);
+        Assert.True(HomeSystem.instance.buildingWindowOpend);
+        Assert.False(WorldMapSystem.instance.worldMapSystemHolder.gameObject.activeSelf);
+        Play.Then("HomeSystem.CloseBuildingWindow", "wait 1", "HomeSystem.CloseHomeSystem", "wait 1");
 
         // people set to gather food here (they stay for the turn)
         Play.Then("WorldMapSystem.LookToChoosePlace", "wait 0.5", "WorldMapSystem.WorkButton 0", "WorldMapSystem.ChooseManpowerWork", "wait 0.5", "OnClick.Index", "wait 0.5");
