@@ -91,7 +91,9 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             Play.Then("ActorMenu.ChangeEquipGongFa 0");
             backInSet0 = df.GetActorEquipGongFa(mian)[1][0];
 
-            // the village's old man, who lives in the main group, released (703)
+            // the village's old man, who holds a post in the main group (actor key 27: nothing in the code gives it, an
+            // event of the game would), released (703)
+            df.actorsDate[oldMan][27] = "1";
             Play.Then($"ActorMenu.SetActorAttr {oldMan}");
             releaseShown = ActorMenu.instance.releaseActorButton.activeSelf;
             released = Play.Then("ActorMenu.SetReleaseActor", "wait 1", "OnClick.Index", "wait 1", "show");
