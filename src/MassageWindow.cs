@@ -7,7 +7,8 @@ using UnityEngine.UI;
 // 事件数据 mianEventDate: { 0, 事件人物 (-1 为无), 事件编号, 参数... }
 // Event_Date 的列: 0 名称, 2 获得奖励的人物 (-1 为主角), 3 文字 (D0 事件人物名, D1 主角名), 5 选项 (事件编号以 | 分隔),
 // 6 选择类型 (1 选主角的物品交给事件人物, 2 选事件人物的物品 (robItemId), 3 选同道中的人物),
-// 7 选后转到的事件 (> -99; -99 为事件结束), 8 物品奖励 (基础物品编号&数量|..., Dn 为第 n 个参数), 9 资源奖励 (资源&数量|...), 10 事件人物好感变化
+// 7 选后转到的事件 (> -99; -99 为事件结束), 8 物品奖励 (基础物品编号&数量|..., Dn 为第 n 个参数), 9 资源奖励 (资源&数量|...), 10 事件人物好感变化,
+// 11 教学: 选后教学到的一步 (DateFile.teachingOpening) 与显示的提示 (步|提示|...); -1 为此教学完成, 回到主菜单
 public class MassageWindow : MonoBehaviour
 {
     public static MassageWindow instance;
@@ -167,6 +168,23 @@ public class MassageWindow : MonoBehaviour
         if (favor != 0 && mianEventDate[1] > 0)
         {
             DateFile.instance.ChangeFavor(mianEventDate[1], favor, true, true);
+        }
+        string[] teaching = eventDate[11].Split('|');
+        int teachingStep = int.Parse(teaching[0]);
+        if (teachingStep > 0)
+        {
+            DateFile.instance.teachingOpening = teachingStep;
+            for (int i = 1; i < teaching.Length; i++)
+            {
+                Teaching.instance.SetTeachingWindow(int.Parse(teaching[i]));
+            }
+        }
+        else if (teachingStep == -1)
+        {
+            // 完成的教学之后的一个教学开放 (teachingOpening / 100 即下一个的编号)
+            DateFile.instance.teachingId = Mathf.Max(DateFile.instance.teachingId, DateFile.instance.teachingOpening / 100);
+            SaveDateFile.instance.SaveSystemSetting();
+            Loading.instance.LoadingScene(1, 0, false, true, -1, true);
         }
     }
 

@@ -2,36 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 19 (the tutorial from the main menu, missions), in its own start.</summary>
-public class TutorialJobTests
-{
-    [Fact]
-    public void TutorialOpensFromTheMenuWithItsEventsAndMissionsComeAndGo()
-    {
-        Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowTeachingWindow", "OnClick.Index", "wait 1",
-            "MainMenu.OpenTeaching 0", "wait 30");
-        MassageWindow mw = MassageWindow.instance;
-        Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal(100, DateFile.instance.teachingOpening);
-        Assert.Equal(13000, mw.mianEventDate[2]);
-        Assert.Equal("Click a place on the map to walk there.", mw.massageText.text);
-        Play.Then("Input.Press Alpha1", "wait 1");
-        Assert.Equal(13004, mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1", "wait 1");
-        Assert.False(mw.evenIsShowing);
-
-        string shown = Play.Then("MissionSystem.AddMission 1", "MissionSystem.AddMission 2", "wait 1", "show");
-        Assert.Contains("MissionText,1: Light Trial", shown);
-        Assert.Contains("MissionText,2: Keep your family safe", shown);
-        Play.Then("MissionSystem.NewActorRemoveMission", "wait 1");
-        Assert.Equal(new[] { 1 }, DateFile.instance.missionDate.Keys);
-        Play.Then("MissionSystem.RemoveMission 1", "wait 1");
-        Assert.Empty(DateFile.instance.missionDate);
-        Assert.Equal(0, MissionSystem.instance.missionHolder.childCount);
-        Assert.Empty(Engine.Errors);
-    }
-}
-
 /// <summary>The rules the events, shops and cricket fights rest on, each in the world of one new game.</summary>
 public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
 {

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 19 (the tutorials from the main menu, missions): the moving tutorial to its end and back to the menu,
+/// missions added and removed on its way; then the studying tutorial to its end.</summary>
+public class TutorialTests
+{
+    static DateFile D { get { return DateFile.instance; } }
+    static MassageWindow Mw { get { return MassageWindow.instance; } }
+    static string Scene { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+
+    [Fact]
+    public void TutorialsRunFromTheMenuThroughTheirStepsToTheirEnd()
+    {
+        // tutorial 0: walk, find the places, take the horse, put it on in the actor menu
+        Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowTeachingWindow", "OnClick.Index", "wait 1",
+            "MainMenu.OpenTeaching 0");
+        Until(() => Loaded("Main"));
+        Assert.Equal("Main", Scene);
+        Assert.Equal(100, D.teachingOpening);
+        Assert.Equal(13000, Mw.mianEventDate[2]);
+        Assert.Equal("Click a place on the map to walk there.", Mw.massageText.text);
+        Play.Then("Input.Press Alpha1", "wait 1");
+        Assert.Equal(13004, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1", "WorldMapSystem.worldMapPlaces[13].MapPlaceButton",
+            "WorldMapSystem.worldMapPlaces[13].MapPlaceButton", "wait 2");
+        Assert.Equal(13, D.mianPlaceId);
+        Assert.Equal(13009, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
+        Assert.Equal(101, D.teachingOpening);
+        int hero = D.MianActorID();
+        int horse = D.actorItemsDate[hero].Keys.Single(id => D.GetItemDate(id, 999) == "80001");
+
+        // missions come and go on the way
+        string shown = Play.Then("MissionSystem.AddMission 1", "MissionSystem.AddMission 2", "wait 1", "show");
+        Assert.Contains("MissionText,1: Light Trial", shown);
+        Assert.Contains("MissionText,2: Keep your family safe", shown);
+        Play.Then("MissionSystem.NewActorRemoveMission", "wait 1");
+        Assert.Equal(new[] { 1 }, D.missionDate.Keys);
+        Play.Then("MissionSystem.RemoveMission 1", "wait 1");
+        Assert.Empty(D.missionDate);
+        Assert.Equal(0, MissionSystem.instance.missionHolder.childCount);
+
+        Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "ActorMenu.actorEquipToggle.isOn = true", "wait 0.5",
+            $"ActorMenu.equipDes[10].OnDrop EquipIcon,{horse}", "wait 0.5");
+        Assert.Equal(102, D.teachingOpening);
+        Assert.Equal(horse.ToString(), D.GetActorDate(hero, 311, false));
+        Play.Then("ActorMenu.CloseActorMenu", "wait 1");
+        Assert.Equal(103, D.teachingOpening);
+        Assert.Equal(13017, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        Assert.Equal("Menu", Scene);
+        Assert.Equal(0, D.teachingOpening);
+        Assert.Equal(1, D.teachingId);
+        Assert.True(MainMenu.instance.teachingWindow.activeSelf);
+        Assert.True(MainMenu.instance.teachingEnd[0].activeSelf);
+        Assert.False(MainMenu.instance.teachingEnd[1].activeSelf);
+
+        // tutorial 3: read the book in the hut's study room, practise its gongfa to a barrier, level it up on the disk
+        Play.Then("MainMenu.OpenTeaching 3");
+        Until(() => Loaded("Main"));
+        Assert.Equal(400, D.teachingOpening);
+        Assert.Equal(13300, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
+        int part = D.mianPartId, lot = D.homeBuildingsDate[part][12].First(b => b.Value[0] == 1004).Key;
+        int book = D.actorItemsDate[D.MianActorID()].Keys.Single(id => D.GetItemDate(id, 999) == "30001");
+        string study = $"HomeSystem.ShowBuildingWindow {part} 12 {lot}";
+        Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 1", "WorldMapSystem.InToPlaceHome", "wait 1",
+            "HomeSystem.CloseBuildingWindow", "wait 1", study, "wait 1", "HomeSystem.OpenStudyWindow", "wait 1",
+            "HomeSystem.SetChooseBookWindow", "wait 1", $"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 1",
+            "HomeSystem.StartReadBook");
+        Until(() => OnClick.instance.ID == 902 && !OnClick.instance.Over);
+        Play.Then("OnClick.Index", "ReadBook.ReadTimeSwitch");
+        Until(() => Mw.evenIsShowing);
+        Assert.Equal(401, D.teachingOpening);
+        Assert.Equal(13308, Mw.mianEventDate[2]);
+        string[] gongFa = { study, "wait 1", "HomeSystem.OpenStudyWindow", "wait 1", "HomeSystem.SetStudySkill", "wait 1",
+            "HomeSystem.SetGongFa 0", "HomeSystem.UpdateGongFaInformation 101", "HomeSystem.StartStudy", "wait 1" };
+        Play.Then("Input.Press Alpha1", "wait 1");
+        Play.Then(gongFa);
+        for (int i = 0; i < 40 && !(YesOrNoWindow.instance.yesOrNoIsShow && OnClick.instance.ID == 901); i++)
+            Play.Then("HomeSystem.StudySkillUp", "wait 0.1");
+        Until(() => !OnClick.instance.Over);
+        Play.Then("OnClick.Index", "wait 1");
+        Assert.Equal(402, D.teachingOpening);
+        Assert.Equal(13309, Mw.mianEventDate[2]);
+        // the disk walked; a study that breaks off sends the hero back to try again
+        Play.Then("Input.Press Alpha1", "wait 1");
+        for (int i = 0; i < 5 && Mw.mianEventDate[2] != 13311; i++)
+        {
+            Play.Then(gongFa);
+            Play.Then("HomeSystem.StartStudyGongFa");
+            Until(() => OnClick.instance.ID == 903 && !OnClick.instance.Over);
+            Play.Then("OnClick.Index");
+            Assert.Equal(403, D.teachingOpening);
+            if (WalkStudyDisk())
+            {
+                Until(() => OnClick.instance.ID == 508 && !OnClick.instance.Over);
+                Play.Then("OnClick.Index");
+            }
+            Until(() => Mw.evenIsShowing && !HomeSystem.instance.buildingWindowOpend);
+            if (Mw.mianEventDate[2] == 13310)
+            {
+                Play.Then("Input.Press Alpha1", "wait 1");
+                Assert.Equal(402, D.teachingOpening);
+            }
+        }
+        Assert.Equal(13311, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        Assert.Equal("Menu", Scene);
+        Assert.Equal(4, D.teachingId);
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>The scene is loaded and the loading window gone.</summary>
+    static bool Loaded(string scene)
+    {
+        return Scene == scene && !Loading.instance.LoadingWindow.activeSelf;
+    }
+
+    /// <summary>Time passes (a quarter second at a time, at most a minute) until the screen shows what is awaited.</summary>
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 240 && !done(); i++) Play.Then("wait 0.25");
+    }
+
+    /// <summary>Clicks the open tiles of the study disk, each the nearest (over tiles not yet tried) to its end, until
+    /// the end can be clicked; then clicks it. False when the disk closes first.</summary>
+    static bool WalkStudyDisk()
+    {
+        StudyWindow sw = StudyWindow.instance;
+        MethodInfo neighbors = typeof(StudyWindow).GetMethod("GetStudyGameobjectNeighbor", BindingFlags.NonPublic | BindingFlags.Instance);
+        int end = Enumerable.Range(0, sw.studyDiskId.Count).First(i => sw.studyDiskId[i][0] == 1);
+        for (int step = 0; step < 60 && sw.studyWindow.gameObject.activeSelf; step++)
+        {
+            if (sw.studyDiskId[end][3] == 2)
+            {
+                Play.Then("StudyWindow.SetStudyButton " + end);
+                return true;
+            }
+            Dictionary<int, int> dist = new Dictionary<int, int> { { end, 0 } };
+            Queue<int> queue = new Queue<int>(new[] { end });
+            while (queue.Count > 0)
+            {
+                int t = queue.Dequeue();
+                foreach (int n in (int[])neighbors.Invoke(sw, new object[] { t }))
+                    if (n >= 0 && n < sw.studyDiskId.Count && !dist.ContainsKey(n) && sw.studyDiskId[n][3] < 3) { dist[n] = dist[t] + 1; queue.Enqueue(n); }
+            }
+            List<int> open = Enumerable.Range(0, sw.studyDiskId.Count).Where(i => sw.studyDiskId[i][3] == 2).ToList();
+            if (open.Count == 0) return false;
+            Play.Then("StudyWindow.SetStudyButton " + open.OrderBy(i => dist.ContainsKey(i) ? dist[i] : 999).First());
+        }
+        return false;
+    }
+}
