@@ -442,6 +442,7 @@ public class WorldMapSystem : MonoBehaviour
             }
             if (placeId == 12 && DateFile.instance.teachingOpening == 202)
             {
+                DateFile.instance.teachingOpening = 203;
                 Teaching.instance.RemoveTeachingWindow(4);
             }
         }

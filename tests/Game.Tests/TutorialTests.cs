@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Job 19 (the tutorials from the main menu, missions): the moving tutorial to its end and back to the menu,
-/// missions added and removed on its way; then the studying tutorial to its end.</summary>
+/// missions added and removed on its way; then the working and the studying tutorials to their end.</summary>
 public class TutorialTests
 {
     static DateFile D { get { return DateFile.instance; } }
@@ -17,39 +17,39 @@ public class TutorialTests
     public void TutorialsRunFromTheMenuThroughTheirStepsToTheirEnd()
     {
         // tutorial 0: walk, find the places, take the horse, put it on in the actor menu
-        Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowTeachingWindow", "OnClick.Index", "wait 1",
+        Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowTeachingWindow", "OnClick.Index", "wait 0.5",
             "MainMenu.OpenTeaching 0");
         Until(() => Loaded("Main"));
         Assert.Equal("Main", Scene);
         Assert.Equal(100, D.teachingOpening);
         Assert.Equal(13000, Mw.mianEventDate[2]);
         Assert.Equal("Click a place on the map to walk there.", Mw.massageText.text);
-        Play.Then("Input.Press Alpha1", "wait 1");
+        Play.Then("Input.Press Alpha1", "wait 0.5");
         Assert.Equal(13004, Mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1", "wait 1", "WorldMapSystem.worldMapPlaces[13].MapPlaceButton",
+        Play.Then("Input.Press Alpha1", "wait 0.5", "WorldMapSystem.worldMapPlaces[13].MapPlaceButton",
             "WorldMapSystem.worldMapPlaces[13].MapPlaceButton", "wait 2");
         Assert.Equal(13, D.mianPlaceId);
         Assert.Equal(13009, Mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
+        Play.Then("Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
         Assert.Equal(101, D.teachingOpening);
-        int hero = D.MianActorID();
+        int hero = D.MianActorID(), part;
         int horse = D.actorItemsDate[hero].Keys.Single(id => D.GetItemDate(id, 999) == "80001");
 
         // missions come and go on the way
-        string shown = Play.Then("MissionSystem.AddMission 1", "MissionSystem.AddMission 2", "wait 1", "show");
+        string shown = Play.Then("MissionSystem.AddMission 1", "MissionSystem.AddMission 2", "wait 0.5", "show");
         Assert.Contains("MissionText,1: Light Trial", shown);
         Assert.Contains("MissionText,2: Keep your family safe", shown);
-        Play.Then("MissionSystem.NewActorRemoveMission", "wait 1");
+        Play.Then("MissionSystem.NewActorRemoveMission", "wait 0.5");
         Assert.Equal(new[] { 1 }, D.missionDate.Keys);
-        Play.Then("MissionSystem.RemoveMission 1", "wait 1");
+        Play.Then("MissionSystem.RemoveMission 1", "wait 0.5");
         Assert.Empty(D.missionDate);
         Assert.Equal(0, MissionSystem.instance.missionHolder.childCount);
 
-        Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "ActorMenu.actorEquipToggle.isOn = true", "wait 0.5",
+        Play.Then("ActorMenu.ShowActorMenu false", "wait 0.5", "ActorMenu.actorEquipToggle.isOn = true", "wait 0.5",
             $"ActorMenu.equipDes[10].OnDrop EquipIcon,{horse}", "wait 0.5");
         Assert.Equal(102, D.teachingOpening);
         Assert.Equal(horse.ToString(), D.GetActorDate(hero, 311, false));
-        Play.Then("ActorMenu.CloseActorMenu", "wait 1");
+        Play.Then("ActorMenu.CloseActorMenu", "wait 0.5");
         Assert.Equal(103, D.teachingOpening);
         Assert.Equal(13017, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1");
@@ -61,36 +61,76 @@ public class TutorialTests
         Assert.True(MainMenu.instance.teachingEnd[0].activeSelf);
         Assert.False(MainMenu.instance.teachingEnd[1].activeSelf);
 
+        // tutorial 1: gather wood at the pond, walk back, take the kit out of the warehouse, make a knife at the forge
+        Play.Then("MainMenu.OpenTeaching 1");
+        Until(() => Loaded("Main"));
+        Assert.Equal(200, D.teachingOpening);
+        Assert.Equal(13100, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 0.5", "WorldMapSystem.worldMapPlaces[13].MapPlaceButton",
+            "WorldMapSystem.worldMapPlaces[13].MapPlaceButton", "wait 0.5");
+        Assert.Equal(13106, Mw.mianEventDate[2]);
+        Assert.Equal(12, D.mianPlaceId);
+        Play.Then("Input.Press Alpha1", "wait 0.5", "WorldMapSystem.worldMapPlaces[11].MapPlaceButton",
+            "WorldMapSystem.worldMapPlaces[11].MapPlaceButton", "wait 0.5");
+        Assert.Equal(201, D.teachingOpening);
+        Play.Then("WorldMapSystem.LookToChoosePlace", "wait 0.5", "WorldMapSystem.WorkButton 1");
+        Assert.Equal(202, D.teachingOpening);
+        Until(() => Mw.evenIsShowing);
+        Assert.Equal(13107, Mw.mianEventDate[2]);
+        Assert.Equal(1, D.GetItemNumber(D.MianActorID(), 3003));
+        Play.Then("GetItemWindow.CloseWindow", "wait 0.5", "Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
+        int hammer = D.actorItemsDate[-999].Keys.Single(id => D.GetItemDate(id, 999) == "50003");
+        Assert.Equal(1000002, hammer);
+        Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 0.5");
+        Assert.Equal(203, D.teachingOpening);
+        part = D.mianPartId;
+        Dictionary<int, int[]> lots = D.homeBuildingsDate[part][12];
+        int hall = lots.First(b => b.Value[0] == 1001).Key, forge = lots.First(b => b.Value[0] == 1003).Key;
+        Play.Then("WorldMapSystem.InToPlaceHome", "wait 0.5", "HomeSystem.CloseBuildingWindow", "wait 0.5",
+            $"HomeSystem.ShowBuildingWindow {part} 12 {hall}", "wait 0.5", "Warehouse.OpenWarehouse", "wait 0.5",
+            $"Warehouse.ChangeItem WarehouseItem {hammer} 1", "Warehouse.ChangeItem WarehouseItem 5003 1", "Warehouse.CloseWarehouse", "wait 0.5",
+            "HomeSystem.CloseBuildingWindow", "wait 0.5", $"HomeSystem.ShowBuildingWindow {part} 12 {forge}", "wait 0.5",
+            "MakeSystem.ShowMakeWindow", "wait 0.5", $"MakeSystem.SetMianItemId {hammer}", "MakeSystem.SetSecondItemId 5003",
+            "MakeSystem.SetUseResourceLevel 1", "MakeSystem.StartMake", "wait 0.5", "OnClick.Index", "wait 0.5");
+        Assert.Equal(204, D.teachingOpening);
+        Play.Then("MakeSystem.GetItem", "wait 0.5");
+        Assert.Equal(13115, Mw.mianEventDate[2]);
+        Assert.Contains(D.actorItemsDate[D.MianActorID()].Keys, id => D.GetItemDate(id, 999) == "5004");
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        Assert.Equal(2, D.teachingId);
+
         // tutorial 3: read the book in the hut's study room, practise its gongfa to a barrier, level it up on the disk
         Play.Then("MainMenu.OpenTeaching 3");
         Until(() => Loaded("Main"));
         Assert.Equal(400, D.teachingOpening);
         Assert.Equal(13300, Mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
-        int part = D.mianPartId, lot = D.homeBuildingsDate[part][12].First(b => b.Value[0] == 1004).Key;
+        Play.Then("Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
+        part = D.mianPartId;
+        int lot = D.homeBuildingsDate[part][12].First(b => b.Value[0] == 1004).Key;
         int book = D.actorItemsDate[D.MianActorID()].Keys.Single(id => D.GetItemDate(id, 999) == "30001");
         string study = $"HomeSystem.ShowBuildingWindow {part} 12 {lot}";
-        Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 1", "WorldMapSystem.InToPlaceHome", "wait 1",
-            "HomeSystem.CloseBuildingWindow", "wait 1", study, "wait 1", "HomeSystem.OpenStudyWindow", "wait 1",
-            "HomeSystem.SetChooseBookWindow", "wait 1", $"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 1",
+        Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 0.5", "WorldMapSystem.InToPlaceHome", "wait 0.5",
+            "HomeSystem.CloseBuildingWindow", "wait 0.5", study, "wait 0.5", "HomeSystem.OpenStudyWindow", "wait 0.5",
+            "HomeSystem.SetChooseBookWindow", "wait 0.5", $"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 0.5",
             "HomeSystem.StartReadBook");
         Until(() => OnClick.instance.ID == 902 && !OnClick.instance.Over);
         Play.Then("OnClick.Index", "ReadBook.ReadTimeSwitch");
         Until(() => Mw.evenIsShowing);
         Assert.Equal(401, D.teachingOpening);
         Assert.Equal(13308, Mw.mianEventDate[2]);
-        string[] gongFa = { study, "wait 1", "HomeSystem.OpenStudyWindow", "wait 1", "HomeSystem.SetStudySkill", "wait 1",
-            "HomeSystem.SetGongFa 0", "HomeSystem.UpdateGongFaInformation 101", "HomeSystem.StartStudy", "wait 1" };
-        Play.Then("Input.Press Alpha1", "wait 1");
+        string[] gongFa = { study, "wait 0.5", "HomeSystem.OpenStudyWindow", "wait 0.5", "HomeSystem.SetStudySkill", "wait 0.5",
+            "HomeSystem.SetGongFa 0", "HomeSystem.UpdateGongFaInformation 101", "HomeSystem.StartStudy", "wait 0.5" };
+        Play.Then("Input.Press Alpha1", "wait 0.5");
         Play.Then(gongFa);
         for (int i = 0; i < 40 && !(YesOrNoWindow.instance.yesOrNoIsShow && OnClick.instance.ID == 901); i++)
             Play.Then("HomeSystem.StudySkillUp", "wait 0.1");
         Until(() => !OnClick.instance.Over);
-        Play.Then("OnClick.Index", "wait 1");
+        Play.Then("OnClick.Index", "wait 0.5");
         Assert.Equal(402, D.teachingOpening);
         Assert.Equal(13309, Mw.mianEventDate[2]);
         // the disk walked; a study that breaks off sends the hero back to try again
-        Play.Then("Input.Press Alpha1", "wait 1");
+        Play.Then("Input.Press Alpha1", "wait 0.5");
         for (int i = 0; i < 5 && Mw.mianEventDate[2] != 13311; i++)
         {
             Play.Then(gongFa);
@@ -106,7 +146,7 @@ public class TutorialTests
             Until(() => Mw.evenIsShowing && !HomeSystem.instance.buildingWindowOpend);
             if (Mw.mianEventDate[2] == 13310)
             {
-                Play.Then("Input.Press Alpha1", "wait 1");
+                Play.Then("Input.Press Alpha1", "wait 0.5");
                 Assert.Equal(402, D.teachingOpening);
             }
         }
