@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -138,7 +137,7 @@ public class TutorialTests
             Until(() => OnClick.instance.ID == 903 && !OnClick.instance.Over);
             Play.Then("OnClick.Index");
             Assert.Equal(403, D.teachingOpening);
-            if (WalkStudyDisk())
+            if (Home.WalkStudyDisk())
             {
                 Until(() => OnClick.instance.ID == 508 && !OnClick.instance.Over);
                 Play.Then("OnClick.Index");
@@ -168,34 +167,5 @@ public class TutorialTests
     static void Until(Func<bool> done)
     {
         for (int i = 0; i < 240 && !done(); i++) Play.Then("wait 0.25");
-    }
-
-    /// <summary>Clicks the open tiles of the study disk, each the nearest (over tiles not yet tried) to its end, until
-    /// the end can be clicked; then clicks it. False when the disk closes first.</summary>
-    static bool WalkStudyDisk()
-    {
-        StudyWindow sw = StudyWindow.instance;
-        MethodInfo neighbors = typeof(StudyWindow).GetMethod("GetStudyGameobjectNeighbor", BindingFlags.NonPublic | BindingFlags.Instance);
-        int end = Enumerable.Range(0, sw.studyDiskId.Count).First(i => sw.studyDiskId[i][0] == 1);
-        for (int step = 0; step < 60 && sw.studyWindow.gameObject.activeSelf; step++)
-        {
-            if (sw.studyDiskId[end][3] == 2)
-            {
-                Play.Then("StudyWindow.SetStudyButton " + end);
-                return true;
-            }
-            Dictionary<int, int> dist = new Dictionary<int, int> { { end, 0 } };
-            Queue<int> queue = new Queue<int>(new[] { end });
-            while (queue.Count > 0)
-            {
-                int t = queue.Dequeue();
-                foreach (int n in (int[])neighbors.Invoke(sw, new object[] { t }))
-                    if (n >= 0 && n < sw.studyDiskId.Count && !dist.ContainsKey(n) && sw.studyDiskId[n][3] < 3) { dist[n] = dist[t] + 1; queue.Enqueue(n); }
-            }
-            List<int> open = Enumerable.Range(0, sw.studyDiskId.Count).Where(i => sw.studyDiskId[i][3] == 2).ToList();
-            if (open.Count == 0) return false;
-            Play.Then("StudyWindow.SetStudyButton " + open.OrderBy(i => dist.ContainsKey(i) ? dist[i] : 999).First());
-        }
-        return false;
     }
 }

@@ -3,24 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
-using Xunit.Sdk;
 
 /// <summary>The world map, time passing and stories (issue 10), from the start as a player types it. One new game is
 /// shared: its first event answered (leaving the shrine with a rice cake), it stands in the start glade. The tests run
 /// in the order written: the world map job travels into the province and sets people to work there, the first turn
 /// of the game is the time job's, the story job walks a story; the rule tests follow.</summary>
-[TestCaseOrderer("WorldJobsTests+AsWritten", "Game.Tests")]
+[TestCaseOrderer("HomeJobsTests+AsWritten", "Game.Tests")]
 public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
 {
-    public class AsWritten : ITestCaseOrderer
-    {
-        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase
-        {
-            return testCases.OrderBy(c => c.TestMethod.Method.ToRuntimeMethod().MetadataToken);
-        }
-    }
-
     public class NewGame
     {
         public NewGame()
