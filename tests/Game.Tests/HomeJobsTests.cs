@@ -507,7 +507,7 @@ static class Home
     {
         if (HomeSystem.instance.buildingWindowOpend) Play.Then("HomeSystem.CloseBuildingWindow", "wait 1");
         int turn = D.dayTrun, year = D.year;
-        Play.Then("UIDate.ChangeTrunButton", "wait 1", "OnClick.Index", "wait 4", "UIDate.CloseTrunChangeWindow", "wait 2");
+        Play.Then("UIDate.ChangeTrunButton", "wait 1", "OnClick.Index", "wait 8", "UIDate.CloseTrunChangeWindow", "wait 2");
         Assert.True(D.dayTrun != turn || D.year != year);
     }
 

@@ -124,7 +124,7 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         string ask = Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "show");
         Assert.Equal(201, OnClick.instance.ID);
         Assert.Contains("YesOrNoWindow/yesOrNoMassage: Days are left in this turn. / Do you want to end this turn?", ask);
-        string turn = Play.Then("OnClick.Index", "wait 6", "show");
+        string turn = Play.Then("OnClick.Index", "wait 10", "show");
         Assert.Equal(new[] { 1, 10, 30 }, new[] { D.year, D.dayTrun, D.dayTime });
         Assert.True(UIDate.instance.trunChangeWindow.activeSelf);
         Assert.Contains("UIDate/mianTrunText: Now: Summer Solstice Summer", turn);
@@ -207,7 +207,7 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         D.actorsDate[people[0]][11] = "79";
         D.actorsDate[people[1]][11] = "78";
 
-        Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 6", "UIDate.CloseTrunChangeWindow", "wait 2");
+        Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10", "UIDate.CloseTrunChangeWindow", "wait 2");
 
         Assert.Equal(next, D.dayTrun);
         Assert.NotEqual("0", D.GetActorDate(people[0], 26, false));
