@@ -90,6 +90,38 @@ public partial class DateFile
         SetSEOff(SEOff);
     }
 
+    // 读入上次开新局时的设定（没有设定文件时保持初值），新局窗口以此为初值
+    public void SetNewGameSetting()
+    {
+        NewGameSetting setting = SaveDateFile.instance.LoadNewGameSetting();
+        if (setting == null)
+        {
+            return;
+        }
+        newActorName = setting._newActorName;
+        newActorSurname = setting._newActorSurname;
+        newActorGender = setting._newActorGender;
+        newActorGenderChange = setting._newActorGenderChange;
+        newActorAge = setting._newActorAge;
+        newActorAgeTime = setting._newActorAgeTime;
+        newActorBirthday = setting._newActorBirthday;
+        newActorBirthPlaceId = setting._newActorBirthPlaceId;
+        newActorBodyTyp = setting._newActorBodyTyp;
+        newActorClothesIndex = setting._newActorClothesIndex;
+        newActorGoodnessVaule = setting._newActorGoodnessVaule;
+        newActorHomeTypId = setting._newActorHomeTypId;
+        newActorEnemyBorn = setting._newActorEnemyBorn;
+        newActorEnemySize = setting._newActorEnemySize;
+        newActorXXLevel = setting._newActorXXLevel;
+        newActorRandomHeir = setting._newActorRandomHeir;
+        newActorWorldResource = setting._newActorWorldResource;
+        newActorFaceDate = setting._newActorFaceDate;
+        newActorFaceColorDate = setting._newActorFaceColorDate;
+        newActorHairColorLock = setting._newActorHairColorLock;
+        newActorBeardColorLock = setting._newActorBeardColorLock;
+        newActorEyebrowsColorLock = setting._newActorEyebrowsColorLock;
+    }
+
     public void SetFullScreen(bool on)
     {
         fullScreen = on;

@@ -198,5 +198,6 @@ public partial class DateFile : MonoBehaviour
     private void Start()
     {
         SetGameSystemSetting();
+        SetNewGameSetting();
     }
 }
