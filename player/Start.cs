@@ -47,6 +47,7 @@ public static class Start
         { "NewGame.faceColorToggle7", 10 }, { "NewGame.faceColorToggle8", 10 }, { "NewGame.toggleNameText", 6 },
         { "NewGame.nameText", 8 }, { "NewGame.goodnessNameText", 5 }, { "NewGame.mapPlaceText", 15 },
         { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 },
+        { "SystemSetting.itemSortToggle", 3 },
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
         { "WorldMapSystem.worldMapPlaces", 25 },
         { "UIDate.topResourcesName", 7 }, { "UIDate.placeResources", 6 }, { "UIDate.resourceBars", 8 },
@@ -108,8 +109,10 @@ public static class Start
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
             foreach (Transform t in new[] { h.buildingState.transform, h.buildingLevelText.transform, h.buildingLevelUPText.transform,
                 h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t); } },
-        { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10); } },
-        { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24); } },
+        { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10);
+            SettingToggles((SystemSetting)c); } },
+        { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24);
+            ((NewGame)c).newGameButton.onClick.AddListener(((NewGame)c).ToNewGame); } },
         { typeof(SkillBattleSystem), c => SkillBattleWindow((SkillBattleSystem)c) },
         { typeof(BattleSystem), c => BattleWindow((BattleSystem)c) },
         { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
@@ -123,6 +126,14 @@ public static class Start
     {
         b.useGongFaMask = b.transform.Find("useGongFaMask").gameObject.AddComponent<Image>();
         b.closeBattleEndWindowButton.gameObject.SetActive(false);
+    }
+    /// <summary>The settings' two pairs of choices (damage values or hit parts, names shown or hidden) are each a toggle
+    /// group; each item sort toggle updates the sort.</summary>
+    static void SettingToggles(SystemSetting s)
+    {
+        s.DamageValueToggle.group = s.DamagePartToggle.group = s.DamageValueToggle.gameObject.AddComponent<ToggleGroup>();
+        s.ShowTaiwuToggle.group = s.HeidTaiwuToggle.group = s.ShowTaiwuToggle.gameObject.AddComponent<ToggleGroup>();
+        foreach (Toggle t in s.itemSortToggle) t.onValueChanged.AddListener(on => DateFile.instance.UpdateItemSort());
     }
     /// <summary>The contest's question power runs 0..1000; each skill kind's icon holds its masks and its name (the
     /// kind is read from the icon's name); the close button sits hidden in the end window.</summary>

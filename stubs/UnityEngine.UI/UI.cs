@@ -47,10 +47,15 @@ namespace UnityEngine.UI
         protected bool IsPressed() { return false; }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        /// <summary>A click calls the listeners only while the button is active and interactable, as Unity's does.</summary>
+        public void OnPointerClick(PointerEventData eventData = null)
+        {
+            if (IsActive() && interactable) onClick.Invoke();
+        }
     }
 
     public class Toggle : Selectable

@@ -132,6 +132,7 @@ public class SystemSetting : MonoBehaviour
             DamageValueToggle.isOn = false;
             DamagePartToggle.isOn = true;
         }
+        DamageValueToggle.onValueChanged.AddListener(on => DateFile.instance.showDamage = on);
 
         //奇遇通知
         if (DateFile.instance.showTaiwuName)
@@ -144,6 +145,7 @@ public class SystemSetting : MonoBehaviour
             ShowTaiwuToggle.isOn = false;
             HeidTaiwuToggle.isOn = true;
         }
+        ShowTaiwuToggle.onValueChanged.AddListener(on => DateFile.instance.showTaiwuName = on);
 
         //物品分类选择
         DateFile.instance.dontChangeSort = true;
