@@ -42,6 +42,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         public readonly int[] chosenFace, chosenColours;
         public readonly Dictionary<int, string> actor;
         public readonly int birthWorldId, homeTypId, eventId;
+        public readonly string villageWorld, actorMenu;
         public readonly int[] settings;
         public readonly bool eventShown;
         public readonly string scene, errors, savingErrors;
@@ -59,24 +60,26 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
                 "NewGame.RandFace", "NewGame.SetFaceIdUp 1,2", "NewGame.SetFaceIdDown 2,3", "NewGame.SetFaceColorTyp 0,3",
                 "NewGame.goodnessSlider.value = 0.9", "NewGame.UpdateGoodnessSlider",
                 "NewGame.SetAbilityIcon 101", "NewGame.SetAbilityIcon 0",
-                "NewGame.SetBirthPlaceId 2", "NewGame.SetHomeTypId 1",
+                "NewGame.SetBirthPlaceId 7", "NewGame.SetHomeTypId 1",
                 "NewGame.SetAgetTime 2", "NewGame.SetEnemyBorn 1", "NewGame.SetHomeAttack 2", "NewGame.SetHeirWeaken 1",
                 "NewGame.SetRandomHeir 1", "NewGame.SetWorldResource 1");
             chosenFace = (int[])DateFile.instance.newActorFaceDate.Clone();
             chosenColours = (int[])DateFile.instance.newActorFaceColorDate.Clone();
-            screen = Play.Then("NewGame.ToNewGame", "wait 0.5", "OnClick.Index", "wait 15", "show");
+            screen = Play.Then("NewGame.newGameButton.OnPointerClick", "wait 0.5", "OnClick.Index", "wait 15", "show");
             DateFile d = DateFile.instance;
             scene = SceneManager.GetActiveScene().name;
             actor = new Dictionary<int, string>(d.actorsDate[d.mianActorId]);
             birthWorldId = d.birthWorldId;
             homeTypId = d.homeTypId;
+            villageWorld = d.GetGangDate(16, 11); // the Taiwu village's province
             settings = new[] { d.ageTime, d.enemyBorn, d.enemySize, d.xxLevel, d.randomHeir, d.worldResource };
             eventId = MassageWindow.instance.mianEventDate[2];
             eventShown = MassageWindow.instance.massageWindow.activeSelf;
             errors = string.Join("\n", Engine.Errors);
             // the first event answered with its keys, the item it gives taken, then the turn ended (the game saves)
-            Play.Then("Input.Press Alpha1", "wait 0.5", "Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 1",
-                "UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10");
+            Play.Then("Input.Press Alpha1", "wait 0.5", "Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 1");
+            actorMenu = Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "show", "ActorMenu.CloseActorMenu", "wait 0.5");
+            Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10");
             saved = GameState();
             savingErrors = string.Join("\n", Engine.Errors);
         }
@@ -158,6 +161,8 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
             "SystemSetting.SEOffToggle.isOn = true", "SystemSetting.SetSEOff",
             "SystemSetting.setFullScreen.isOn = false",
             "SystemSetting.setResolution.value = 1",
+            "SystemSetting.DamageValueToggle.isOn = true", "SystemSetting.ShowTaiwuToggle.isOn = true",
+            "SystemSetting.itemSortToggle[1].isOn = true", "SystemSetting.itemSortToggle[2].isOn = true",
             "show", "SystemSetting.CloseSettingWindow",
         }).ToArray());
         Assert.Contains("SystemSetting/BGMVolumeText: 30%", screen);
@@ -174,6 +179,12 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         Assert.False(d.BGMOff);
         Assert.True(d.SEOff);
         Assert.False(d.fullScreen);
+        Assert.True(d.showDamage);
+        Assert.True(d.showTaiwuName);
+        Assert.Equal(new[] { 1, 2 }, d.itemSortLists);
+        Assert.True(SystemSetting.instance.DamageValueToggle.isOn);
+        Assert.False(SystemSetting.instance.HeidTaiwuToggle.isOn);
+        Assert.Equal(new[] { false, true, true }, SystemSetting.instance.itemSortToggle.Select(t => t.isOn));
         Assert.Equal(new[] { 1600, 900 }, new[] { d.screenWidth, d.screenheight });
         Assert.Equal(new[] { 1600, 900 }, new[] { Screen.width, Screen.height });
         Assert.Equal(3f, SystemSetting.instance.BGMVolumeSlider.value);
@@ -202,29 +213,40 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         Assert.Equal("25", a[11]);
         Assert.Equal("5", a[25]);
         Assert.Equal("900", a[16]);
+        Assert.Contains("/goodnessText: Selfish", game.actorMenu);
         Assert.Equal(string.Join("|", game.chosenFace), a[995]);
         Assert.Equal("1", a[995].Split('|')[0]); // body type
         Assert.Equal(string.Join("|", game.chosenColours), a[996]);
         Assert.Equal("3", a[996].Split('|')[0]);
         Assert.Equal("10000", a[406]); // rich family
         Assert.InRange(int.Parse(a[61]), 65, 80); // strong body
-        Assert.Equal(1, game.birthWorldId); // the Cedar province
+        Assert.Equal(6, game.birthWorldId); // the Elm province
+        Assert.Equal("6", game.villageWorld);
         Assert.Equal(1, game.homeTypId);
         Assert.Equal(new[] { 2, 1, 2, 1, 1, 1 }, game.settings);
     }
 
     [Fact]
-    public void NewGame_TheStartButtonIsShutWithoutAFullName()
+    public void NewGame_TheLastChoicesComeBackAndTheStartButtonIsShutWithoutAFullName()
     {
-        Restart(ToMenu.Concat(new[] { "MainMenu.SetLoadIndex 2", "wait 0.5", "OnClick.Index", "wait 0.5",
-            "NewGame.inputSurname.text = Li", "NewGame.inputName.text = Ann" }).ToArray());
+        // the last new game's choices (slot 1's) are read back at the next start: the window opens on them
+        string window = Restart(ToMenu.Concat(new[] { "MainMenu.SetLoadIndex 2", "wait 0.5", "OnClick.Index", "wait 0.5", "show" }).ToArray());
+        Assert.Equal(new[] { "Li", "Ann" }, new[] { NewGame.instance.inputSurname.text, NewGame.instance.inputName.text });
+        Assert.Equal(new[] { 7, 900, 25, 1 }, new[] { DateFile.instance.newActorBirthPlaceId, DateFile.instance.newActorGoodnessVaule,
+            DateFile.instance.newActorAge, DateFile.instance.newActorHomeTypId });
+        Assert.Equal(game.chosenFace, DateFile.instance.newActorFaceDate);
+        Assert.Contains("NewGame/goodnessMassage: Selfish", window);
         Assert.True(NewGame.instance.newGameButton.interactable);
         Play.Then("NewGame.inputName.text = \"\"");
         Assert.False(NewGame.instance.newGameButton.interactable);
+        // a click on the shut button does nothing
+        Play.Then("NewGame.newGameButton.OnPointerClick", "wait 0.5");
+        Assert.False(YesOrNoWindow.instance.yesOrNoWindow.gameObject.activeSelf);
         Play.Then("NewGame.inputName.text = Ann", "NewGame.inputSurname.text = \"\"");
         Assert.False(NewGame.instance.newGameButton.interactable);
         Play.Then("NewGame.inputSurname.text = Li");
         Assert.True(NewGame.instance.newGameButton.interactable);
+        Assert.Contains("YesOrNoWindow/yesOrNoTitle: Start a new game", Play.Then("NewGame.newGameButton.OnPointerClick", "wait 0.5", "show"));
     }
 
     [Fact]
