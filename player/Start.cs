@@ -245,6 +245,25 @@ public static class Start
         slider.wholeNumbers = true;
     }
 
+    /// <summary>What a pointer rests on to open the information window (its PointerEnter calls WindowManage.WindowSwitch):
+    /// the resources at the top ("Resource,i"), the map places, the home's build and level-up buttons, the making
+    /// buttons; the window holds its texts. Joined to the wiring of the scripts that hold them.</summary>
+    static readonly bool pointerTips = PointerTips();
+    static bool PointerTips()
+    {
+        Also(typeof(WindowManage), c => { WindowManage w = (WindowManage)c; w.informationName.transform.SetParent(w.informationWindow.transform, false);
+            w.informationMassage.transform.SetParent(w.informationWindow.transform, false); });
+        Also(typeof(UIDate), c => { for (int i = 0; i < 8; i++) Place(c.transform, "Resource," + i).AddComponent<PointerEnter>(); });
+        Also(typeof(WorldMapSystem), c => { foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>(); });
+        Also(typeof(HomeSystem), c => { foreach (Button b in new[] { ((HomeSystem)c).canBuildingButton, ((HomeSystem)c).buildingUpCanBuildingButton }) b.gameObject.AddComponent<PointerEnter>(); });
+        Also(typeof(MakeSystem), c => { foreach (Button b in ((MakeSystem)c).startWorkButton) b.gameObject.AddComponent<PointerEnter>(); });
+        return true;
+    }
+    static void Also(Type t, Action<Component> wire)
+    {
+        wiring[t] = wiring.TryGetValue(t, out Action<Component> first) ? first + wire : wire;
+    }
+
     /// <summary>Starts the game as its first scene would: a fresh engine, the kept objects, the scenes registered,
     /// then the menu scene loaded through Loading (which reads the base data on the way).</summary>
     public static void Boot()
@@ -463,6 +482,7 @@ public static class Start
         if (type.IsEnum) return Enum.Parse(type, value);
         if (type == typeof(bool)) return bool.Parse(value);
         if (type == typeof(List<int>)) return value.Split(',').Select(int.Parse).ToList();
+        if (type == typeof(UnityEngine.EventSystems.PointerEventData) && value.Length == 0) return new UnityEngine.EventSystems.PointerEventData();
         if (type == typeof(UnityEngine.EventSystems.PointerEventData)) return new UnityEngine.EventSystems.PointerEventData { pointerDrag = Named(value) };
         return System.Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
     }

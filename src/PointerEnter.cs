@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-// grows the object while the pointer is over it
+// grows the object while the pointer is over it, and opens the information window on it (WindowManage.WindowSwitch)
 public class PointerEnter : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {
     public float changeSize = 1.1f;
@@ -13,6 +13,7 @@ public class PointerEnter : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         {
             transform.localScale = new Vector3(changeSize, changeSize, 1f);
         }
+        WindowManage.instance.WindowSwitch(true, gameObject);
     }
 
     public void OnPointerExit(PointerEventData eventData)
@@ -21,5 +22,6 @@ public class PointerEnter : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         {
             transform.localScale = new Vector3(restSize, restSize, 1f);
         }
+        WindowManage.instance.WindowSwitch(false, null);
     }
 }
