@@ -1962,7 +1962,21 @@ public partial class DateFile
             this.actorGongFas[actorId].Add(gongFaId, new int[3]);
         }
         int[] gongFa = this.actorGongFas[actorId][gongFaId];
-        gongFa[0] = Mathf.Clamp(gongFa[0] + level, 0, 100);
+        int newLevel = gongFa[0] + level;
+        if (readOut && level > 0)
+        {
+            // 修习所得止于下一道瓶颈(品阶 1-3、4-5、6-7、8-9 各档的分段)，须突破方能越过
+            int grade = int.Parse(this.gongFaDate[gongFaId][2]);
+            foreach (int part in this.GongFaPowerPart[Mathf.Clamp((grade - 2) / 2, 0, this.GongFaPowerPart.Length - 1)])
+            {
+                if (part >= gongFa[0])
+                {
+                    newLevel = Mathf.Min(newLevel, part);
+                    break;
+                }
+            }
+        }
+        gongFa[0] = Mathf.Clamp(newLevel, 0, 100);
         gongFa[1] = Mathf.Clamp(gongFa[1] + fLevel, 0, 10);
         gongFa[2] = Mathf.Clamp(gongFa[2] + fTyp, 0, 10);
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -58,6 +59,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Play.Then("HomeSystem.UesMenpowerDown1");
         Assert.True(H.canBuildingButton.interactable);
         Play.Then("HomeSystem.StartNewBuilding", "wait 1", "OnClick.Index", "wait 1");
+        Assert.EndsWith("Taiwu Village starts building Farm.", TipsWindow.instance.tipsMassage.text);
         Assert.Equal(new[] { 1002, 1, 1, 2 }, Home.Lots[lot].Take(4));
         Assert.Equal(new[] { res[0] - 10, res[1] - 10 }, Res.Take(2));
         Assert.DoesNotContain(70001, D.actorItemsDate[Hero].Keys);
@@ -89,6 +91,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         // the farm goes up a level: 10 food and 10 wood, two turns
         res = Res;
         Play.Then("HomeSystem.UpdateBuildingUpWindow", "HomeSystem.StartBuildingUp", "wait 1", "OnClick.Index", "wait 1");
+        Assert.EndsWith("Taiwu Village starts raising Farm a level.", TipsWindow.instance.tipsMassage.text);
         Assert.Equal(2, Home.Lots[lot][5]);
         Assert.Equal(new[] { res[0] - 10, res[1] - 10 }, Res.Take(2));
         Home.Turn();
@@ -109,9 +112,13 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.Equal(new[] { 1002, 2 }, Home.Lots[lot].Take(2));
         Assert.Equal(0, Home.Lots[lot][5]);
 
-        // the farm is put to be removed, then the removal is stopped
+        // the farm is put to be removed (half of the 20 food and 20 wood its two levels cost comes back), then the removal is stopped
         Home.Open(lot);
-        Play.Then("HomeSystem.UpdateBuildingRemoveWindow", "HomeSystem.StartBuildingRemove", "wait 1", "OnClick.Index", "wait 1");
+        Play.Then("HomeSystem.UpdateBuildingRemoveWindow");
+        Assert.Equal(new[] { "10", "10" }, H.buildingRemoveGetResourceText.Take(2).Select(t => t.text));
+        Assert.False(H.buildingRemoveGetResource[2].activeSelf);
+        Play.Then("HomeSystem.StartBuildingRemove", "wait 1", "OnClick.Index", "wait 1");
+        Assert.EndsWith("Taiwu Village starts removing Farm.", TipsWindow.instance.tipsMassage.text);
         Assert.Equal(2, Home.Lots[lot][6]);
         Assert.Equal(0, UIDate.instance.UpdateManpower());
         Home.Open(lot);
@@ -138,9 +145,17 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         int hammer = Home.Item(50003, 0), hammer2 = Home.Item(50003, 1), mortar = Home.Item(50006, 0);
         int[] res = Res;
 
-        // make: the hammer on the iron ore, one measure of wood; a knife comes out
-        Play.Then("MakeSystem.ShowMakeWindow", "wait 1", $"MakeSystem.SetMianItemId {hammer}", "MakeSystem.SetSecondItemId 50001", "MakeSystem.SetUseResourceLevel 1");
+        // make: the hammer on the iron ore, one measure of wood; a knife comes out. The state tells what is missing at each slot
+        Play.Then("MakeSystem.ShowMakeWindow", "wait 1");
+        Assert.Contains("No tool", M.makeStateText[1].text);
+        Play.Then($"MakeSystem.SetMianItemId {hammer}");
+        Assert.Contains("No material", M.makeStateText[2].text);
+        Play.Then("MakeSystem.SetSecondItemId 50001");
+        Assert.Contains("Choose how much to use", M.makeStateText[3].text);
+        Play.Then("MakeSystem.SetUseResourceLevel 1");
         Assert.True(M.startWorkButton[0].interactable);
+        Assert.True(M.makeStateBack[0].gameObject.activeSelf);
+        Assert.Contains("Ready", M.makeStateText[0].text);
         int ore = D.GetItemNumber(Hero, 50001);
         Play.Then("MakeSystem.StartMake", "wait 1", "OnClick.Index", "wait 1");
         Assert.Equal(ore - 1, D.GetItemNumber(Hero, 50001));
@@ -154,6 +169,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         // fix: the second hammer mends the first
         Play.Then("MakeSystem.SetMakeWindow 1", $"MakeSystem.SetMianItemId {hammer2}", $"MakeSystem.SetSecondItemId {hammer}", "MakeSystem.SetUseResourceLevel 1",
             "MakeSystem.StartFix", "wait 1", "OnClick.Index", "wait 1");
+        Assert.Equal("Fixed", GetItemWindow.instance.getTypText[0].text);
         Assert.Equal("30", D.GetItemDate(hammer, 901));
         Assert.Equal("29", D.GetItemDate(hammer2, 901));
 
@@ -162,6 +178,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Play.Then("MakeSystem.SetMakeWindow 2", $"MakeSystem.SetMianItemId {hammer}", $"MakeSystem.SetSecondItemId {knife}", "MakeSystem.SetThirdItemId 50005");
         Assert.True(M.startWorkButton[2].interactable);
         Play.Then("MakeSystem.StartChange", "wait 1", "OnClick.Index", "wait 1");
+        Assert.Equal("Changed", GetItemWindow.instance.getTypText[0].text);
         Assert.Equal("110", D.GetItemDate(knife, 601));
         Assert.Equal("10", D.GetItemDate(knife, 996));
         Assert.Equal(0, D.GetItemNumber(Hero, 50005));
@@ -171,6 +188,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Play.Then("MakeSystem.SetMakeWindow 3", $"MakeSystem.SetMianItemId {mortar}", $"MakeSystem.SetSecondItemId {knife}", "MakeSystem.SetThirdItemId 50004");
         Assert.True(M.startWorkButton[3].interactable);
         Play.Then("MakeSystem.StartPoison", "wait 1", "OnClick.Index", "wait 1");
+        Assert.Equal("Poisoned", GetItemWindow.instance.getTypText[0].text);
         Assert.Equal("100", D.GetItemDate(knife, 71));
         Assert.Equal(0, D.GetItemNumber(Hero, 50004));
         Assert.Equal(money - 10, Res[5]);
@@ -214,6 +232,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
             Assert.Equal(had + n, D.GetItemNumber(Hero, item));
         }
         Assert.Empty(D.actorItemsDate[-999]);
+
         Play.Then("Warehouse.CloseWarehouse", "wait 1", "HomeSystem.CloseBuildingWindow", "wait 1", "HomeSystem.CloseHomeSystem", "wait 1");
         Assert.False(Warehouse.instance.warehouseWindow.activeSelf);
         Assert.Empty(Engine.Errors);
@@ -273,6 +292,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
             Play.Then("MakeSystem.SetSecondItemId 50001", "MakeSystem.SetUseResourceLevel 1");
             Assert.False(M.startWorkButton[0].interactable);
             Assert.Equal("Not enough resources\n", M.buttonMassage);
+            Assert.Contains("Not enough resources", M.makeStateText[3].text);
             D.actorsDate[Hero][402] = "10";
             Play.Then("MakeSystem.UpdateMakeWindow");
             Assert.True(M.startWorkButton[0].interactable);
@@ -380,7 +400,9 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Play.Then($"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 1");
         Assert.True(H.startReadBookButton.interactable);
         int days = D.dayTime;
-        Play.Then("HomeSystem.StartReadBook", "wait 1", "OnClick.Index", "wait 4", "ReadBook.ReadTimeSwitch");
+        Play.Then("HomeSystem.StartReadBook", "wait 1", "OnClick.Index", "wait 6");
+        Assert.Matches(@"^You begin to read Book of Plain Fist in \(\d\)$", Regex.Replace(TipsWindow.instance.tipsMassage.text, "<[^>]+>", ""));
+        Play.Then("ReadBook.ReadTimeSwitch");
         Home.ReadToTheEnd();
         Assert.Equal(days - 10, D.dayTime);
         int pages = D.gongFaBookPages[101].Count(p => p == 1);
@@ -454,12 +476,35 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Assert.InRange(gongFa[0], parts[0] - 2, parts[0] - 1);
         Assert.True(D.gongFaExperienceP < 1000);
 
+        // a step of two from just below the end stops at it (the level up on the disk goes past)
+        gongFa[0] = parts[0] - 1;
+        D.ChangeActorGongFa(Hero, 101, 2, 0, 0, true);
+        Assert.Equal(parts[0], gongFa[0]);
+        D.ChangeActorGongFa(Hero, 101, 2);
+        Assert.Equal(parts[0] + 2, gongFa[0]);
+
         // at the end of a part it stops: the level up is needed
         gongFa[0] = parts[0];
         int points = D.gongFaExperienceP;
         Play.Then("HomeSystem.StudySkillUp", "wait 0.1");
         Assert.Equal(parts[0], gongFa[0]);
         Assert.Equal(points, D.gongFaExperienceP);
+        Assert.Equal("A barrier in the gongfa", YesOrNoWindow.instance.yesOrNoTitle.text);
+        Play.Then("YesOrNoWindow.CloseYesOrNoWindow", "wait 1");
+
+        // too few points, then too few days: each is told
+        gongFa[0] = parts[0] - 3;
+        D.gongFaExperienceP = 0;
+        Play.Then("HomeSystem.StudySkillUp", "wait 0.1");
+        Assert.Equal("Not enough insight to study this gongfa.", YesOrNoWindow.instance.yesOrNoMassage.text);
+        Play.Then("YesOrNoWindow.CloseYesOrNoWindow", "wait 1");
+        int days = D.dayTime;
+        D.gongFaExperienceP = 1000;
+        D.dayTime = 0;
+        Play.Then("HomeSystem.StudySkillUp", "wait 0.1");
+        D.dayTime = days;
+        Assert.Equal("Not enough days left.", YesOrNoWindow.instance.yesOrNoMassage.text);
+        Assert.Equal(parts[0] - 3, gongFa[0]);
         Play.Then("YesOrNoWindow.CloseYesOrNoWindow", "wait 1", "HomeSystem.CloseStudyWindow", "wait 1", "HomeSystem.CloseBuildingWindow", "wait 1",
             "HomeSystem.CloseHomeSystem", "wait 1");
     }
