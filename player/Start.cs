@@ -117,6 +117,7 @@ public static class Start
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
         { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
+        { typeof(Warehouse), c => WarehouseScene((Warehouse)c) },
     };
     /// <summary>The battle window's gongfa mask is an image; its end window's close button shows once the end is shown.</summary>
     static void BattleWindow(BattleSystem b)
@@ -181,6 +182,15 @@ public static class Start
             int typ = page[i];
             pages[i].onValueChanged.AddListener(on => name.ActorToggleName(typ));
         }
+    }
+    /// <summary>The warehouse as the scene holds it: an item (the icon prefab, named "ActorItem,id" / "WarehouseItem,id") is
+    /// dragged whole; the warehouse's side takes the hero's items (201), the hero's side the warehouse's (202).</summary>
+    static void WarehouseScene(Warehouse w)
+    {
+        w.warehouseItemIcon.GetComponent<SetItem>().itemDrag = w.warehouseItemIcon.AddComponent<DragObject>();
+        w.warehouseItemIcon.AddComponent<PointerDrag>();
+        Drop(w.warehouseItemDes, 201);
+        Drop(w.actorItemDes, 202);
     }
     static DropObject DropPlace(Transform parent, string name, int typ)
     {

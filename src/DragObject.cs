@@ -30,6 +30,8 @@ public class DragObject : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDr
         List<Color> normalColor = new List<Color>();
         for (int i = 0; i < dragDes.Count; i++)
         {
+            // 拖动结束时收起的放下处(仓库、制造、商店的提示图)在拖动开始时显出
+            dragDes[i].gameObject.SetActive(true);
             normalColor.Add(dragDes[i].color);
             dragDes[i].color = dragDesColor;
         }

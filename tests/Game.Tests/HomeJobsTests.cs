@@ -233,6 +233,15 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         }
         Assert.Empty(D.actorItemsDate[-999]);
 
+        // the ore dragged onto the warehouse's side, then back onto the bag's (its place shown again as the drag begins)
+        int ore = D.GetItemNumber(Hero, 50001);
+        Play.Then("ActorItem,50001.OnBeginDrag ActorItem,50001", "Warehouse.warehouseItemDes.OnDrop ActorItem,50001", "wait 0.1");
+        Assert.Equal(new[] { 0, ore }, new[] { D.GetItemNumber(Hero, 50001), D.GetItemNumber(-999, 50001) });
+        Assert.False(Warehouse.instance.actorItemDes.gameObject.activeSelf);
+        Play.Then("WarehouseItem,50001.OnBeginDrag WarehouseItem,50001");
+        Assert.True(Warehouse.instance.actorItemDes.gameObject.activeSelf);
+        Play.Then("Warehouse.actorItemDes.OnDrop WarehouseItem,50001", "wait 0.1");
+        Assert.Equal(new[] { ore, 0 }, new[] { D.GetItemNumber(Hero, 50001), D.GetItemNumber(-999, 50001) });
         Play.Then("Warehouse.CloseWarehouse", "wait 1", "HomeSystem.CloseBuildingWindow", "wait 1", "HomeSystem.CloseHomeSystem", "wait 1");
         Assert.False(Warehouse.instance.warehouseWindow.activeSelf);
         Assert.Empty(Engine.Errors);
