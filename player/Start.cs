@@ -113,6 +113,7 @@ public static class Start
         { typeof(SkillBattleSystem), c => SkillBattleWindow((SkillBattleSystem)c) },
         { typeof(BattleSystem), c => BattleWindow((BattleSystem)c) },
         { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
+        { typeof(QuquBox), c => QuquBoxWindow((QuquBox)c) },
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
@@ -136,6 +137,17 @@ public static class Start
             s.skillMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
             s.skillShowMaskIcons[i].transform.SetParent(s.skillTypIcons[i].transform, false);
             s.skillTypName[i].transform.SetParent(s.skillTypIcons[i].transform, false);
+        }
+    }
+    /// <summary>The cricket box as the scene holds it: each place's cricket name and health on its calling cricket (shown
+    /// while a cricket is in), its recovery bar in a holder (the code shows and hides the bar's parent).</summary>
+    static void QuquBoxWindow(QuquBox q)
+    {
+        for (int i = 0; i < q.ququCall.Length; i++)
+        {
+            q.ququNameText[i].transform.SetParent(q.ququCall[i].transform, false);
+            q.ququHpText[i].transform.SetParent(q.ququCall[i].transform, false);
+            Holder(q.ququReBar[i].transform);
         }
     }
     /// <summary>The actor menu as the scene holds it: the change texts in holders, the item prefabs dragged by their
@@ -320,7 +332,7 @@ public static class Start
         Engine.Frame();
     }
 
-    /// <summary>The texts of the active Text components, as the screen shows them (without their colour tags).</summary>
+    /// <summary>The texts of the active Text components, as the screen shows them (without their colour tags), and what shakes.</summary>
     public static void Show(TextWriter output)
     {
         foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
@@ -328,6 +340,9 @@ public static class Start
             string text = Regex.Replace(t.text ?? "", "<[^>]+>", "").Trim();
             if (text.Length > 0) output.WriteLine(PathOf(t.transform) + ": " + text.Replace("\n", " / "));
         }
+        // what shakes, as the screen shows it move: turned anew in the last frame (the patch where a cricket calls)
+        foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (t.turnedFrame == Time.frameCount && t.localEulerAngles != Vector3.zero) output.WriteLine(PathOf(t) + ": (shakes)");
     }
     static string PathOf(Transform t)
     {

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's Transform and RectTransform: parent, ordered children, names, local values.
+// Stand-in for UnityEngine's Transform and RectTransform: parent, ordered children, names, local values (and the frame
+// its turn was last set in, by which a host tells what shakes).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,9 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion localRotation = Quaternion.identity;
+        private Quaternion turn = Quaternion.identity;
+        public Quaternion localRotation { get { return turn; } set { turn = value; turnedFrame = Time.frameCount; } }
+        public int turnedFrame { get; private set; }
 
         internal virtual void CopyTo(Transform t)
         {
