@@ -87,6 +87,9 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         Assert.Equal(8, s.skillTypsId.Count);
         Play.Then("SkillBattleSystem.RandChooseSkillTyp", "wait 4");
         Assert.Single(s.skillTypsId);
+        // the nine questions, each named by its skill of the kind
+        string[] skills = s.skillName.Take(9).Select(t => t.text).ToArray();
+        Assert.Equal(9, skills.Where(n => n != "" && n != "(no skill)").Distinct().Count());
 
         // as a player reading the buttons: ask when it is your turn, answer what you can, press what you can't, else give up
         int acted = 0;
@@ -98,6 +101,7 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
             {
                 int question = Enumerable.Range(0, 9).First(k => s.actorChooseSkill[k].interactable);
                 Play.Then("SkillBattleSystem.ActorQuestion " + question, "SkillBattleSystem.UseQusetion true");
+                Assert.Contains(s.questionNameText.text.Replace("Question about ", ""), skills);
                 acted++;
             }
             else if (can[2]) { Play.Then("SkillBattleSystem.AnQusetion true"); acted++; }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +29,8 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
         public bool refusedAwayFromHome;
         public int boxed;
         public string boxPrestigeText;
+        public string boxShown, boxTakenOut, escapeLog, boxRefusal;
+        public int takenOut, foundWhereItGotAway;
 
         public OneGame()
         {
@@ -118,6 +121,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             alive = caught.First(id => int.Parse(df.GetItemDate(id, 901)) > 0);
             Play.Then("QuquBox.ShowQuquBox", "wait 1", "QuquBox.SetQuqu 0", "wait 1");
             refusedAwayFromHome = YesOrNoWindow.instance.yesOrNoIsShow && !QuquBox.instance.itemWindowIsShow;
+            boxRefusal = YesOrNoWindow.instance.yesOrNoMassage.text;
             Play.Then("OnClick.Index", "wait 1", "QuquBox.CloseQuquBox", "wait 1");
             Turn();
             ageAfterYear = int.Parse(df.GetItemDate(alive, 2007));
@@ -135,7 +139,20 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             boxCricket = df.cricketBoxDate[0][0];
             boxPrestige = QuquBox.instance.GetAllQuquPrestige();
             boxPrestigeText = QuquBox.instance.allQuquPrestigeText.text;
+            boxShown = Play.Then("show");
+            Play.Then("QuquBox.SetQuqu 0", "wait 1", "QuquBox.RemoveQuquBoxId", "wait 1");
+            boxTakenOut = Play.Then("show");
+            takenOut = df.GetItemNumber(mian, boxed);
             Play.Then("QuquBox.CloseQuquBox", "wait 1");
+            // a cricket that called loudly gets away (the dice let it go): what its patch holds is found instead
+            Play.Then("GetQuquWindow.ShowGetQuquWindow", "wait 5", "GetQuquWindow.FastStart");
+            int loud = -1;
+            for (int n = 0; n < 2000 && loud < 0; n++, Play.Then("wait 0.05"))
+                loud = GetQuquWindow.instance.cricketDate.Where(p => p.Value[7] == 0 && p.Value[6] >= 80 && p.Value[6] < 90).Select(p => p.Key).DefaultIfEmpty(-1).First();
+            int found = df.GetItemNumber(mian, 50001) + df.GetItemNumber(mian, 50004);
+            Random.InitState(Enumerable.Range(0, 1000).First(seed => new System.Random(seed).Next(0, 100) == 99));
+            escapeLog = Play.Then($"GetQuquWindow.GetQuquButton {loud}", "wait 1", "GetItemWindow.CloseWindow", "wait 6");
+            foundWhereItGotAway = df.GetItemNumber(mian, 50001) + df.GetItemNumber(mian, 50004) - found;
             // job 17 again: the tips log of all that happened, and its pages (the next page, then back)
             Play.Then("TipsWindow.ShowTipsRead");
             tipsPage = TipsWindow.instance.pagSizeText.text;
@@ -147,14 +164,17 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             Play.Then("TipsWindow.ColseTipsRead");
         }
 
-        /// <summary>The place where a cricket calls (as the player hears it), waiting for one.</summary>
+        /// <summary>The place where a cricket calls (its patch shakes on the screen), waiting for one.</summary>
         static int Calling()
         {
             for (int n = 0; n < 2000; n++)
             {
-                foreach (KeyValuePair<int, int[]> place in GetQuquWindow.instance.cricketDate)
+                foreach (Match shakes in Regex.Matches(Play.Then("show"), @"GetQuquWindow/placeImage,(\d+): \(shakes\)"))
                 {
-                    if (place.Value[6] >= GetQuquWindow.instance.highLevel && place.Value[1] > 0) return place.Key;
+                    int place = int.Parse(shakes.Groups[1].Value);
+                    if (GetQuquWindow.instance.cricketDate[place][1] == 0) continue;
+                    Play.Then("wait 0.1"); // pressed a moment after, as a player reacts
+                    return place;
                 }
                 Play.Then("wait 0.05");
             }
@@ -218,11 +238,17 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
         Assert.Contains(lines.Length, new[] { 2, 3 });
         Assert.True(game.battleWindowClosed);
         Assert.True(game.refusedAwayFromHome);
+        Assert.Equal("Crickets can only be put in or taken out at home.", game.boxRefusal);
         Assert.Equal(0, game.errorsBeforeMove);
         Assert.Equal(1, game.ageAfterYear);
         Assert.Equal(0, game.lifeLeftAfterLife);
         Assert.Equal(game.boxed, game.boxCricket);
         Assert.Equal(10, game.boxPrestige);
         Assert.Equal("Cricket fame: 10 points", game.boxPrestigeText);
+        Assert.Contains($"QuquBox/ququCall,0/ququNameText,0: {DateFile.instance.GetItemDate(game.boxed, 0)}", game.boxShown);
+        Assert.DoesNotContain("QuquBox/ququCall,0/", game.boxTakenOut);
+        Assert.Equal(1, game.takenOut);
+        Assert.DoesNotContain("Exception", game.escapeLog);
+        Assert.Equal(1, game.foundWhereItGotAway);
     }
 }
