@@ -158,7 +158,11 @@ public static class Start
             a.equipDropDes[i].dragDes.Add(a.equipOffBack);
             a.equipDropDes[i].gameObject.AddComponent<PointerDrag>();
         }
-        for (int i = 0; i < 7; i++) a.useItemDes.Add(Place(a.transform, "useItemDes," + i).AddComponent<Image>());
+        for (int i = 0; i < 7; i++) a.useItemDes.Add(useTyps[i] < 0 ? Place(a.transform, "useItemDes," + i).AddComponent<Image>() : DropPlace(a.transform, "useItemDes," + i, useTyps[i]).containerImage);
+        // an injury icon takes a cure (9), a listed actor (its face held before its own image) an item given (2): the drop
+        // reads the id from the name of its image's parent
+        Drop(a.injuryBack.GetComponent<Image>(), 9).containerImage = a.injuryBack.transform.Find("InjuryIcon").GetComponent<Image>();
+        Drop(a.listActor.GetComponent<SetListActor>().GetComponent<Image>(), 2).containerImage = Place(a.listActor.transform, "ActorBack").AddComponent<Image>();
         // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
         for (int i = 0; i < a.teamDragDes.Length; i++) Drop(a.teamDragDes[i], 5).gameObject.name = "TeamPlace," + (i + 1);
         Drop(a.teamOffBack, 6);
@@ -182,6 +186,9 @@ public static class Start
             pages[i].onValueChanged.AddListener(on => name.ActorToggleName(typ));
         }
     }
+    /// <summary>What each place an item is used on does with it (SetItem lights them: 0 cures or gives poison, 1 health and
+    /// food, 2 qi, 4 scraps one, 5 scraps all, 6 fixes; 3 is lit by nothing).</summary>
+    static readonly int[] useTyps = { 4, 3, 7, -1, 10, 11, 401 };
     static DropObject DropPlace(Transform parent, string name, int typ)
     {
         return Drop(Place(parent, name).AddComponent<Image>(), typ);
@@ -351,7 +358,10 @@ public static class Start
             GameObject go = target as GameObject ?? ((Component)target).gameObject;
             Component[] scripts = go.GetComponents<Component>().Where(c => Find(c.GetType(), name, args.Count) != null).ToArray();
             if (name == "OnBeginDrag" || name == "OnDrop" || name == "OnEndDrag") Input.Hold(0, name == "OnBeginDrag");
+            GameObject dragged = name == "OnDrop" && scripts.Length > 0 ? Named(args[0]) : null;
             foreach (Component script in scripts) Invoke(Find(script.GetType(), name, args.Count), script, args);
+            // the event system ends the drag where it is let go, in the same frame: what is dragged gets its OnEndDrag
+            if (dragged != null) foreach (Component end in dragged.GetComponents<Component>().Where(c => Find(c.GetType(), "OnEndDrag", 1) != null)) Invoke(Find(end.GetType(), "OnEndDrag", 1), end, args);
             if (scripts.Length > 0) return;
         }
         if (m == null) throw new MissingMethodException(type.Name + " has no public method " + name + " taking " + args.Count + " argument(s)");

@@ -1465,6 +1465,11 @@ public partial class DateFile
     {
         if (!this.itemsDate.ContainsKey(itemId))
         {
+            // 叠放的物品(第6列非0)没有耐久：用去几点即少几件
+            if (value < 0 && int.Parse(this.GetItemDate(itemId, 6)) != 0)
+            {
+                this.LoseItem(actorId, itemId, -value, showMassage, true);
+            }
             return;
         }
         int maxHp = Mathf.Max(DateInt(this.GetItemDate(itemId, 902)) + maxValue, 0);

@@ -28,6 +28,7 @@ public class DropUpdate : MonoBehaviour
             if (typ == 5 || typ == 6)
             {
                 ActorMenu.instance.SortActorList();
+                ActorMenu.instance.SetActorTeam();
             }
             else
             {
