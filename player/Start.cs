@@ -163,6 +163,7 @@ public static class Start
         // reads the id from the name of its image's parent
         Drop(a.injuryBack.GetComponent<Image>(), 9).containerImage = a.injuryBack.transform.Find("InjuryIcon").GetComponent<Image>();
         Drop(a.listActor.GetComponent<SetListActor>().GetComponent<Image>(), 2).containerImage = Place(a.listActor.transform, "ActorBack").AddComponent<Image>();
+        Listen(a.samsaraActor, t => t.SamsaraActorToggle());
         // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
         for (int i = 0; i < a.teamDragDes.Length; i++) Drop(a.teamDragDes[i], 5).gameObject.name = "TeamPlace," + (i + 1);
         Drop(a.teamOffBack, 6);

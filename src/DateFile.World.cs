@@ -701,7 +701,7 @@ public partial class DateFile
         year = 1;
         dayTime = 0;
         dayTrun = 0;
-        samsara = 0;
+        samsara = 1;
         gameLine = 0;
         enemyBorn = 0;
         enemySize = 0;

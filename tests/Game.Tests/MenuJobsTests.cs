@@ -234,7 +234,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         Assert.True(File.Exists(Path.Combine(Slot(1), "TW_Save_Date_0.twV0")));
         string menu = Restart(ToMenu.Concat(new[] { "show" }).ToArray());
         Assert.Contains("MainMenu/nameText1: LiAnn", menu);
-        Assert.Contains("MainMenu/samsaraText1: Year 1", menu);
+        Assert.Contains("MainMenu/samsaraText1: No. 1 year / No. 1 life", menu);
         Assert.Equal(new[] { "Long life", "Some foes", "Many raids", "Normal heir", "Normal land", "Random heir" },
             MainMenu.instance.loadSetText1.Select(t => System.Text.RegularExpressions.Regex.Replace(t.text, "<[^>]+>", "")));
         Assert.True(MainMenu.instance.actor1Face.activeSelf);
