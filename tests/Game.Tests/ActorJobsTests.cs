@@ -21,6 +21,12 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         public readonly bool releasedInFamily;
         public readonly List<int> releasedAt, neighbours;
         public readonly int inTeam, offTeam;
+        public readonly string teamShown;
+        public readonly bool teamShownAtOnce, teamGoneAtOnce;
+        public readonly int salveLeft, injuryLeft, oreLeft, oreGiven;
+        public readonly List<int> newBuildings;
+        public readonly string scoreTitle, scoreHeir, pastLife, pastLifeShown;
+        public readonly DateFile.SaveDate saved;
         public readonly int equipped, removed, inSet1, backInSet0, provisions, forgotten;
         public readonly string score, scoreLeft;
         public readonly List<System.Exception> errors;
@@ -35,22 +41,31 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             oldMan = df.actorsDate.Keys.First(id => df.GetActorDate(id, 997, false) == "101");
             actorId = df.actorsDate.Keys.First(id => id != oldMan && !df.actorFamilyDate.Contains(id));
             back = df.actorsDate.Keys.First(id => id != oldMan && id != actorId && !df.actorFamilyDate.Contains(id));
-            // the first event answered: the hero leaves the shrine with a rice cake
-            Play.Then("Input.Press Alpha2", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
+            // the first event answered: the hero talks to the old man and takes his gifts (a wound salve, iron ore, ...)
+            Play.Then("Input.Press Alpha1", "wait 1", "Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
 
             // job 18: an item and an actor got, each shown in its window
             gotItem = Play.Then($"DateFile.GetItem {mian} 10003 1 true 0 0", "wait 1", "show", "GetItemWindow.CloseWindow", "wait 1");
             itemId = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 999) == "10003");
             gotActor = Play.Then($"DateFile.GetActor {actorId},{back},{oldMan} 0", "wait 1", "show", "GetActorWindow.CloseWindow", "wait 1");
 
-            // job 11: the menu on the main actor, the people page, an item dropped on a weapon place and taken off
-            menu = Play.Then("ActorMenu.ShowActorMenu false", "wait 1", "show");
+            // job 11: the menu on the main actor (wounded on the chest), the salve dragged onto the wound, iron ore onto a
+            // listed actor; the people page, an item dropped on a weapon place and taken off
+            menu = Play.Then($"DateFile.AddInjury {mian} 12 50 false", "ActorMenu.ShowActorMenu false", "wait 1", "show");
+            Play.Then("ItemIcon,40001.OnBeginDrag ItemIcon,40001", "injury,12.OnDrop ItemIcon,40001", "wait 1");
+            salveLeft = df.GetItemNumber(mian, 40001);
+            injuryLeft = df.actorInjuryDate[mian][12];
+            Play.Then("ItemIcon,50001.OnBeginDrag ItemIcon,50001", $"Actor,{back}.OnDrop ItemIcon,50001", "wait 1");
+            oreLeft = df.GetItemNumber(mian, 50001);
+            oreGiven = df.GetItemNumber(back, 50001);
             people = Play.Then("ActorMenu.actorPeopleToggle.isOn = true", "show");
-            // an actor dragged from the team list onto team place 1, then off the team
-            Play.Then($"ActorMenu.teamDragDes[0].OnDrop ActorDargIcon,{actorId}");
+            // an actor dragged from the team list onto team place 1, then off the team: the team panel shows it at once
+            teamShown = Play.Then($"ActorMenu.teamDragDes[0].OnDrop ActorDargIcon,{actorId}", "show");
             inTeam = df.acotrTeamDate[1];
+            teamShownAtOnce = ActorMenu.instance.teamManages[1].activeSelf;
             Play.Then("ActorMenu.teamOffBack.OnDrop TeamDrag,1");
             offTeam = df.acotrTeamDate[1];
+            teamGoneAtOnce = !ActorMenu.instance.teamManages[1].activeSelf;
             // the sword dragged from the list onto its place (lit while it is dragged), then dragged off again
             Play.Then("ActorMenu.actorEquipToggle.isOn = true");
             strength = int.Parse(ActorMenu.instance.strText.text);
@@ -91,9 +106,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             Play.Then("ActorMenu.ChangeEquipGongFa 0");
             backInSet0 = df.GetActorEquipGongFa(mian)[1][0];
 
-            // the village's old man, who holds a post in the main group (actor key 27: nothing in the code gives it, an
-            // event of the game would), released (703)
-            df.actorsDate[oldMan][27] = "1";
+            // the village's old man, who holds a post (actor key 27, from his data row), released (703)
             Play.Then($"ActorMenu.SetActorAttr {oldMan}");
             releaseShown = ActorMenu.instance.releaseActorButton.activeSelf;
             released = Play.Then("ActorMenu.SetReleaseActor", "wait 1", "OnClick.Index", "wait 1", "show");
@@ -102,26 +115,43 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             neighbours = df.GetWorldMapNeighbor(df.mianPartId, df.mianPlaceId, 0);
             mianPart = df.mianPartId;
             releasedFame = df.GetActorDate(mian, 30, false);
+            Play.Then("Input.Press Alpha1", "wait 1");
 
             // an actor sent back (702)
-            Play.Then($"ActorMenu.SetActorAttr {back}", "ActorMenu.SetActorBack", "wait 1", "OnClick.Index", "wait 1");
+            Play.Then($"ActorMenu.SetActorAttr {back}", "ActorMenu.SetActorBack", "wait 1", "OnClick.Index", "wait 1", "Input.Press Alpha1", "wait 1");
             backGone = !df.actorFamilyDate.Contains(back);
 
             // job 20: deeds of a life, the main actor dies, the heir chosen (701), booty taken (802, 803), rebirth (805)
             Play.Then($"DateFile.ChangeActorGongFa {actorId} 101 100", "DateFile.AddActorScore 103 4", "DateFile.AddActorScore 103 4",
-                "DateFile.AddActorScore 601 100", "DateFile.AddActorScore 401 30", $"DateFile.RemoveActor {mian} true true", "wait 1",
+                "DateFile.AddActorScore 601 100", "DateFile.AddActorScore 401 30", "DateFile.AddActorScore 203 30",
+                "DateFile.AddActorScore 302 30", $"DateFile.RemoveActor {mian} true true", "wait 1",
                 "GetActorWindow.CloseWindow", "ActorMenu.ShowActorMenu false", "wait 1", $"ActorMenu.SetActorAttr {actorId}",
                 "ActorMenu.SetNewMianActor", "wait 1", "OnClick.Index", "wait 1");
             heir = df.MianActorID();
             score = ActorScore.instance.getScoreMassageText.text;
+            scoreTitle = ActorScore.instance.uiText[0].text;
+            scoreHeir = ActorScore.instance.scoreBaseMassage.text;
             Play.Then("ActorScore.GetScoreBooty 6", "wait 1", "OnClick.Index", "wait 1", "ActorScore.ShowEndMassage", "wait 1", "OnClick.Index", "wait 1");
             provisions = int.Parse(df.GetActorDate(heir, 706, false));
+            Play.Then("ActorScore.GetScoreBooty 2", "wait 1", "OnClick.Index", "wait 1", "ActorScore.ShowEndMassage", "wait 1", "OnClick.Index", "wait 1");
+            newBuildings = df.homeBuildingsDate[int.Parse(df.GetGangDate(16, 3))][int.Parse(df.GetGangDate(16, 4))].Values
+                .Select(b => b[0]).Where(b => b < 1000 && b > 0).OrderBy(b => b).ToList();
             Play.Then("ActorScore.GetScoreBooty 1", "wait 1", "ActorScore.SetGongFa 0", "ActorScore.UpdateGongFaInformation 101",
                 "ActorScore.RemoveChooseGongFa", "wait 1", "OnClick.Index", "wait 1");
             forgotten = df.actorGongFas[heir][101][0];
             scoreLeft = ActorScore.instance.allGetScoreText.text;
             rebirth = Play.Then("ActorScore.ShowEndMassage", "wait 1", "OnClick.Index", "wait 1",
                 "ActorScore.CloseActorScoreWindow", "wait 1", "OnClick.Index", "wait 1", "show");
+            // the heir's life goes on: the new heir's event closed, a turn ended, which saves the game
+            Play.Then("Input.Press Alpha1", "wait 1", "UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10");
+            Play.Settle();
+            saved = SaveDateFile.instance.LoadSaveDate(SaveDateFile.instance.dateId);
+            // a child born with the dead hero's soul joins: the samsara page shows the past life
+            Play.Then($"DateFile.MakeNewChildren {heir} {oldMan} false false 0 0 0 0");
+            int child = df.actorLife.Keys.Where(id => df.GetLifeDateList(id, 801).Count > 0).Max();
+            pastLife = df.GetActorName(df.GetLifeDate(child, 801, 0), true);
+            Play.Then($"DateFile.GetActor {child} 0", "wait 1", "GetActorWindow.CloseWindow", "wait 1", "ActorMenu.ShowActorMenu false", "wait 1");
+            pastLifeShown = Play.Then($"ActorMenu.SetActorAttr {child}", "show");
             errors = new List<System.Exception>(Engine.Errors);
         }
         public readonly int oldMan, back, mianPart;
@@ -151,8 +181,15 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         Assert.Contains("ActorMenu/listActorsHolder/Actor," + life.actorId + "/listActorNameText: ", life.menu);
         Assert.Contains("ActorMenu/teamActorName,0: LiAnn", life.menu);
         Assert.Contains("ActorMenu/peopleNameText,0: Kin (0)", life.people);
+        Assert.Equal(0, life.salveLeft);
+        Assert.Equal(30, life.injuryLeft);
+        Assert.Equal(1, life.oreLeft);
+        Assert.Equal(1, life.oreGiven);
         Assert.Equal(life.actorId, life.inTeam);
+        Assert.Contains("ActorMenu/teamActorName,1: " + DateFile.instance.GetActorName(life.actorId), life.teamShown);
+        Assert.True(life.teamShownAtOnce);
         Assert.Equal(-1, life.offTeam);
+        Assert.True(life.teamGoneAtOnce);
         Assert.Equal(life.itemId, life.slot301);
         Assert.Equal(0, life.slot301Off);
         Assert.Equal(101, life.equipped);
@@ -190,8 +227,15 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
     public void ScoreAndRebirthPassToTheHeir()
     {
         Assert.Equal(life.actorId, life.heir);
-        Assert.Equal(1, DateFile.instance.samsara);
+        Assert.Equal("No. 1 life", life.scoreTitle);
+        Assert.Equal("An heir takes up the way of this life.", life.scoreHeir);
+        Assert.Equal(2, DateFile.instance.samsara);
         Assert.True(life.provisions > 0);
+        Assert.Contains(life.newBuildings, b => b >= 1 && b <= 10);
+        Assert.Contains(life.newBuildings, b => b >= 101 && b <= 110);
+        Assert.Equal(life.heir, life.saved._mianActorId);
+        Assert.Equal(2, life.saved._samsara);
+        Assert.Contains("/samsaraActorName: " + life.pastLife, life.pastLifeShown);
         Assert.Equal(0, life.forgotten);
         Assert.False(ActorScore.instance.actorScoreWindow.activeSelf);
         Assert.Empty(life.errors);
@@ -216,11 +260,12 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
     [Fact]
     public void TheScoreOfALifeCountsEachKindOfDeedUpToItsMost()
     {
-        // fights 4 + 4; travels 100, home 30, each kind counted up to 10
+        // fights 4 + 4; travels 100, home 30, making 30, studies 30, each kind counted up to 10
         Assert.Contains("Fights8", life.score);
         Assert.Contains("Travels10", life.score);
         Assert.Contains("Home10", life.score);
-        Assert.Contains("Total score: 28", life.score);
+        Assert.Contains("Making10", life.score);
+        Assert.Contains("Total score: 48", life.score);
         Assert.EndsWith("8</color>", life.scoreLeft);
     }
 }
