@@ -179,14 +179,14 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         Assert.Contains("ActorMenu/hpText: ", life.menu);
         Assert.Contains("ActorMenu/poisonText,0: 0", life.menu);
         Assert.Contains("ActorMenu/listActorsHolder/Actor," + life.actorId + "/listActorNameText: ", life.menu);
-        Assert.Contains("ActorMenu/teamActorName,0: LiAnn", life.menu);
+        Assert.Contains("ActorMenu/teamManages,0/teamActorName,0: LiAnn", life.menu);
         Assert.Contains("ActorMenu/peopleNameText,0: Kin (0)", life.people);
         Assert.Equal(0, life.salveLeft);
         Assert.Equal(30, life.injuryLeft);
         Assert.Equal(1, life.oreLeft);
         Assert.Equal(1, life.oreGiven);
         Assert.Equal(life.actorId, life.inTeam);
-        Assert.Contains("ActorMenu/teamActorName,1: " + DateFile.instance.GetActorName(life.actorId), life.teamShown);
+        Assert.Contains("ActorMenu/teamManages,1/teamActorName,1: " + DateFile.instance.GetActorName(life.actorId), life.teamShown);
         Assert.True(life.teamShownAtOnce);
         Assert.Equal(-1, life.offTeam);
         Assert.True(life.teamGoneAtOnce);
