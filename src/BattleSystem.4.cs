@@ -236,7 +236,7 @@ public partial class BattleSystem : MonoBehaviour
         }
         else
         {
-            if (DateFile.instance.battleEndDate?[21] == 10)
+            if (DateFile.instance.battleEndDate[21] == 10)
             {
                 DateFile.instance.MoveInPlace(DateFile.instance.playerMovePartId, DateFile.instance.playerMovePlaceId, this.mianEnemyId, -1, false, false);
                 DateFile.instance.MoveInPlace(this.playerPId, DateFile.instance.mianPlaceId, DateFile.instance.MianActorID(), -1, false, false);

@@ -62,7 +62,7 @@ public partial class DateFile : MonoBehaviour
     public Dictionary<int, int[]> battleActorsDate = new Dictionary<int, int[]>();
     public Dictionary<int, Dictionary<int, Dictionary<int, int>>> battlerStates = new Dictionary<int, Dictionary<int, Dictionary<int, int>>>();
     public Dictionary<int, int> enemyFavor = new Dictionary<int, int>();
-    public int[] battleEndDate;
+    public int[] battleEndDate = new int[22];   // 战斗结束后的去留（键 21）；平常的战斗全为 0
     public bool battleStart, battleEndEvent, inToBattle, bgChange, showDamage;
     public int battlePeopleTyp = -1;
     public int grabActorTyp;

@@ -326,14 +326,10 @@ public partial class HomeSystem : MonoBehaviour
     IEnumerator HomeSystemOpend(bool baseHome, float waitTime) 
     {
         yield return new WaitForSeconds(waitTime);
-        isShowHomeSystem = false;
-        if(baseHome) SetHomeList(); else SetMapChooseList();
-        homeSystem.SetActive(true);
-        WorldMapSystem.instance.worldMapSystemHolder.gameObject.SetActive(false);
-        UIMove.instance.HomeListUimove(true);
+        yield return ShowHomeSystem(0, baseHome);
         if(baseHome)
         {
-            ShowBuildingWindow(homeMapPartId, homeMapPlaceId, 0);
+            ShowBuildingWindow(1, DateFile.instance.recorderHomeSystemDate[3] > 0 ? DateFile.instance.recorderHomeSystemDate[3] : 12, 0);
         }
         else
         {

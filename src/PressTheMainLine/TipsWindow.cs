@@ -19,7 +19,7 @@ public class TipsWindow : MonoBehaviour
     private const int maxTipsSize = 25;
     public Button tipsButton;
     public bool tipsIsShow;
-    public int showTipsTime;
+    public float showTipsTime;
     private List<string> showTips = new List<string>();
     private int showTipsIndex;
 

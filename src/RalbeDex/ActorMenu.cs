@@ -364,7 +364,7 @@ public partial class ActorMenu : MonoBehaviour
             }
             this.isEnemy = enemy;
             this.actorTeamToggle.interactable = !enemy;
-            TipsWindow.instance.showTipsTime = -100;
+            TipsWindow.instance.showTipsTime = -100f;
             if (StorySystem.instance.itemWindowIsShow)
             {
                 StorySystem.instance.CloseItemWindow();
@@ -376,10 +376,10 @@ public partial class ActorMenu : MonoBehaviour
             if (!DateFile.instance.battleStart)
             {
                 UIMove.instance.CloseGUI();
-                base.StartCoroutine(this.WaitAShow(0.2f));
+                base.StartCoroutine(this.ActorMenuOpend(0.2f));
                 return;
             }
-            base.StartCoroutine(this.WaitAShow(0f));
+            base.StartCoroutine(this.ActorMenuOpend(0f));
         }
     }
 
@@ -407,7 +407,7 @@ public partial class ActorMenu : MonoBehaviour
     public void CloseActorMenu()
     {
         this.isEnemy = false;
-        TipsWindow.instance.showTipsTime = -100;
+        TipsWindow.instance.showTipsTime = -100f;
         if (!DateFile.instance.battleStart)
         {
             UIMove.instance.ShowGUI();

@@ -16,8 +16,12 @@ public partial class ActorMenu : MonoBehaviour {
     }
     SortActorList ();
   }
+  // 菜单打开时 (ActorMenuOpend)：同道、人物名单，重新选中第 chooseIndex 人，菜单可再次打开
   public void SetActorList (List<int> actors, int chooseIndex) {
+    isShowActorMenu = false;
+    acotrId = 0;
     showActors = actors;
+    SetActorTeam ();
     SetActorList ();
     listActorsHolder.GetChild (chooseIndex).GetComponent<Toggle> ().isOn = true;
   }

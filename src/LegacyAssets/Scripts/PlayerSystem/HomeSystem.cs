@@ -19,6 +19,26 @@ public partial class HomeSystem : MonoBehaviour
         }
     }
 
+    IEnumerator ShowHomeSystem(float waitTime = 0, bool baseHome = true)
+    {
+        yield return new WaitForSeconds(waitTime);
+        homeSystemButton.interactable = false;
+        isShowHomeSystem = false;
+        TipsWindow.instance.showTipsTime = -100;
+        homeSystem.SetActive(true);
+        if (baseHome)
+        {
+		    SetHomeList();
+        }
+        else
+        {
+		    SetMapChooseList();
+        }
+	    UIMove.instance.HomeListUimove(true);
+        WorldMapSystem.instance.worldMapSystemHolder.gameObject.SetActive(false);
+    }
+
+
     IEnumerator ShowSkendView(float waitTime = 0, bool baseHome = true)
     {
         yield return new WaitForSeconds(0.1f);
