@@ -382,6 +382,7 @@ public partial class BattleSystem : MonoBehaviour
 			chooseAttack = false;
 			TimeGo();
 			ActionEventAttack(true);
+			UpdateAttack(true);
 		}
 		yield break;
 	}
