@@ -58,6 +58,7 @@ public static class Start
         { "ActorMenu.teamListToggle2Name", 3 }, { "ActorMenu.teamListToggle3Name", 4 },
         { "ActorMenu.teamResourcesText", 7 }, { "ActorMenu.actorValueText", 7 }, { "ActorMenu.actorResource", 8 },
         { "ActorMenu.qiGongFaLevelUniversal", 9 }, { "ActorMenu.teamDragDes", 4 },
+        { "ActorMenu.baseAttrStarHolder", 6 },
         { "ActorScore.scoreBootyName", 6 }, { "ActorScore.getImageName", 6 }, { "ActorScore.getImageMassage", 6 },
         { "ActorScore.scoreBootyValue", 6 }, { "ActorScore.scoreBootyButton", 6 }, { "ActorScore.getImage", 6 },
         { "ActorScore.uiText", 5 }, { "StorySystem.uiNameText", 5 }, { "StorySystem.useItems", 3 }, { "StorySystem.needItem", 3 }, { "StorySystem.need", 3 },

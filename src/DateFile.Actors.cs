@@ -21,18 +21,18 @@ public partial class DateFile
             {
                 for (int slot = 301; slot <= 312; slot++)
                 {
-                    int equipId = DateInt(this.GetActorBaseDate(actorId, slot));
+                    int equipId = int.Parse(this.GetActorBaseDate(actorId, slot));
                     if (equipId != 0)
                     {
-                        add += DateInt(this.GetItemDate(equipId, 50000 + key));
+                        add += int.Parse(this.GetItemDate(equipId, 50000 + key));
                     }
                 }
             }
             if ((key >= 501 && key <= 516) || (key >= 601 && key <= 614))
             {
-                int age = Mathf.Clamp(DateInt(this.GetActorBaseDate(actorId, 11)), 0, 100);
-                int develop = Mathf.Max(DateInt(this.GetActorBaseDate(actorId, (key < 601) ? 551 : 651)), 2) + ((key < 601) ? 0 : 3);
-                add += this.TableInt(this.ageDate, age, develop, 0);
+                int age = Mathf.Clamp(int.Parse(this.GetActorBaseDate(actorId, 11)), 0, 100);
+                int develop = Mathf.Max(int.Parse(this.GetActorBaseDate(actorId, (key < 601) ? 551 : 651)), 2) + ((key < 601) ? 0 : 3);
+                add += int.Parse(this.ageDate[age][develop]);
             }
             value = (number + add).ToString();
             if (this.calcCacheOn)
@@ -45,7 +45,7 @@ public partial class DateFile
 
     public int GetActorValue(int actorId, int key, bool abate = false)
     {
-        int value = DateInt(this.GetActorDate(actorId, key, abate));
+        int value = int.Parse(this.GetActorDate(actorId, key, abate));
         if (key >= 501 && key <= 516 && actorId == this.MianActorID())
         {
             value += this.GetFamilySkillLevel(key - 501, false);
@@ -60,7 +60,7 @@ public partial class DateFile
     // 六项基础属性(61~66)：数值 × 年龄成长% × (100 + 装备 51361+i)%
     public int BaseAttr(int actorId, int index, int addValue = 0)
     {
-        int value = DateInt(this.GetActorDate(actorId, 61 + index, true)) + addValue;
+        int value = int.Parse(this.GetActorDate(actorId, 61 + index, true)) + addValue;
         value = value * this.GetAttrAgeVaule(actorId, index) / 100;
         value = value * (100 + this.EquipValue(actorId, 51361 + index)) / 100;
         return Mathf.Max(value, 0);
@@ -69,13 +69,13 @@ public partial class DateFile
     // 命中属性(71~73)
     public int AttAttr(int actorId, int index, int addValue)
     {
-        return Mathf.Max(DateInt(this.GetActorDate(actorId, 71 + index, true)) + addValue, 0);
+        return Mathf.Max(int.Parse(this.GetActorDate(actorId, 71 + index, true)) + addValue, 0);
     }
 
     // 防御属性(81~86)：数值 × (100 + 装备 51367+i)%
     public int DefAttr(int actorId, int index, int addValue)
     {
-        int value = DateInt(this.GetActorDate(actorId, 81 + index, true)) + addValue;
+        int value = int.Parse(this.GetActorDate(actorId, 81 + index, true)) + addValue;
         value = value * (100 + this.EquipValue(actorId, 51367 + index)) / 100;
         return Mathf.Max(value, 0);
     }
@@ -94,8 +94,8 @@ public partial class DateFile
         string surname = this.GetActorBaseDate(actorId, 5);
         if (surname == "0")
         {
-            int surnameId = DateInt(this.GetActorBaseDate(actorId, 29));
-            surname = (surnameId > 0 && this.actorSurnameDate != null && this.actorSurnameDate.ContainsKey(surnameId)) ? this.actorSurnameDate[surnameId][0] : "";
+            int surnameId = int.Parse(this.GetActorBaseDate(actorId, 29));
+            surname = (surnameId > 0) ? this.actorSurnameDate[surnameId][0] : "";
         }
         return surname + name;
     }
@@ -129,7 +129,7 @@ public partial class DateFile
         for (int i = 0; i < placeActors.Count; i++)
         {
             int actorId = placeActors[i];
-            if (DateInt(this.GetActorDate(actorId, 26, false)) > 0)
+            if (int.Parse(this.GetActorDate(actorId, 26, false)) > 0)
             {
                 continue;
             }
@@ -219,7 +219,7 @@ public partial class DateFile
                 for (int j = 0; j < this.actorFamilyDate.Count; j++)
                 {
                     int heirId = this.actorFamilyDate[j];
-                    if (DateInt(this.GetActorDate(heirId, 27, false)) == 0 && DateInt(this.GetActorDate(heirId, 11, false)) > 3)
+                    if (int.Parse(this.GetActorDate(heirId, 27, false)) == 0 && int.Parse(this.GetActorDate(heirId, 11, false)) > 3)
                     {
                         haveHeir = true;
                         break;
@@ -242,7 +242,7 @@ public partial class DateFile
         List<int> result = new List<int>();
         foreach (KeyValuePair<int, Dictionary<int, string>> actor in this.actorsDate)
         {
-            if (actor.Key >= ConstValue.baseActorId && DateInt(this.GetActorDate(actor.Key, 26, false)) == 0)
+            if (actor.Key >= ConstValue.baseActorId && int.Parse(this.GetActorDate(actor.Key, 26, false)) == 0)
             {
                 result.Add(actor.Key);
             }
@@ -257,40 +257,29 @@ public partial class DateFile
 
     public int MianAge()
     {
-        return DateInt(this.GetActorDate(this.MianActorID(), 11, false));
+        return int.Parse(this.GetActorDate(this.MianActorID(), 11, false));
     }
 
     public string ShowActorAge(int actorId)
     {
-        return DateInt(this.GetActorDate(actorId, 11, false)).ToString();
+        return int.Parse(this.GetActorDate(actorId, 11, false)).ToString();
     }
 
     // 年龄对基础属性的成长百分比：AgeDate 第 61+index 列
     public int GetAttrAgeVaule(int actorId, int index)
     {
-        int age = Mathf.Clamp(DateInt(this.GetActorDate(actorId, 11, false)), 0, 100);
-        return this.TableInt(this.ageDate, age, 61 + index, 100);
+        int age = Mathf.Clamp(int.Parse(this.GetActorDate(actorId, 11, false)), 0, 100);
+        return int.Parse(this.ageDate[age][61 + index]);
     }
 
     // 容貌魅力：400 + 各部件的魅力值(ActorFace_Date 第 100+部件 列，以|分隔)
     public int GetFaceCharm(int gender, int[] faceDate)
     {
         int charm = 400;
-        Dictionary<int, Dictionary<int, string>> faceTable = (GetSprites.instance != null) ? GetSprites.instance.actorFaceDate : null;
-        int row = Mathf.Max(gender - 1, 0);
-        if (faceTable != null && faceTable.ContainsKey(row) && faceDate != null)
+        Dictionary<int, string> faceTable = GetSprites.instance.actorFaceDate[Mathf.Max(gender - 1, 0)];
+        for (int i = 1; i < faceDate.Length && i <= faceImageParts.Length; i++)
         {
-            for (int i = 1; i < faceDate.Length && i <= faceImageParts.Length; i++)
-            {
-                if (faceTable[row].TryGetValue(100 + faceImageParts[i - 1], out string values))
-                {
-                    string[] charms = values.Split('|');
-                    if (faceDate[i] >= 0 && faceDate[i] < charms.Length)
-                    {
-                        charm += DateInt(charms[faceDate[i]]);
-                    }
-                }
-            }
+            charm += int.Parse(faceTable[100 + faceImageParts[i - 1]].Split('|')[faceDate[i]]);
         }
         return Mathf.Clamp(charm, 0, 900);
     }
@@ -431,14 +420,14 @@ public partial class DateFile
         for (int i = 0; i < abilityKeys.Length; i++)
         {
             int key = abilityKeys[i];
-            date[key] = RandValue(DateInt(this.PresetActorDate(baseActorId, key)), randPower).ToString();
+            date[key] = RandValue(int.Parse(this.PresetActorDate(baseActorId, key)), randPower).ToString();
         }
         SetTendency(date, 61, 6, attrDate);
         SetTendency(date, 601, 14, gongFaDate);
         SetTendency(date, 501, 16, skillDate);
-        int presetAge = DateInt(this.PresetActorDate(baseActorId, 11));
+        int presetAge = int.Parse(this.PresetActorDate(baseActorId, 11));
         date[11] = ((age >= 0) ? age : ((presetAge > 0) ? presetAge : this.MakeRandAge())).ToString();
-        int life = RandValue(DateInt(this.PresetActorDate(baseActorId, 13)), randPower);
+        int life = RandValue(int.Parse(this.PresetActorDate(baseActorId, 13)), randPower);
         date[13] = life.ToString();
         date[12] = life.ToString();
         if (this.PresetActorDate(baseActorId, 25) == null)
@@ -453,12 +442,12 @@ public partial class DateFile
         {
             date[4] = "50";
         }
-        int gender = DateInt(this.GetActorDate(newActorId, 14, false));
+        int gender = int.Parse(this.GetActorDate(newActorId, 14, false));
         int faceCharm = (this.PresetActorDate(baseActorId, 995) == null) ? this.MakeRandFace(date, gender) : -1;
-        date[15] = ((charm >= 0) ? charm : ((faceCharm >= 0) ? faceCharm : Mathf.Clamp(RandValue(DateInt(this.PresetActorDate(baseActorId, 15)), randPower), 0, 900))).ToString();
+        date[15] = ((charm >= 0) ? charm : ((faceCharm >= 0) ? faceCharm : Mathf.Clamp(RandValue(int.Parse(this.PresetActorDate(baseActorId, 15)), randPower), 0, 900))).ToString();
         if (this.PresetActorDate(baseActorId, 0) == null)
         {
-            string[] name = this.MakeActorName(gender, DateInt(this.PresetActorDate(baseActorId, 29)), "", false);
+            string[] name = this.MakeActorName(gender, int.Parse(this.PresetActorDate(baseActorId, 29)), "", false);
             date[29] = name[0];
             date[0] = name[1];
         }
@@ -471,10 +460,10 @@ public partial class DateFile
             foreach (string gongFa in presetGongFas.Split('|'))
             {
                 string[] parts = gongFa.Split('&');
-                int gongFaId = DateInt(parts[0]);
+                int gongFaId = int.Parse(parts[0]);
                 if (gongFaId > 0)
                 {
-                    this.ChangeActorGongFa(newActorId, gongFaId, (parts.Length > 1) ? DateInt(parts[1]) : 100, 0, 0, false);
+                    this.ChangeActorGongFa(newActorId, gongFaId, (parts.Length > 1) ? int.Parse(parts[1]) : 100, 0, 0, false);
                 }
             }
         }
@@ -483,10 +472,10 @@ public partial class DateFile
             foreach (string item in itemDate)
             {
                 string[] parts = item.Split('&');
-                int itemId = DateInt(parts[0]);
+                int itemId = int.Parse(parts[0]);
                 if (itemId > 0)
                 {
-                    this.GetItem(newActorId, itemId, (parts.Length > 1) ? Mathf.Max(DateInt(parts[1]), 1) : 1, true, -1, randPower);
+                    this.GetItem(newActorId, itemId, (parts.Length > 1) ? Mathf.Max(int.Parse(parts[1]), 1) : 1, true, -1, randPower);
                 }
             }
         }
@@ -501,16 +490,16 @@ public partial class DateFile
     // 门派人物：按门派等级的属性倾向造人，放到所在地点
     public int MakeGangActor(int baseActorId, int gangId, int gangLevel, int age, int partId, int placeId, int fatherId, int motherId, int surnameId, string surname, int gender, string[] gongFaDate, string[] itemDate, int charm, int lineFatherId, int lineMotherId)
     {
-        int presetGender = DateInt(this.PresetActorDate(baseActorId, 14));
+        int presetGender = int.Parse(this.PresetActorDate(baseActorId, 14));
         if (gender > 0 && presetGender > 0)
         {
             baseActorId = baseActorId - (presetGender - 1) + (gender - 1);
         }
         int gangValueId = this.GetGangValueId(gangId, gangLevel);
-        Dictionary<int, string> gangValue = (this.presetGangGroupDateValue != null && this.presetGangGroupDateValue.ContainsKey(gangValueId)) ? this.presetGangGroupDateValue[gangValueId] : new Dictionary<int, string>();
-        string[] attr = gangValue.ContainsKey(741) ? gangValue[741].Split('|') : null;
-        string[] gongFaTendency = gangValue.ContainsKey(721) ? gangValue[721].Split('|') : null;
-        string[] skillTendency = gangValue.ContainsKey(731) ? gangValue[731].Split('|') : null;
+        Dictionary<int, string> gangValue = this.presetGangGroupDateValue[gangValueId];
+        string[] attr = gangValue[741].Split('|');
+        string[] gongFaTendency = gangValue[721].Split('|');
+        string[] skillTendency = gangValue[731].Split('|');
         int newActorId = this.MakeNewActor(baseActorId, true, 0, age, charm, attr, gongFaTendency, skillTendency, itemDate, 20);
         Dictionary<int, string> date = this.actorsDate[newActorId];
         date[19] = gangId.ToString();
@@ -540,15 +529,15 @@ public partial class DateFile
         {
             gongFas.AddRange(gongFaDate);
         }
-        else if (gangValue.ContainsKey(601) && gangValue[601].Length > 0)
+        else if (gangValue[601].Length > 0)
         {
             string[] gangGongFas = gangValue[601].Split('|');
-            gongFas.Add(gangGongFas[UnityEngine.Random.Range(0, gangGongFas.Length)]);
+            gongFas.Add(gangGongFas[UnityEngine.Random.Range(0, gangGongFas.Length)].Split('&')[0]);
         }
         for (int i = 0; i < gongFas.Count; i++)
         {
-            int gongFaId = DateInt(gongFas[i]);
-            if (gongFaId > 0 && this.gongFaDate != null && this.gongFaDate.ContainsKey(gongFaId))
+            int gongFaId = int.Parse(gongFas[i]);
+            if (gongFaId > 0)
             {
                 this.ChangeActorGongFa(newActorId, gongFaId, UnityEngine.Random.Range(25, 101), UnityEngine.Random.Range(0, 11), 0, false);
             }
@@ -561,12 +550,12 @@ public partial class DateFile
     // {姓氏id, 名}；getRealName 时名为完整姓名
     public string[] MakeActorName(int gender, int surnameId, string surname, bool getRealName)
     {
-        if (surnameId <= 0 && this.actorSurnameDate != null && this.actorSurnameDate.Count > 0)
+        if (surnameId <= 0)
         {
             List<int> surnameIds = new List<int>(this.actorSurnameDate.Keys);
             surnameId = surnameIds[UnityEngine.Random.Range(0, surnameIds.Count)];
         }
-        if (string.IsNullOrEmpty(surname) && this.actorSurnameDate != null && this.actorSurnameDate.ContainsKey(surnameId))
+        if (string.IsNullOrEmpty(surname))
         {
             surname = this.actorSurnameDate[surnameId][0];
         }
@@ -598,16 +587,16 @@ public partial class DateFile
     // 随机敌人：EnemyRand_Date[预设第8列] 每列 "最小|最大" 随机设置该人物值
     public int MakeRandEnemy(int enemyId, int actorId)
     {
-        int newActorId = this.MakeNewActor(enemyId, DateInt(this.PresetActorDate(enemyId, 7)) == 1, actorId, -1, -1, null, null, null, null, 20);
-        int randId = DateInt(this.PresetActorDate(enemyId, 8));
-        if (this.enemyRandDate != null && this.enemyRandDate.ContainsKey(randId))
+        int newActorId = this.MakeNewActor(enemyId, int.Parse(this.PresetActorDate(enemyId, 7)) == 1, actorId, -1, -1, null, null, null, null, 20);
+        int randId = int.Parse(this.PresetActorDate(enemyId, 8));
+        if (this.enemyRandDate.ContainsKey(randId))
         {
             foreach (KeyValuePair<int, string> rand in this.enemyRandDate[randId])
             {
                 string[] range = rand.Value.Split('|');
                 if (range.Length >= 2)
                 {
-                    this.actorsDate[newActorId][rand.Key] = UnityEngine.Random.Range(DateInt(range[0]), DateInt(range[1]) + 1).ToString();
+                    this.actorsDate[newActorId][rand.Key] = UnityEngine.Random.Range(int.Parse(range[0]), int.Parse(range[1]) + 1).ToString();
                 }
             }
             this.SetActorEquipGongFa(newActorId, false, false);
@@ -629,7 +618,7 @@ public partial class DateFile
             int key = abilityKeys[i];
             if (key < 2001)
             {
-                this.actorsDate[newActorId][key] = (DateInt(this.actorsDate[newActorId][key]) * (100 + xxLevel * 25) / 100).ToString();
+                this.actorsDate[newActorId][key] = (int.Parse(this.actorsDate[newActorId][key]) * (100 + xxLevel * 25) / 100).ToString();
             }
         }
         return newActorId;
@@ -641,7 +630,7 @@ public partial class DateFile
         int toPlaceId = placeId;
         if (toPlaceId < 0)
         {
-            int size = this.TableInt(this.partWorldMapDate, partId, 98, 1);
+            int size = int.Parse(this.partWorldMapDate[partId][98]);
             int count = Mathf.Max(size * size, 1);
             toPlaceId = UnityEngine.Random.Range(0, count);
             if (c && count > 1 && partId == this.mianPartId)
@@ -765,7 +754,7 @@ public partial class DateFile
             {
                 continue;
             }
-            if (!getDieActor && DateInt(this.GetActorDate(socialId, 26, false)) > 0)
+            if (!getDieActor && int.Parse(this.GetActorDate(socialId, 26, false)) > 0)
             {
                 continue;
             }
@@ -781,7 +770,7 @@ public partial class DateFile
         {
             return;
         }
-        int favor = Mathf.Max(DateInt(this.GetActorDate(actorId, 3, false)), 0);
+        int favor = Mathf.Max(int.Parse(this.GetActorDate(actorId, 3, false)), 0);
         this.actorsDate[actorId][3] = Mathf.Clamp(favor + value, 0, ConstValue.maxFavor * 2).ToString();
         if (updateActor && ActorMenu.instance != null && ActorMenu.instance.actorMenu != null && ActorMenu.instance.actorMenu.activeInHierarchy)
         {
@@ -803,7 +792,7 @@ public partial class DateFile
         }
         else
         {
-            favor = DateInt(this.GetActorDate(actorId, 3, false));
+            favor = int.Parse(this.GetActorDate(actorId, 3, false));
         }
         if (favor == -1)
         {
@@ -842,7 +831,7 @@ public partial class DateFile
                     continue;
                 }
             }
-            else if (!getPrisoner && DateInt(this.GetActorDate(actorId, 27, false)) != 0)
+            else if (!getPrisoner && int.Parse(this.GetActorDate(actorId, 27, false)) != 0)
             {
                 continue;
             }
@@ -869,7 +858,7 @@ public partial class DateFile
         if (this.actorsDate.ContainsKey(actorId))
         {
             this.actorsDate[actorId].Remove(27);
-            if (DateInt(this.GetActorDate(actorId, 19, false)) != toGangId)
+            if (int.Parse(this.GetActorDate(actorId, 19, false)) != toGangId)
             {
                 this.actorsDate[actorId][19] = toGangId.ToString();
                 this.actorsDate[actorId][20] = "9";
@@ -881,8 +870,8 @@ public partial class DateFile
     public int GetMaxFamilySize()
     {
         int mianActorId = this.MianActorID();
-        int gangValueId = this.GetGangValueId(DateInt(this.GetActorDate(mianActorId, 19, false)), DateInt(this.GetActorDate(mianActorId, 20, false)));
-        return this.TableInt(this.presetGangGroupDateValue, gangValueId, 714, 0);
+        int gangValueId = this.GetGangValueId(int.Parse(this.GetActorDate(mianActorId, 19, false)), int.Parse(this.GetActorDate(mianActorId, 20, false)));
+        return int.Parse(this.presetGangGroupDateValue[gangValueId][714]);
     }
 
     // 为人物造一位恋人(306)
@@ -910,7 +899,7 @@ public partial class DateFile
         for (int i = 0; i < count; i++)
         {
             int childGender = (UnityEngine.Random.Range(0, 100) < 50) ? 1 : 2;
-            int childId = this.MakeGangActor(baseActorId + childGender - 1, gangId, childLevel, UnityEngine.Random.Range(0, maxAge + 1), partId, placeId, 0, 0, DateInt(this.GetActorDate(fatherId, 29, false)), "", -1, null, null, -1, fatherId, motherId);
+            int childId = this.MakeGangActor(baseActorId + childGender - 1, gangId, childLevel, UnityEngine.Random.Range(0, maxAge + 1), partId, placeId, 0, 0, int.Parse(this.GetActorDate(fatherId, 29, false)), "", -1, null, null, -1, fatherId, motherId);
             this.AddActorChildrenSocial(fatherId, motherId, childId, socialTyp);
         }
     }
@@ -924,15 +913,15 @@ public partial class DateFile
         {
             sideId = motherId;
         }
-        int gangId = DateInt(this.GetActorDate(sideId, 19, false));
-        int sideLevel = DateInt(this.GetActorDate(sideId, 20, false));
-        int childLevel = this.TableInt(this.presetGangGroupDateValue, this.GetGangValueId(gangId, sideLevel), 803, 0);
+        int gangId = int.Parse(this.GetActorDate(sideId, 19, false));
+        int sideLevel = int.Parse(this.GetActorDate(sideId, 20, false));
+        int childLevel = int.Parse(this.presetGangGroupDateValue[this.GetGangValueId(gangId, sideLevel)][803]);
         if (childLevel == 0)
         {
             childLevel = (gangId != 0) ? 9 : 0;
         }
-        int sidePreset = DateInt(this.GetActorDate(sideId, 997, false));
-        int baseActorId = sidePreset - (Mathf.Max(DateInt(this.GetActorDate(sideId, 14, false)), 1) - 1);
+        int sidePreset = int.Parse(this.GetActorDate(sideId, 997, false));
+        int baseActorId = sidePreset - (Mathf.Max(int.Parse(this.GetActorDate(sideId, 14, false)), 1) - 1);
         List<int> place = this.GetActorAtPlace(sideId);
         int partId = (place != null && place.Count > 0) ? place[0] : this.mianPartId;
         int placeId = (place != null && place.Count > 1) ? place[1] : this.mianPlaceId;
@@ -940,7 +929,7 @@ public partial class DateFile
         for (int i = 0; i < count; i++)
         {
             int childGender = (UnityEngine.Random.Range(0, 100) < 50) ? 1 : 2;
-            int childId = this.MakeGangActor(baseActorId + childGender - 1, gangId, childLevel, 0, partId, placeId, 0, 0, DateInt(this.GetActorDate(sideId, 29, false)), "", -1, null, null, -1, fatherId, motherId);
+            int childId = this.MakeGangActor(baseActorId + childGender - 1, gangId, childLevel, 0, partId, placeId, 0, 0, int.Parse(this.GetActorDate(sideId, 29, false)), "", -1, null, null, -1, fatherId, motherId);
             this.AddActorChildrenSocial((isCheeting && !isObvious) ? 0 : fatherId, motherId, childId, 303);
             List<int> souls = new List<int>();
             foreach (KeyValuePair<int, Dictionary<int, string>> actor in this.actorsDate)
@@ -966,16 +955,16 @@ public partial class DateFile
     // 辈分(人物 1)：Generation_Date 中起始年龄(第1列)不超过其年龄的最高一行
     public void ChangeActorGeneration(int actorId)
     {
-        if (!this.actorsDate.ContainsKey(actorId) || this.generationDate == null)
+        if (!this.actorsDate.ContainsKey(actorId))
         {
             return;
         }
-        int age = DateInt(this.GetActorDate(actorId, 11, false));
+        int age = int.Parse(this.GetActorDate(actorId, 11, false));
         int generation = -1;
         int bestAge = -1;
         foreach (KeyValuePair<int, Dictionary<int, string>> row in this.generationDate)
         {
-            int minAge = row.Value.ContainsKey(1) ? DateInt(row.Value[1]) : 0;
+            int minAge = int.Parse(row.Value[1]);
             if (minAge <= age && minAge >= bestAge)
             {
                 bestAge = minAge;
@@ -996,15 +985,12 @@ public partial class DateFile
             return;
         }
         List<int> itemTyps = new List<int>();
-        if (this.presetitemDate != null)
+        foreach (Dictionary<int, string> item in this.presetitemDate.Values)
         {
-            foreach (Dictionary<int, string> item in this.presetitemDate.Values)
+            int typ = int.Parse(item[5]);
+            if (typ > 0 && !itemTyps.Contains(typ))
             {
-                int typ = item.ContainsKey(5) ? DateInt(item[5]) : 0;
-                if (typ > 0 && !itemTyps.Contains(typ))
-                {
-                    itemTyps.Add(typ);
-                }
+                itemTyps.Add(typ);
             }
         }
         if (itemTyps.Count > 0)
@@ -1054,7 +1040,7 @@ public partial class DateFile
         List<int> features = new List<int>();
         foreach (string feature in this.GetActorDate(actorId, 101, false).Split('|'))
         {
-            int featureId = DateInt(feature);
+            int featureId = int.Parse(feature);
             if (featureId > 0 && !features.Contains(featureId))
             {
                 features.Add(featureId);
@@ -1078,12 +1064,12 @@ public partial class DateFile
                 newFeatures.Add(features[i]);
             }
         }
-        if (randFeature && this.actorFeaturesDate != null)
+        if (randFeature)
         {
             List<int> pool = new List<int>();
             foreach (KeyValuePair<int, Dictionary<int, string>> feature in this.actorFeaturesDate)
             {
-                int weight = feature.Value.ContainsKey(4) ? DateInt(feature.Value[4]) : 0;
+                int weight = int.Parse(feature.Value[4]);
                 for (int i = 0; i < weight; i++)
                 {
                     pool.Add(feature.Key);
@@ -1109,7 +1095,7 @@ public partial class DateFile
         int fame = 0;
         foreach (int[] entry in this.GetFameList(actorId))
         {
-            fame += this.TableInt(this.actorFameDate, entry[0], 1, 0) * entry[1];
+            fame += int.Parse(this.actorFameDate[entry[0]][1]) * entry[1];
         }
         return Mathf.Clamp(fame, -100, 100);
     }
@@ -1123,7 +1109,7 @@ public partial class DateFile
         }
         if (time == -1)
         {
-            time = this.TableInt(this.actorFameDate, fameId, 2, 0);
+            time = int.Parse(this.actorFameDate[fameId][2]);
         }
         List<int[]> fames = this.GetFameList(actorId);
         int[] same = fames.Find(entry => entry[0] == fameId);
@@ -1169,15 +1155,12 @@ public partial class DateFile
     // 立场：人物 16 的数值落在 Goodness_Date 第98~99列(下限~上限)的一行
     public int GetActorGoodness(int actorId)
     {
-        int value = DateInt(this.GetActorDate(actorId, 16, false));
-        if (this.goodnessDate != null)
+        int value = int.Parse(this.GetActorDate(actorId, 16, false));
+        foreach (KeyValuePair<int, Dictionary<int, string>> row in this.goodnessDate)
         {
-            foreach (KeyValuePair<int, Dictionary<int, string>> row in this.goodnessDate)
+            if (value >= int.Parse(row.Value[98]) && value <= int.Parse(row.Value[99]))
             {
-                if (row.Value.ContainsKey(98) && row.Value.ContainsKey(99) && value >= DateInt(row.Value[98]) && value <= DateInt(row.Value[99]))
-                {
-                    return row.Key;
-                }
+                return row.Key;
             }
         }
         return 0;
@@ -1188,13 +1171,13 @@ public partial class DateFile
     {
         if (this.actorsDate.ContainsKey(actorId))
         {
-            this.actorsDate[actorId][4] = Mathf.Clamp(DateInt(this.GetActorDate(actorId, 4, false)) + value, 0, max).ToString();
+            this.actorsDate[actorId][4] = Mathf.Clamp(int.Parse(this.GetActorDate(actorId, 4, false)) + value, 0, max).ToString();
         }
     }
 
     public int GetActorMoodLevel(int actorId)
     {
-        int mood = DateInt(this.GetActorDate(actorId, 4, false));
+        int mood = int.Parse(this.GetActorDate(actorId, 4, false));
         if (mood <= 0) return 0;
         if (mood <= 20) return 1;
         if (mood <= 40) return 2;
@@ -1207,7 +1190,7 @@ public partial class DateFile
     // 内息紊乱(人物 39)，0~8000
     public int GetActorMianQi(int actorId)
     {
-        return Mathf.Clamp(DateInt(this.GetActorDate(actorId, 39, false)), 0, ConstValue.maxMianQi);
+        return Mathf.Clamp(int.Parse(this.GetActorDate(actorId, 39, false)), 0, ConstValue.maxMianQi);
     }
 
     // 五种内力：所学功法按内力类型(功法第4列)累计 第9列 × 修习%
@@ -1218,10 +1201,10 @@ public partial class DateFile
         {
             foreach (int gongFaId in this.actorGongFas[actorId].Keys)
             {
-                int typ = this.TableInt(this.gongFaDate, gongFaId, 4, -1);
+                int typ = int.Parse(this.gongFaDate[gongFaId][4]);
                 if (typ >= 0 && typ < qi.Length)
                 {
-                    qi[typ] += this.TableInt(this.gongFaDate, gongFaId, 9, 0) * this.GetGongFaLevel(actorId, gongFaId)[0] / 100;
+                    qi[typ] += int.Parse(this.gongFaDate[gongFaId][9]) * this.GetGongFaLevel(actorId, gongFaId)[0] / 100;
                 }
             }
         }
@@ -1262,15 +1245,15 @@ public partial class DateFile
             }
             if (this.gangDate[gangId].ContainsKey(999))
             {
-                int presetId = DateInt(this.gangDate[gangId][999]);
-                if (this.presetGangDate != null && this.presetGangDate.ContainsKey(presetId) && this.presetGangDate[presetId].ContainsKey(key))
+                int presetId = int.Parse(this.gangDate[gangId][999]);
+                if (this.presetGangDate.ContainsKey(presetId) && this.presetGangDate[presetId].ContainsKey(key))
                 {
                     return this.presetGangDate[presetId][key];
                 }
                 return (key == 999) ? presetId.ToString() : "0";
             }
         }
-        if (this.presetGangDate != null && this.presetGangDate.ContainsKey(gangId) && this.presetGangDate[gangId].ContainsKey(key))
+        if (this.presetGangDate.ContainsKey(gangId) && this.presetGangDate[gangId].ContainsKey(key))
         {
             return this.presetGangDate[gangId][key];
         }
@@ -1284,7 +1267,7 @@ public partial class DateFile
         foreach (KeyValuePair<int, Dictionary<int, string>> actor in this.actorsDate)
         {
             int actorId = actor.Key;
-            if (actorId > 0 && DateInt(this.GetActorDate(actorId, 19, false)) == gangId && DateInt(this.GetActorDate(actorId, 20, false)) == level && DateInt(this.GetActorDate(actorId, 26, false)) == 0)
+            if (actorId > 0 && int.Parse(this.GetActorDate(actorId, 19, false)) == gangId && int.Parse(this.GetActorDate(actorId, 20, false)) == level && int.Parse(this.GetActorDate(actorId, 26, false)) == 0)
             {
                 result.Add(actorId);
             }
@@ -1299,14 +1282,14 @@ public partial class DateFile
         {
             return 0;
         }
-        int groupId = DateInt(this.GetGangDate(gangId, 110));
-        return this.TableInt(this.presetGangGroupDate, groupId, Mathf.Abs(level), 0);
+        int groupId = int.Parse(this.GetGangDate(gangId, 110));
+        return int.Parse(this.presetGangGroupDate[groupId][Mathf.Abs(level)]);
     }
 
     // 门派所在地区的势力值
     public int GetGangPartValue(int gangId)
     {
-        return this.GetBasePartValue(DateInt(this.GetGangDate(gangId, 11)), DateInt(this.GetGangDate(gangId, 3)));
+        return this.GetBasePartValue(int.Parse(this.GetGangDate(gangId, 11)), int.Parse(this.GetGangDate(gangId, 3)));
     }
 
     // 增加地区的势力值：baseWorldDate[世界][地区][3]，0~1000
@@ -1355,9 +1338,9 @@ public partial class DateFile
             {
                 return value;
             }
-            presetId = item.ContainsKey(999) ? DateInt(item[999]) : itemId;
+            presetId = int.Parse(item[999]);
         }
-        if (this.presetitemDate != null && this.presetitemDate.TryGetValue(presetId, out Dictionary<int, string> preset) && preset.TryGetValue(key, out string presetValue))
+        if (this.presetitemDate.TryGetValue(presetId, out Dictionary<int, string> preset) && preset.TryGetValue(key, out string presetValue))
         {
             return presetValue;
         }
@@ -1388,7 +1371,7 @@ public partial class DateFile
             }
             item[33] = string.Join("|", page);
         }
-        int maxHp = DateInt(this.GetItemDate(baseItemId, 902));
+        int maxHp = int.Parse(this.GetItemDate(baseItemId, 902));
         if (maxHp > 0)
         {
             maxHp += maxHp * UnityEngine.Random.Range(0, Mathf.Max(hpRate, 0) + 1) / 100;
@@ -1467,14 +1450,14 @@ public partial class DateFile
         {
             return;
         }
-        int maxHp = Mathf.Max(DateInt(this.GetItemDate(itemId, 902)) + maxValue, 0);
-        int hp = DateInt(this.GetItemDate(itemId, 901));
+        int maxHp = Mathf.Max(int.Parse(this.GetItemDate(itemId, 902)) + maxValue, 0);
+        int hp = int.Parse(this.GetItemDate(itemId, 901));
         int newHp = Mathf.Clamp(hp + value, 0, maxHp);
         this.itemsDate[itemId][902] = maxHp.ToString();
         this.itemsDate[itemId][901] = newHp.ToString();
         if (showMassage && hp > 0 && newHp <= 0 && actorId == this.MianActorID() && TipsWindow.instance != null)
         {
-            TipsWindow.instance.SetTips(1, new string[] { this.SetColoer(20001 + DateInt(this.GetItemDate(itemId, 8)), this.GetItemDate(itemId, 0, false), false) }, 300, -755f, -380f, 400, 100);
+            TipsWindow.instance.SetTips(1, new string[] { this.SetColoer(20001 + int.Parse(this.GetItemDate(itemId, 8)), this.GetItemDate(itemId, 0, false), false) }, 300, -755f, -380f, 400, 100);
         }
     }
 
@@ -1487,7 +1470,7 @@ public partial class DateFile
         }
         if (add)
         {
-            this.itemsDate[itemId][key] = (DateInt(this.GetItemDate(itemId, key)) + value).ToString();
+            this.itemsDate[itemId][key] = (int.Parse(this.GetItemDate(itemId, key)) + value).ToString();
             if (!this.itemsChangeDate.ContainsKey(itemId))
             {
                 this.itemsChangeDate.Add(itemId, new Dictionary<int, int>());
@@ -1520,7 +1503,7 @@ public partial class DateFile
         }
         int held = this.GetItemNumber(fromActorId, itemId);
         // an item the actor wears (a beaten enemy's gear taken as booty) is held once
-        for (int slot = 301; held == 0 && slot <= 312; slot++) held = (DateInt(this.GetActorDate(fromActorId, slot, false)) == itemId) ? 1 : 0;
+        for (int slot = 301; held == 0 && slot <= 312; slot++) held = (int.Parse(this.GetActorDate(fromActorId, slot, false)) == itemId) ? 1 : 0;
         int moveNumber = Mathf.Min(number, held);
         if (moveNumber <= 0)
         {
@@ -1535,7 +1518,7 @@ public partial class DateFile
     {
         for (int i = 0; i < 6; i++)
         {
-            int poison = DateInt(this.GetItemDate(itemId, 71 + i));
+            int poison = int.Parse(this.GetItemDate(itemId, 71 + i));
             if (poison > 0 && ActorMenu.instance != null && this.actorsDate.ContainsKey(actorId))
             {
                 ActorMenu.instance.ChangePoison(actorId, i, poison);
@@ -1566,15 +1549,15 @@ public partial class DateFile
         {
             for (int i = 0; i < keys.Count; i++)
             {
-                int va = DateInt(this.GetItemDate(a, keys[i]));
-                int vb = DateInt(this.GetItemDate(b, keys[i]));
+                int va = int.Parse(this.GetItemDate(a, keys[i]));
+                int vb = int.Parse(this.GetItemDate(b, keys[i]));
                 if (va != vb)
                 {
                     return (keys[i] == 8) ? vb.CompareTo(va) : va.CompareTo(vb);
                 }
             }
-            int pa = DateInt(this.GetItemDate(a, 999));
-            int pb = DateInt(this.GetItemDate(b, 999));
+            int pa = int.Parse(this.GetItemDate(a, 999));
+            int pb = int.Parse(this.GetItemDate(b, 999));
             return (pa != pb) ? pa.CompareTo(pb) : a.CompareTo(b);
         });
         return result;
@@ -1594,7 +1577,7 @@ public partial class DateFile
             {
                 if (actor.ContainsKey(slot))
                 {
-                    items.Remove(DateInt(actor[slot]));
+                    items.Remove(int.Parse(actor[slot]));
                 }
             }
         }
@@ -1621,7 +1604,7 @@ public partial class DateFile
             {
                 for (int i = 0; i < 2; i++)
                 {
-                    int cure = Mathf.Abs(DateInt(this.GetItemDate(itemId, 11 + i)));
+                    int cure = Mathf.Abs(int.Parse(this.GetItemDate(itemId, 11 + i)));
                     if (cure > 0 && injuryId > 0 && this.actorInjuryDate.ContainsKey(toActorId) && this.actorInjuryDate[toActorId].ContainsKey(injuryId))
                     {
                         if (this.actorInjuryDate[toActorId][injuryId] > cure * 3)
@@ -1633,20 +1616,20 @@ public partial class DateFile
                 }
                 if (ActorMenu.instance != null)
                 {
-                    int health = DateInt(this.GetItemDate(itemId, 13));
+                    int health = int.Parse(this.GetItemDate(itemId, 13));
                     if (health != 0)
                     {
                         ActorMenu.instance.ChangeHealth(toActorId, health);
                     }
-                    int mianQi = DateInt(this.GetItemDate(itemId, 39));
+                    int mianQi = int.Parse(this.GetItemDate(itemId, 39));
                     if (mianQi != 0)
                     {
                         ActorMenu.instance.ChangeMianQi(toActorId, mianQi * 10, 5);
                     }
                     for (int i = 0; i < 6; i++)
                     {
-                        int poison = DateInt(this.GetItemDate(itemId, 71 + i));
-                        int antidote = Mathf.Min(DateInt(this.GetItemDate(itemId, 61 + i)), 0);
+                        int poison = int.Parse(this.GetItemDate(itemId, 71 + i));
+                        int antidote = Mathf.Min(int.Parse(this.GetItemDate(itemId, 61 + i)), 0);
                         if (poison + antidote != 0)
                         {
                             ActorMenu.instance.ChangePoison(toActorId, i, (poison + antidote) * 10);
@@ -1655,7 +1638,7 @@ public partial class DateFile
                 }
                 if (isSelf)
                 {
-                    int mood = DateInt(this.GetItemDate(itemId, 103));
+                    int mood = int.Parse(this.GetItemDate(itemId, 103));
                     if (mood != 0)
                     {
                         this.SetActorMood(toActorId, mood, 100, false);
@@ -1664,7 +1647,7 @@ public partial class DateFile
             }
             if (loseItem)
             {
-                if (DateInt(this.GetItemDate(itemId, 6)) != 0 || DateInt(this.GetItemDate(itemId, 901)) <= 1)
+                if (int.Parse(this.GetItemDate(itemId, 6)) != 0 || int.Parse(this.GetItemDate(itemId, 901)) <= 1)
                 {
                     this.LoseItem(actorId, itemId, 1, false, true);
                 }
@@ -1692,10 +1675,10 @@ public partial class DateFile
         int weight = 0;
         for (int slot = 301; slot <= 312; slot++)
         {
-            int itemId = DateInt(this.GetActorDate(actorId, slot, false));
+            int itemId = int.Parse(this.GetActorDate(actorId, slot, false));
             if (itemId != 0)
             {
-                weight += DateInt(this.GetItemDate(itemId, 501));
+                weight += int.Parse(this.GetItemDate(itemId, 501));
             }
         }
         return weight;
@@ -1714,7 +1697,7 @@ public partial class DateFile
         {
             return;
         }
-        int oldItemId = DateInt(this.GetActorDate(actorId, slot, false));
+        int oldItemId = int.Parse(this.GetActorDate(actorId, slot, false));
         if (oldItemId == itemId)
         {
             return;
@@ -1735,13 +1718,13 @@ public partial class DateFile
     public int GetWeaponUsePower(int actorId, int weaponId)
     {
         int power = 100;
-        int needKey = DateInt(this.GetItemDate(weaponId, 510));
-        int needValue = DateInt(this.GetItemDate(weaponId, 511));
+        int needKey = int.Parse(this.GetItemDate(weaponId, 510));
+        int needValue = int.Parse(this.GetItemDate(weaponId, 511));
         if (needKey > 0 && needValue > 0)
         {
-            power = Mathf.Clamp(DateInt(this.GetActorDate(actorId, needKey, true)) * 100 / needValue, 25, 100);
+            power = Mathf.Clamp(int.Parse(this.GetActorDate(actorId, needKey, true)) * 100 / needValue, 25, 100);
         }
-        if (this.itemsDate.ContainsKey(weaponId) && DateInt(this.GetItemDate(weaponId, 901)) <= 0)
+        if (this.itemsDate.ContainsKey(weaponId) && int.Parse(this.GetItemDate(weaponId, 901)) <= 0)
         {
             power /= 2;
         }
@@ -1751,40 +1734,30 @@ public partial class DateFile
     // 鞋履的踢击加成(物品第602列)
     public int GetFootDamage(int itemId)
     {
-        return DateInt(this.GetItemDate(itemId, 602));
+        return int.Parse(this.GetItemDate(itemId, 602));
     }
 
     // 随机蛐蛐：颜色按等级选第3列的档次(1~6)、以第6列为权重；另配一个部位(第4列为1)
     public int MakRandQuqu(int level)
     {
-        int baseItemId = 0;
-        if (this.cricketPlaceDate != null)
-        {
-            List<int> places = new List<int>(this.cricketPlaceDate.Keys);
-            if (places.Count > 0)
-            {
-                baseItemId = this.TableInt(this.cricketPlaceDate, places[UnityEngine.Random.Range(0, places.Count)], 102, 0);
-            }
-        }
+        List<int> places = new List<int>(this.cricketPlaceDate.Keys);
+        int baseItemId = int.Parse(this.cricketPlaceDate[places[UnityEngine.Random.Range(0, places.Count)]][102]);
         int itemId = this.MakeNewItem(baseItemId, 0, 0, 50, 20);
         int tier = Mathf.Clamp(1 + level / 4, 1, 6);
         List<int> colors = new List<int>();
         List<int> parts = new List<int>();
-        if (this.cricketDate != null)
+        foreach (KeyValuePair<int, Dictionary<int, string>> row in this.cricketDate)
         {
-            foreach (KeyValuePair<int, Dictionary<int, string>> row in this.cricketDate)
+            int weight = int.Parse(row.Value[6]);
+            for (int i = 0; i < weight; i++)
             {
-                int weight = row.Value.ContainsKey(6) ? DateInt(row.Value[6]) : 0;
-                for (int i = 0; i < weight; i++)
+                if (row.Value[4] == "1")
                 {
-                    if (row.Value.ContainsKey(4) && row.Value[4] == "1")
-                    {
-                        parts.Add(row.Key);
-                    }
-                    else if (row.Value.ContainsKey(3) && DateInt(row.Value[3]) == tier)
-                    {
-                        colors.Add(row.Key);
-                    }
+                    parts.Add(row.Key);
+                }
+                else if (int.Parse(row.Value[3]) == tier)
+                {
+                    colors.Add(row.Key);
                 }
             }
         }
@@ -1805,23 +1778,18 @@ public partial class DateFile
     // 蛐蛐威望：品级 × 10，死去的蛐蛐为 0
     public int GetQuquPrestige(int itemId)
     {
-        if (DateInt(this.GetItemDate(itemId, 901)) <= 0)
+        if (int.Parse(this.GetItemDate(itemId, 901)) <= 0)
         {
             return 0;
         }
-        return DateInt(this.GetItemDate(itemId, 8)) * 10;
+        return int.Parse(this.GetItemDate(itemId, 8)) * 10;
     }
 
     public Sprite GetCricketImage(int itemId)
     {
-        int colorId = DateInt(this.GetItemDate(itemId, 2002));
-        int image = this.TableInt(this.cricketDate, colorId, 96, 0);
-        if (GetSprites.instance == null || GetSprites.instance.cricketImage == null || !GetSprites.instance.cricketImage.ContainsKey(36))
-        {
-            return null;
-        }
-        Sprite[] sprites = GetSprites.instance.cricketImage[36];
-        return (image >= 0 && image < sprites.Length) ? sprites[image] : null;
+        int colorId = int.Parse(this.GetItemDate(itemId, 2002));
+        int image = int.Parse(this.cricketDate[colorId][96]);
+        return GetSprites.instance.cricketImage[36][image];
     }
 
     // 功法与技艺
@@ -1848,9 +1816,8 @@ public partial class DateFile
         {
             gongFas.AddRange(this.actorGongFas[actorId].Keys);
         }
-        gongFas.RemoveAll(id => this.gongFaDate == null || !this.gongFaDate.ContainsKey(id));
         gongFas.Sort((x, y) => this.GongFaEquipScore(actorId, y).CompareTo(this.GongFaEquipScore(actorId, x)));
-        int qiGongFaId = gongFas.Find(id => this.TableInt(this.gongFaDate, id, 6, -1) == 0);
+        int qiGongFaId = gongFas.Find(id => int.Parse(this.gongFaDate[id][6]) == 0);
         equip[0][0] = qiGongFaId;
         int qiLevel = (qiGongFaId > 0) ? this.GetGongFaLevel(actorId, qiGongFaId)[0] : 0;
         List<int> used = new List<int> { qiGongFaId };
@@ -1858,7 +1825,7 @@ public partial class DateFile
         {
             if (qiLevel >= 70 + i * 10)
             {
-                int other = gongFas.Find(id => !used.Contains(id) && this.TableInt(this.gongFaDate, id, 6, -1) == 0);
+                int other = gongFas.Find(id => !used.Contains(id) && int.Parse(this.gongFaDate[id][6]) == 0);
                 if (other > 0)
                 {
                     equip[0][i] = other;
@@ -1868,7 +1835,7 @@ public partial class DateFile
         }
         for (int typ = 1; typ <= 4; typ++)
         {
-            int slots = Mathf.Min(this.TableInt(this.gongFaDate, qiGongFaId, 920 + typ, 0), 9);
+            int slots = Mathf.Min(int.Parse(this.gongFaDate[qiGongFaId][920 + typ]), 9);
             int open = 0;
             while (open < slots && qiLevel >= (open + 2) * 10)
             {
@@ -1878,8 +1845,8 @@ public partial class DateFile
             for (int i = 0; i < gongFas.Count && index < open; i++)
             {
                 int gongFaId = gongFas[i];
-                int size = Mathf.Max(this.TableInt(this.gongFaDate, gongFaId, 7, 1), 1);
-                if (this.TableInt(this.gongFaDate, gongFaId, 6, -1) == typ && index + size <= open)
+                int size = Mathf.Max(int.Parse(this.gongFaDate[gongFaId][7]), 1);
+                if (int.Parse(this.gongFaDate[gongFaId][6]) == typ && index + size <= open)
                 {
                     equip[typ][index] = gongFaId;
                     index += size;
@@ -2027,13 +1994,13 @@ public partial class DateFile
     // 功法的基础分：品级(功法第2列) × 修习% / 10
     public int GetGongFaBaseScore(int actorId, int gongFaId)
     {
-        return this.TableInt(this.gongFaDate, gongFaId, 2, 0) * this.GetGongFaLevel(actorId, gongFaId)[0] / 10;
+        return int.Parse(this.gongFaDate[gongFaId][2]) * this.GetGongFaLevel(actorId, gongFaId)[0] / 10;
     }
 
     // 施展所需内力%(功法第15列)，每读一篇少 5%
     public int GetGongFaUseNeed(int actorId, int gongFaId)
     {
-        int need = this.TableInt(this.gongFaDate, gongFaId, 15, 0);
+        int need = int.Parse(this.gongFaDate[gongFaId][15]);
         need -= need * this.GetGongFaFLevel(actorId, gongFaId, false) / 20;
         return Mathf.Clamp(need, 0, 100);
     }
@@ -2041,12 +2008,12 @@ public partial class DateFile
     // 功法发挥%：人物该类资质(601+功法第1列，或给定的 value>=0)对需求(功法第5列)之比，25~100
     public int GetGongFaUsePower(int actorId, int gongFaId, int value)
     {
-        int need = this.TableInt(this.gongFaDate, gongFaId, 5, 0);
+        int need = int.Parse(this.gongFaDate[gongFaId][5]);
         if (need <= 0)
         {
             return 100;
         }
-        int have = (value >= 0) ? value : this.GetActorValue(actorId, 601 + this.TableInt(this.gongFaDate, gongFaId, 1, 0), true);
+        int have = (value >= 0) ? value : this.GetActorValue(actorId, 601 + int.Parse(this.gongFaDate[gongFaId][1]), true);
         return Mathf.Clamp(have * 100 / need, 25, 100);
     }
 
@@ -2054,12 +2021,12 @@ public partial class DateFile
     public int[] GetGongFaFPowerDateArr(int gongFaFPowerId, int key)
     {
         int[] result = new int[2];
-        if (this.gongFaFPowerDate != null && this.gongFaFPowerDate.ContainsKey(gongFaFPowerId) && this.gongFaFPowerDate[gongFaFPowerId].ContainsKey(key))
+        if (this.gongFaFPowerDate.ContainsKey(gongFaFPowerId))
         {
             string[] values = this.gongFaFPowerDate[gongFaFPowerId][key].Split('&');
             for (int i = 0; i < values.Length && i < result.Length; i++)
             {
-                result[i] = DateInt(values[i]);
+                result[i] = int.Parse(values[i]);
             }
         }
         return result;
@@ -2068,7 +2035,7 @@ public partial class DateFile
     // 四项真气(人物 902~905)
     public int GetMaxGongFaSp(int actorId, int index, bool abate)
     {
-        return Mathf.Max(DateInt(this.GetActorDate(actorId, 902 + index, abate)), 0);
+        return Mathf.Max(int.Parse(this.GetActorDate(actorId, 902 + index, abate)), 0);
     }
 
     public int GetSkillLevel(int skillId)
@@ -2094,10 +2061,10 @@ public partial class DateFile
         {
             foreach (int gongFaId in this.actorGongFas[actorId].Keys)
             {
-                if (this.TableInt(this.gongFaDate, gongFaId, 1, -1) == typ)
+                if (int.Parse(this.gongFaDate[gongFaId][1]) == typ)
                 {
                     number++;
-                    level += this.TableInt(this.gongFaDate, gongFaId, 2, 0) * (this.GetGongFaLevel(actorId, gongFaId)[0] + this.GetGongFaFLevel(actorId, gongFaId, false) * 10) / 100;
+                    level += int.Parse(this.gongFaDate[gongFaId][2]) * (this.GetGongFaLevel(actorId, gongFaId)[0] + this.GetGongFaFLevel(actorId, gongFaId, false) * 10) / 100;
                 }
             }
         }
@@ -2111,10 +2078,10 @@ public partial class DateFile
         int number = 0;
         foreach (int skillId in this.actorSkills.Keys)
         {
-            if (this.TableInt(this.skillDate, skillId, 3, -1) == typ)
+            if (int.Parse(this.skillDate[skillId][3]) == typ)
             {
                 number++;
-                level += this.TableInt(this.skillDate, skillId, 2, 0) * (this.GetSkillLevel(skillId) + this.GetSkillFLevel(skillId) * 10) / 100;
+                level += int.Parse(this.skillDate[skillId][2]) * (this.GetSkillLevel(skillId) + this.GetSkillFLevel(skillId) * 10) / 100;
             }
         }
         return getNumber ? number : level;
@@ -2123,13 +2090,13 @@ public partial class DateFile
     // 战斗中读功法书一页的进度：power / 书的品级
     public int GetGongFaBookAddValue(int bookId, int gongFaId, int power, int pageIndex)
     {
-        return Mathf.Max(power / Mathf.Max(DateInt(this.GetItemDate(bookId, 8)), 1), 0);
+        return Mathf.Max(power / Mathf.Max(int.Parse(this.GetItemDate(bookId, 8)), 1), 0);
     }
 
     // 较艺中读技艺书一页的进度：value / 书的品级
     public int GetSkillBookAddValue(int bookId, int value)
     {
-        return Mathf.Max(value / Mathf.Max(DateInt(this.GetItemDate(bookId, 8)), 1), 0);
+        return Mathf.Max(value / Mathf.Max(int.Parse(this.GetItemDate(bookId, 8)), 1), 0);
     }
 
     // 书的各页(物品第33列 "1|0|…"，1 为真页)
@@ -2139,7 +2106,7 @@ public partial class DateFile
         string[] values = this.GetItemDate(bookId, 33).Split('|');
         for (int i = 0; i < values.Length && i < pages.Length; i++)
         {
-            pages[i] = DateInt(values[i]);
+            pages[i] = int.Parse(values[i]);
         }
         return pages;
     }
@@ -2156,14 +2123,14 @@ public partial class DateFile
         int favor = this.GetActorFavor(false, mianActorId, actorId, false, true);
         foreach (int bookId in this.actorBookDate[actorId])
         {
-            if (needFavor && DateInt(this.GetItemDate(bookId, 101)) > favor)
+            if (needFavor && int.Parse(this.GetItemDate(bookId, 101)) > favor)
             {
                 continue;
             }
             if (needGongFa)
             {
-                int gongFaId = DateInt(this.GetItemDate(bookId, 32));
-                bool known = (DateInt(this.GetItemDate(bookId, 31)) == 17) ? (this.actorGongFas.ContainsKey(mianActorId) && this.actorGongFas[mianActorId].ContainsKey(gongFaId)) : this.actorSkills.ContainsKey(gongFaId);
+                int gongFaId = int.Parse(this.GetItemDate(bookId, 32));
+                bool known = (int.Parse(this.GetItemDate(bookId, 31)) == 17) ? (this.actorGongFas.ContainsKey(mianActorId) && this.actorGongFas[mianActorId].ContainsKey(gongFaId)) : this.actorSkills.ContainsKey(gongFaId);
                 if (!known)
                 {
                     continue;
@@ -2253,19 +2220,15 @@ public partial class DateFile
         List<int> bodyParts = new List<int>();
         for (int i = 0; i < 9; i++)
         {
-            if (i < 3 || i > 6 || DateInt(this.GetActorDate(actorId, 31 + i, false)) == 1)
+            if (i < 3 || i > 6 || int.Parse(this.GetActorDate(actorId, 31 + i, false)) == 1)
             {
                 bodyParts.Add(i);
             }
         }
         int bodyPart = bodyParts[UnityEngine.Random.Range(0, bodyParts.Count)];
         int injuryLevel = (UnityEngine.Random.Range(0, 100) < 10) ? (typ + 3) : ((UnityEngine.Random.Range(0, 100) < 20) ? (typ + 2) : (typ + 1));
-        if (this.bodyInjuryDate == null || !this.bodyInjuryDate.ContainsKey(bodyPart) || !this.bodyInjuryDate[bodyPart].ContainsKey(injuryLevel))
-        {
-            return;
-        }
         string[] injuryIds = this.bodyInjuryDate[bodyPart][injuryLevel].Split('|');
-        int injuryId = DateInt(injuryIds[UnityEngine.Random.Range(0, injuryIds.Length)]);
+        int injuryId = int.Parse(injuryIds[UnityEngine.Random.Range(0, injuryIds.Length)]);
         int time = (UnityEngine.Random.Range(0, 100) < 10) ? UnityEngine.Random.Range(120, 481) : ((UnityEngine.Random.Range(0, 100) < 25) ? UnityEngine.Random.Range(60, 241) : UnityEngine.Random.Range(30, 121));
         this.AddInjury(actorId, injuryId, time * addPower / 100, false);
     }
@@ -2273,10 +2236,6 @@ public partial class DateFile
     // 伤重程度%：外伤与内伤中占上限较多者
     public int SevereInjuryLevel(int actorId)
     {
-        if (ActorMenu.instance == null)
-        {
-            return 0;
-        }
         int hp = ActorMenu.instance.Hp(actorId, true) * 100 / Mathf.Max(ActorMenu.instance.MaxHp(actorId), 1);
         int sp = ActorMenu.instance.Sp(actorId, true) * 100 / Mathf.Max(ActorMenu.instance.MaxSp(actorId), 1);
         return Mathf.Max(hp, sp);
@@ -2359,24 +2318,10 @@ public partial class DateFile
     // 脸部各项(995 的第1~7项)在 ActorFace_Date 中的部件
     private static readonly int[] faceImageParts = new int[] { 2, 3, 4, 6, 7, 8, 9 };
 
-    private static int DateInt(string value)
-    {
-        return int.TryParse(value, out int result) ? result : 0;
-    }
-
-    private int TableInt(Dictionary<int, Dictionary<int, string>> table, int id, int key, int defaultValue)
-    {
-        if (table != null && table.TryGetValue(id, out Dictionary<int, string> row) && row.TryGetValue(key, out string value) && int.TryParse(value, out int result))
-        {
-            return result;
-        }
-        return defaultValue;
-    }
-
     // 预设人物的值，没有为 null
     private string PresetActorDate(int presetId, int key)
     {
-        if (this.presetActorDate != null && this.presetActorDate.TryGetValue(presetId, out Dictionary<int, string> preset) && preset.TryGetValue(key, out string value))
+        if (this.presetActorDate.TryGetValue(presetId, out Dictionary<int, string> preset) && preset.TryGetValue(key, out string value))
         {
             return value;
         }
@@ -2392,7 +2337,7 @@ public partial class DateFile
             {
                 return value;
             }
-            presetId = actor.ContainsKey(997) ? DateInt(actor[997]) : 0;
+            presetId = int.Parse(actor[997]);
         }
         string presetValue = this.PresetActorDate(presetId, key);
         if (presetValue != null)
@@ -2423,7 +2368,7 @@ public partial class DateFile
                 {
                     if (gongFaId > 0)
                     {
-                        value += this.TableInt(this.gongFaDate, gongFaId, 2, 0) * this.GetGongFaLevel(actorId, gongFaId)[0];
+                        value += int.Parse(this.gongFaDate[gongFaId][2]) * this.GetGongFaLevel(actorId, gongFaId)[0];
                     }
                 }
             }
@@ -2450,12 +2395,12 @@ public partial class DateFile
             {
                 if (gongFaId > 0)
                 {
-                    sum += this.TableInt(this.gongFaDate, gongFaId, 8, 0);
+                    sum += int.Parse(this.gongFaDate[gongFaId][8]);
                     count++;
                 }
             }
         }
-        return Mathf.Clamp(((count > 0) ? (sum / count) : 0) + DateInt(this.GetActorDate(actorId, 1105, true)), 0, 100);
+        return Mathf.Clamp(((count > 0) ? (sum / count) : 0) + int.Parse(this.GetActorDate(actorId, 1105, true)), 0, 100);
     }
 
     // 装备(301~312)的某项值之和
@@ -2464,10 +2409,10 @@ public partial class DateFile
         int value = 0;
         for (int slot = 301; slot <= 312; slot++)
         {
-            int equipId = DateInt(this.GetActorBaseDate(actorId, slot));
+            int equipId = int.Parse(this.GetActorBaseDate(actorId, slot));
             if (equipId != 0)
             {
-                value += DateInt(this.GetItemDate(equipId, itemKey));
+                value += int.Parse(this.GetItemDate(equipId, itemKey));
             }
         }
         return value;
@@ -2476,7 +2421,7 @@ public partial class DateFile
     // 敌人：非独特人物(8 不为1)或相枢/外道门派(17、18)
     private bool IsEnemyActor(int actorId)
     {
-        return DateInt(this.GetActorDate(actorId, 8, false)) != 1 || DateInt(this.GetActorDate(actorId, 19, false)) >= 17;
+        return int.Parse(this.GetActorDate(actorId, 8, false)) != 1 || int.Parse(this.GetActorDate(actorId, 19, false)) >= 17;
     }
 
     // 离开同道、队伍与工作
@@ -2576,9 +2521,9 @@ public partial class DateFile
         foreach (string entry in this.GetActorDate(actorId, 30, false).Split('|'))
         {
             string[] values = entry.Split('&');
-            if (values.Length >= 3 && DateInt(values[0]) != 0)
+            if (values.Length >= 3 && int.Parse(values[0]) != 0)
             {
-                fames.Add(new int[] { DateInt(values[0]), DateInt(values[1]), DateInt(values[2]) });
+                fames.Add(new int[] { int.Parse(values[0]), int.Parse(values[1]), int.Parse(values[2]) });
             }
         }
         return fames;
@@ -2603,7 +2548,7 @@ public partial class DateFile
         }
         for (int i = 0; i < size && i < tendency.Length; i++)
         {
-            int code = DateInt(tendency[i]);
+            int code = int.Parse(tendency[i]);
             int value = (code == 0) ? UnityEngine.Random.Range(35, 51) : ((code < 0) ? UnityEngine.Random.Range(20, 36) : UnityEngine.Random.Range(50, 66));
             date[firstKey + i] = value.ToString();
         }
@@ -2618,33 +2563,23 @@ public partial class DateFile
         return value + value * UnityEngine.Random.Range(-randPower, randPower + 1) / 100;
     }
 
-    // 随机容貌(995)与颜色(996)，同新游戏的随机脸；返回容貌魅力，无脸图时 -1
+    // 随机容貌(995)与颜色(996)，同新游戏的随机脸；返回容貌魅力
     private int MakeRandFace(Dictionary<int, string> date, int gender)
     {
         int genderId = Mathf.Clamp(gender - 1, 0, 1);
-        if (GetSprites.instance == null || GetSprites.instance.actorFace == null || !GetSprites.instance.actorFace.ContainsKey(genderId))
-        {
-            return -1;
-        }
         Dictionary<int, List<Sprite[]>> bodys = GetSprites.instance.actorFace[genderId];
-        if (bodys.Count == 0)
-        {
-            return -1;
-        }
         int bodyTyp = UnityEngine.Random.Range(0, bodys.Count);
         int[] face = new int[8];
         face[0] = bodyTyp;
         for (int i = 1; i < face.Length; i++)
         {
             int faceGender = (i == 6) ? 0 : genderId;
-            List<Sprite[]> parts = (GetSprites.instance.actorFace.ContainsKey(faceGender) && GetSprites.instance.actorFace[faceGender].ContainsKey(bodyTyp)) ? GetSprites.instance.actorFace[faceGender][bodyTyp] : null;
-            int partIndex = faceImageParts[i - 1];
-            face[i] = (parts != null && partIndex < parts.Count) ? UnityEngine.Random.Range(0, parts[partIndex].Length) : 0;
+            face[i] = UnityEngine.Random.Range(0, GetSprites.instance.actorFace[faceGender][bodyTyp][faceImageParts[i - 1]].Length);
         }
         int[] colors = new int[8];
         for (int i = 0; i < colors.Length; i++)
         {
-            colors[i] = (this.faceColor != null && i < this.faceColor.Length && this.faceColor[i] != null) ? UnityEngine.Random.Range(0, this.faceColor[i].Length) : 0;
+            colors[i] = UnityEngine.Random.Range(0, this.faceColor[i].Length);
         }
         date[995] = string.Join("|", Array.ConvertAll(face, v => v.ToString()));
         date[996] = string.Join("|", Array.ConvertAll(colors, v => v.ToString()));
@@ -2676,7 +2611,7 @@ public partial class DateFile
 
     private int GongFaEquipScore(int actorId, int gongFaId)
     {
-        return this.TableInt(this.gongFaDate, gongFaId, 2, 0) * 100 + this.GetGongFaLevel(actorId, gongFaId)[0];
+        return int.Parse(this.gongFaDate[gongFaId][2]) * 100 + this.GetGongFaLevel(actorId, gongFaId)[0];
     }
 
     // 读完的书页(1 或 <=-100)
@@ -2704,7 +2639,7 @@ public partial class DateFile
             this.actorItemsDate.Add(actorId, new Dictionary<int, int>());
         }
         Dictionary<int, int> items = this.actorItemsDate[actorId];
-        if (newItem && !this.itemsDate.ContainsKey(itemId) && DateInt(this.GetItemDate(itemId, 6)) == 0)
+        if (newItem && !this.itemsDate.ContainsKey(itemId) && int.Parse(this.GetItemDate(itemId, 6)) == 0)
         {
             int newItemId = itemId;
             for (int i = 0; i < number; i++)
@@ -2723,13 +2658,13 @@ public partial class DateFile
     private string GetCricketName(int itemId)
     {
         Dictionary<int, string> item = this.itemsDate[itemId];
-        int colorId = item.ContainsKey(2002) ? DateInt(item[2002]) : 0;
-        int partId = item.ContainsKey(2003) ? DateInt(item[2003]) : 0;
-        string colorName = (this.cricketDate != null && this.cricketDate.ContainsKey(colorId) && this.cricketDate[colorId].ContainsKey(0)) ? this.cricketDate[colorId][0] : "";
-        string partName = (partId > 0 && this.cricketDate != null && this.cricketDate.ContainsKey(partId) && this.cricketDate[partId].ContainsKey(0)) ? this.cricketDate[partId][0] : "";
+        int colorId = int.Parse(item[2002]);
+        int partId = int.Parse(item[2003]);
+        string colorName = this.cricketDate[colorId][0];
+        string partName = (partId > 0) ? this.cricketDate[partId][0] : "";
         if (colorName.Length == 0 && partName.Length == 0)
         {
-            return item.ContainsKey(0) ? item[0] : this.GetItemDate(DateInt(item.ContainsKey(999) ? item[999] : "0"), 0, true, false);
+            return item.ContainsKey(0) ? item[0] : this.GetItemDate(int.Parse(item[999]), 0, true, false);
         }
         return partName + colorName;
     }

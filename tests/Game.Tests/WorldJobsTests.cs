@@ -118,6 +118,7 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         int cricket = D.GetItem(D.MianActorID(), 60001, 1, true);
         D.itemsDate[cricket][2001] = "1";
         D.itemsDate[cricket][2002] = "1";
+        D.itemsDate[cricket][2003] = "0";
         Assert.True(D.dayTime < D.GetMaxDayTime());
 
         // days are left: the turn is asked for, then passes into the summer solstice
