@@ -10,16 +10,13 @@ public class Battle : MonoBehaviour
     // the actors next to the player on the map, nearest first
     public List<int> nearByActorID = new List<int>();
 
-    // the place objects (an entry of DateFile.placeObjectDate) set on the map, with the state each is shown in
-    public static Dictionary<object, int> placeObjects = new Dictionary<object, int>();
-
     private void Awake()
     {
         Battle.instance = this;
     }
 
+    // a place object (an entry of DateFile.placeObjectDate) set to a state on the map; the map here shows no place objects
     public static void SetPlaceObject(object placeObject, int state)
     {
-        Battle.placeObjects[placeObject] = state;
     }
 }
