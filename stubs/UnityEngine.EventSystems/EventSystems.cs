@@ -1,17 +1,11 @@
 // Stand-in for UnityEngine.EventSystems: the pointer event data and the handler interfaces a host calls.
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour
-    {
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-    }
-    public class BaseEventData
-    {
-        public GameObject selectedObject;
-    }
+    public class UIBehaviour : MonoBehaviour { }
+    public class BaseEventData { }
     public class PointerEventData : BaseEventData
     {
-        public GameObject pointerDrag, pointerEnter, pointerPress;
+        public GameObject pointerDrag, pointerEnter;
         public Vector2 position;
         public InputButton button;
         public enum InputButton { Left, Right, Middle }
@@ -20,17 +14,8 @@ namespace UnityEngine.EventSystems
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current;
-        public GameObject currentSelectedGameObject;
-        public void SetSelectedGameObject(GameObject go) { currentSelectedGameObject = go; }
-        public bool IsPointerOverGameObject() { return false; }
-    }
 }

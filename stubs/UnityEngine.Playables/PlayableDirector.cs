@@ -1,9 +1,5 @@
 // Stand-in for UnityEngine.Playables: only named by a using; nothing of it is called.
 namespace UnityEngine.Playables
 {
-    public class PlayableDirector : Behaviour
-    {
-        public void Play() { }
-        public void Stop() { }
-    }
+    public class PlayableDirector : Behaviour { }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name;
         public int buildIndex;
-        public bool IsValid() { return name != null; }
     }
 
     public enum LoadSceneMode { Single, Additive }

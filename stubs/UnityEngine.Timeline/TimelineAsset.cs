@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Timeline: only named by a using; nothing of it is called.
 namespace UnityEngine.Timeline
 {
-    public class TimelineAsset : ScriptableObject { }
+    public class TimelineAsset : Object { }
 }

@@ -1,8 +1,5 @@
 // Stand-in for UnityEngine.U2D: only named by a using; nothing of it is called.
 namespace UnityEngine.U2D
 {
-    public class SpriteAtlas : Object
-    {
-        public Sprite GetSprite(string name) { return new Sprite { name = name }; }
-    }
+    public class SpriteAtlas : Object { }
 }

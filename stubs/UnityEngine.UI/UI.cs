@@ -14,7 +14,6 @@ namespace UnityEngine.UI
         public float crossFadeAlpha = 1f;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { crossFadeAlpha = alpha; }
-        public void CrossFadeColor(Color target, float duration, bool ignoreTimeScale, bool useAlpha) { color = target; }
     }
     public abstract class MaskableGraphic : Graphic { }
 
@@ -23,16 +22,12 @@ namespace UnityEngine.UI
         public string text = "";
         public int fontSize = 14;
         public Font font;
-        public TextAnchor alignment;
     }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
-        public bool preserveAspect;
-        public void SetNativeSize() { }
     }
     public class RawImage : MaskableGraphic
     {
@@ -42,7 +37,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
         /// <summary>Whether the pointer holds it down: never, with no pointer here.</summary>
         protected bool IsPressed() { return false; }
     }
@@ -107,7 +101,6 @@ namespace UnityEngine.UI
                 }
         }
         public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t != null && t.isOn); }
-        public bool AnyTogglesOn() { return ActiveToggles().Any(); }
         public void SetAllTogglesOff()
         {
             bool keep = allowSwitchOff;
@@ -142,7 +135,6 @@ namespace UnityEngine.UI
         public class ScrollEvent : UnityEvent<float> { }
         public ScrollEvent onValueChanged = new ScrollEvent();
         public float size = 0.2f;
-        public int numberOfSteps;
         [SerializeField] private float current;
         public float value
         {
@@ -228,10 +220,4 @@ namespace UnityEngine.UI
         public Vector2 spacing;
         public int constraintCount;
     }
-    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 }

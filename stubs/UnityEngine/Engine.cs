@@ -27,7 +27,7 @@ namespace UnityEngine
         public class Timer
         {
             public float due, repeat;
-            public bool realtime, cancelled, done;
+            public bool cancelled, done;
             public string method;
             public Action action;
         }
@@ -260,7 +260,6 @@ namespace UnityEngine
     {
         public bool isDone;
         public float progress;
-        public int priority;
         internal Action activate;
         private bool allow = true;
         public bool allowSceneActivation

@@ -74,7 +74,6 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.keepOnLoad = true;
         }
-        public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Component>(true))
@@ -194,10 +193,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag)
-        {
-            return Engine.Roots().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).FirstOrDefault(g => g.tag == tag);
-        }
 
         internal void RemoveComponent(Component c)
         {
@@ -272,7 +267,6 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return owner.tag == t; }
-        public void SendMessage(string methodName) { Engine.Call(this, methodName); }
     }
 
     public class Behaviour : Component
@@ -288,7 +282,6 @@ namespace UnityEngine
                 if (gameObject != null && gameObject.activeInHierarchy) Engine.EnabledChanged(this, value);
             }
         }
-        public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -332,12 +325,5 @@ namespace UnityEngine
         }
         public bool IsInvoking(string methodName) { return invokes.Any(t => t.method == methodName && !t.cancelled && !t.done); }
         public bool IsInvoking() { return invokes.Any(t => !t.cancelled && !t.done); }
-
-        public static void print(object message) { Debug.Log(message); }
-    }
-
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
     }
 }

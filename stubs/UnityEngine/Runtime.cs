@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine's runtime services: Time (the frame clock), Debug (standard output), Application,
 // Screen, Input (no key unless typed), Resources and the asset types (blank placeholders: there is no art),
-// audio (state only, nothing is heard), Canvas/CanvasGroup/Camera and the serialization attributes.
+// audio (state only, nothing is heard), Canvas/CanvasGroup and the SerializeField attribute.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,8 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float fixedDeltaTime = 0.02f;
         public static int frameCount { get; private set; }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
         internal static void Advance(float step)
@@ -34,23 +32,13 @@ namespace UnityEngine
         /// <summary>Where the log goes: standard output unless a host points it elsewhere.</summary>
         public static TextWriter output = Console.Out;
         public static void Log(object message) { output.WriteLine(message); }
-        public static void LogWarning(object message) { output.WriteLine("Warning: " + message); }
         public static void LogError(object message) { output.WriteLine("Error: " + message); }
-        public static void LogException(Exception e) { Engine.Report(e); }
     }
-
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor }
 
     public static class Application
     {
         /// <summary>The folder that holds Data/ (set by the host).</summary>
         public static string dataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        public static string persistentDataPath { get { return dataPath; } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static string version = "1.0";
-        public static int targetFrameRate = 60;
-        public static bool runInBackground;
         /// <summary>Set by Quit: the host's frame loop ends.</summary>
         public static bool quitting;
         public static void Quit() { quitting = true; }
@@ -62,13 +50,10 @@ namespace UnityEngine
         public override string ToString() { return width + " x " + height; }
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
     public static class Screen
     {
         public static int width = 1920, height = 1080;
         public static bool fullScreen = true;
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions = new[]
         {
             new Resolution { width = 1280, height = 720, refreshRate = 60 },
@@ -93,7 +78,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static int pressedFrame = -1;
         private static readonly HashSet<int> held = new HashSet<int>();
-        public static Vector3 mousePosition;
         public static void Press(KeyCode key) { pressed.Add(key); pressedFrame = Time.frameCount + 1; }
         public static void Hold(int button, bool down) { if (down) held.Add(button); else held.Remove(button); }
         private static bool Down(KeyCode key)
@@ -103,12 +87,8 @@ namespace UnityEngine
         }
         public static bool GetKey(KeyCode key) { return Down(key); }
         public static bool GetKeyDown(KeyCode key) { return Down(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
         public static bool GetMouseButton(int button) { return held.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
-        public static bool anyKeyDown { get { return false; } }
-        public static float GetAxis(string axis) { return 0f; }
     }
 
     public class Texture : Object
@@ -131,18 +111,9 @@ namespace UnityEngine
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
     public class Font : Object { }
-    public class Material : Object { }
     public sealed class AudioClip : Object
     {
         public float length = 1f;
-    }
-
-    public enum CursorMode { Auto, ForceSoftware }
-    public static class Cursor
-    {
-        public static Texture2D current;
-        public static bool visible = true;
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { current = texture; }
     }
 
     /// <summary>Assets by path: none ship (missing art), so each load gives blank placeholders.</summary>
@@ -172,7 +143,6 @@ namespace UnityEngine
             return all;
         }
         public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
     }
 
     /// <summary>Plays nothing; keeps what a sound's state would be.</summary>
@@ -199,46 +169,18 @@ namespace UnityEngine
         public bool overrideSorting;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public static void ForceUpdateCanvases() { }
     }
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public bool interactable = true;
     }
-    public class Camera : Behaviour
-    {
-        public static Camera main;
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-    }
-    public class Animator : Behaviour
-    {
-        public void SetTrigger(string n) { }
-        public void SetBool(string n, bool v) { }
-        public void Play(string n) { }
-    }
-    public class Rigidbody : Component { }
     /// <summary>No physics here: a pushed body keeps the force it was given and does not move.</summary>
     public class Rigidbody2D : Component
     {
         public Vector2 force;
         public void AddForce(Vector2 f) { force += f; }
     }
-    public class ParticleSystem : Component
-    {
-        public void Play() { }
-        public void Stop() { }
-    }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8f) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 }
