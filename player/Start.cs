@@ -251,12 +251,21 @@ public static class Start
     public static void Boot()
     {
         Engine.Reset();
+        SkeletonArt();
         SceneManager.Register(1, "Menu", () => Build(menu));
         SceneManager.Register(3, "Main", () => Build(world));
         foreach (GameObject go in Build(kept)) UnityEngine.Object.DontDestroyOnLoad(go);
         Engine.Frame();
         Loading.instance.LoadingScene(1, 0);
         Engine.Frame();
+    }
+
+    /// <summary>The placeholder skeletons' art (there is none): the events each animation raises, by its name's first
+    /// part, the plainest a battle runs on (an attack "A_..." strikes once; a gongfa "S_..." gathers three times, then strikes).</summary>
+    static void SkeletonArt()
+    {
+        Spine.Unity.SkeletonAnimation.PlaceholderEvents["A"] = new[] { "act0" };
+        Spine.Unity.SkeletonAnimation.PlaceholderEvents["S"] = new[] { "act3", "act2", "act1", "act4" };
     }
 
     static List<GameObject> Build(Type[] scripts)

@@ -1,7 +1,7 @@
 // Stand-in for the Spine runtime (Spine, Spine.Unity): a skeleton with no art. Its animations play on the engine's
-// frame clock, raise their events on the way and Complete at their end. The placeholder skeleton's data is the
-// plainest that lets the game run: every animation lasts AnimationLength seconds, and the events it raises are
-// those PlaceholderEvents names for its name's first part (before '_'), spread evenly over its length.
+// frame clock, raise their events on the way and Complete at their end. Every placeholder animation lasts
+// AnimationLength seconds; the events it raises are those the host that makes the placeholders names in
+// PlaceholderEvents for its name's first part (before '_'), spread evenly over its length.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,7 +97,6 @@ namespace Spine
     {
         private readonly Dictionary<string, string> attachments = new Dictionary<string, string>();
         public void SetAttachment(string slotName, string attachmentName) { attachments[slotName] = attachmentName; }
-        public string GetAttachment(string slotName) { return attachments.TryGetValue(slotName, out string a) ? a : null; }
         public void SetToSetupPose() { attachments.Clear(); }
     }
 }
@@ -108,17 +107,12 @@ namespace Spine.Unity
     {
         /// <summary>Seconds each placeholder animation lasts.</summary>
         public static float AnimationLength = 1f;
-        /// <summary>The events a placeholder animation raises, by its name's first part: the plainest skeleton data
-        /// a battle runs on (an attack "A_..." strikes once; a gongfa "S_..." gathers three times, then strikes).</summary>
-        public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>
-        {
-            { "A", new[] { "act0" } },
-            { "S", new[] { "act3", "act2", "act1", "act4" } },
-        };
+        /// <summary>The events a placeholder animation raises, by its name's first part (there is no art: the host
+        /// names them); an animation whose part is not named raises none.</summary>
+        public static readonly Dictionary<string, string[]> PlaceholderEvents = new Dictionary<string, string[]>();
 
         public float timeScale = 1f;
         public bool loop;
-        public string AnimationName;
         private AnimationState state;
         private Skeleton skeleton;
 
