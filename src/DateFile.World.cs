@@ -899,15 +899,14 @@ public partial class DateFile
     }
 
     // 放下地区的地点：partDate 为 PartWorldMap_Date 的行，列 1 内圈地点、列 2 村落（以村名命名）、列 3 外圈地点，
-    // 皆为 "地点类型&个数|..."；列 1 的第一个地点为此地区的据点；birthPart 时先放太吾村（HomeTyp_Date 列 1 的地点类型），
-    // 其地格记在 recorderHomeSystemDate[3]（家园打开时的地格）
+    // 皆为 "地点类型&个数|..."；列 1 的第一个地点为此地区的据点；birthPart 时先放太吾村（HomeTyp_Date 列 1 的地点类型）
     public void MakePlaceDate(int worldId, int partId, Dictionary<int, string> partDate, List<int> placeIds, List<int> edgeIds, Dictionary<int, Dictionary<int, string>> villageNames, bool birthPart)
     {
         List<int> innerPlaces = new List<int>(placeIds);
         List<int> edgePlaces = new List<int>(edgeIds);
         if (birthPart)
         {
-            recorderHomeSystemDate[3] = SetPlaceTyp(partId, innerPlaces, int.Parse(homeTypDate[homeTypId][1]));
+            SetPlaceTyp(partId, innerPlaces, int.Parse(homeTypDate[homeTypId][1]));
         }
         bool firstPlace = true;
         foreach (int[] place in GetPlaceTyps(partDate[1]))

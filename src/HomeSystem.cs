@@ -329,7 +329,7 @@ public partial class HomeSystem : MonoBehaviour
         yield return ShowHomeSystem(0, baseHome);
         if(baseHome)
         {
-            ShowBuildingWindow(1, DateFile.instance.recorderHomeSystemDate[3] > 0 ? DateFile.instance.recorderHomeSystemDate[3] : 12, 0);
+            ShowBuildingWindow(homeMapPartId, homeMapPlaceId, 0);
         }
         else
         {
