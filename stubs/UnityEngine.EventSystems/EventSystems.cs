@@ -1,7 +1,10 @@
 // Stand-in for UnityEngine.EventSystems: the pointer event data and the handler interfaces a host calls.
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour { }
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
     public class BaseEventData { }
     public class PointerEventData : BaseEventData
     {

@@ -282,6 +282,7 @@ namespace UnityEngine
                 if (gameObject != null && gameObject.activeInHierarchy) Engine.EnabledChanged(this, value);
             }
         }
+        public bool isActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
