@@ -121,6 +121,9 @@ public static class Start
     /// <summary>The battle window's gongfa mask is an image; its end window's close button shows once the end is shown.</summary>
     static void BattleWindow(BattleSystem b)
     {
+        // a gongfa of the actor's list is used by a click on its icon ("GongFaIcon,id")
+        Button gongFa = b.battleGongFa[0].transform.Find("GongFaIcon").GetComponent<Button>();
+        gongFa.onClick.AddListener(() => b.SetUseGongFa(true, int.Parse(gongFa.name.Split(',')[1])));
         b.useGongFaMask = b.transform.Find("useGongFaMask").gameObject.AddComponent<Image>();
         b.closeBattleEndWindowButton.gameObject.SetActive(false);
     }
@@ -144,6 +147,8 @@ public static class Start
     static void ActorMenuScene(ActorMenu a)
     {
         foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform);
+        // the talk button talks with the actor the menu shows
+        a.actorTalkButton.GetComponent<Button>().onClick.AddListener(() => a.ActorTalk(-1));
         foreach (GameObject prefab in new[] { a.equip, a.itemIcon, a.itemIconNoToggle, a.itemIconNoDrag })
         {
             SetItem item = prefab.GetComponent<SetItem>();

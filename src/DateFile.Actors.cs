@@ -298,7 +298,7 @@ public partial class DateFile
     // 0 不在战斗中，1 己方，2 敌方
     public int ActorIsInBattle(int actorId)
     {
-        if (!this.battleStart || !this.battleActorsInjurys.ContainsKey(actorId))
+        if (!this.battleStart || !this.inToBattle || !this.battleActorsInjurys.ContainsKey(actorId))
         {
             return 0;
         }

@@ -8,7 +8,11 @@ using UnityEngine.UI;
 // Event_Date 的列: 0 名称, 2 获得奖励的人物 (-1 为主角), 3 文字 (D0 事件人物名, D1 主角名), 5 选项 (事件编号以 | 分隔),
 // 6 选择类型 (1 选主角的物品交给事件人物, 2 选事件人物的物品 (robItemId), 3 选同道中的人物),
 // 7 选后转到的事件 (> -99; -99 为事件结束), 8 物品奖励 (基础物品编号&数量|..., Dn 为第 n 个参数), 9 资源奖励 (资源&数量|...), 10 事件人物好感变化,
-// 11 教学: 选后教学到的一步 (DateFile.teachingOpening) 与显示的提示 (步|提示|...); -1 为此教学完成, 回到主菜单
+// 11 教学: 选后教学到的一步 (DateFile.teachingOpening) 与显示的提示 (步|提示|...); -1 为此教学完成, 回到主菜单,
+// 12 选后打开的窗口 (种类|参数...; 0 无; 参数 Dn 为第 n 个参数; 事件人物 (不是主角时) 为对手或店主):
+//    1|敌人队伍 战斗 (战斗准备窗口已开时直接开战), 2|敌人队伍 较艺, 3|商店类型|价格 商店 (只写 3 则开已备好的商店),
+//    4|价格 事件人物的书店, 5|随后的事件 捉促织, 6 与事件人物斗促织
+// 与人物交谈 (SetActorMassage) 的选项为事件 9001 的选项
 public class MassageWindow : MonoBehaviour
 {
     public static MassageWindow instance;
@@ -80,7 +84,7 @@ public class MassageWindow : MonoBehaviour
         SetMassageWindow(mianEventDate[2]);
     }
 
-    // 与人物交谈: 显示此人的一句话 (ActorMenu.GetActorTalk), 用关闭按钮结束
+    // 与人物交谈: 显示此人的一句话 (ActorMenu.GetActorTalk) 与交谈的选项 (事件 9001), 用关闭按钮结束
     public void SetActorMassage(int actorId)
     {
         if (evenIsShowing)
@@ -92,8 +96,7 @@ public class MassageWindow : MonoBehaviour
         massageActors.Clear();
         massageActors.Add(actorId);
         ShowMassageWindow();
-        RemoveChoose();
-        SetActor(actorId);
+        SetMassageWindow(9001);
         massageTitleText.text = DateFile.instance.GetActorName(actorId, false, false);
         List<int> talks = ActorMenu.instance.GetActorTalk(actorId);
         massageText.text = (talks.Count > 0) ? DateFile.instance.talkDate[talks[UnityEngine.Random.Range(0, talks.Count)]][0] : DateFile.instance.massageDate[11][1];
@@ -137,6 +140,7 @@ public class MassageWindow : MonoBehaviour
     {
         Dictionary<int, string> eventDate = DateFile.instance.eventDate[eventId];
         string[] items = eventDate[8].Split('|');
+        List<int[]> getItems = new List<int[]>();
         for (int i = 0; i < items.Length; i++)
         {
             string[] item = items[i].Split('&');
@@ -144,16 +148,21 @@ public class MassageWindow : MonoBehaviour
             {
                 continue;
             }
-            int itemId = item[0].StartsWith("D") ? mianEventDate[3 + int.Parse(item[0].Substring(1))] : int.Parse(item[0]);
+            int itemId = EventValue(item[0]);
             int number = (item.Length > 1) ? int.Parse(item[1]) : 1;
             if (DateFile.instance.itemsDate.ContainsKey(itemId) && mianEventDate[1] > 0 && DateFile.instance.GetItemNumber(mianEventDate[1], itemId) > 0)
             {
-                DateFile.instance.ChangeTwoActorItem(mianEventDate[1], actorId, itemId, number, 0);
+                DateFile.instance.ChangeTwoActorItem(mianEventDate[1], actorId, itemId, number, -1);
             }
             else
             {
-                DateFile.instance.GetItem(actorId, itemId, number, true, 0, 0);
+                itemId = DateFile.instance.GetItem(actorId, itemId, number, true, -1, 0);
             }
+            getItems.Add(new int[] { itemId, number });
+        }
+        if (getItems.Count > 0)
+        {
+            GetItemWindow.instance.ShowGetItemWindow(actorId == ConstValue.warehouseId, getItems, 0);
         }
         string[] resources = eventDate[9].Split('|');
         for (int i = 0; i < resources.Length; i++)
@@ -168,6 +177,12 @@ public class MassageWindow : MonoBehaviour
         if (favor != 0 && mianEventDate[1] > 0)
         {
             DateFile.instance.ChangeFavor(mianEventDate[1], favor, true, true);
+        }
+        // 教学中的选项: BattleSystem 的 TeachingEvent{所在事件}_{第几个选项} (如 TeachingEvent13209_1)
+        if (DateFile.instance.teachingOpening != 0 && mianEventDate[2] > 0)
+        {
+            int chooseIndex = Array.IndexOf(DateFile.instance.eventDate[mianEventDate[2]][5].Split('|'), eventId.ToString()) + 1;
+            BattleSystem.instance.SendMessage("TeachingEvent" + mianEventDate[2] + "_" + chooseIndex, SendMessageOptions.DontRequireReceiver);
         }
         string[] teaching = eventDate[11].Split('|');
         int teachingStep = int.Parse(teaching[0]);
@@ -186,6 +201,53 @@ public class MassageWindow : MonoBehaviour
             SaveDateFile.instance.SaveSystemSetting();
             Loading.instance.LoadingScene(1, 0, false, true, -1, true);
         }
+        string[] window = eventDate[12].Split('|');
+        int enemyId = EventEnemy();
+        List<int> enemyIds = (enemyId > 0) ? new List<int> { enemyId } : null;
+        switch (int.Parse(window[0]))
+        {
+            case 1:
+                if (StartBattle.instance.startBattleWindow.activeSelf)
+                {
+                    StartBattle.instance.OpenBattleWindow();
+                }
+                else
+                {
+                    StartBattle.instance.ShowStartBattleWindow(EventValue(window[1]), 0, int.Parse(DateFile.instance.GetNewMapDate(DateFile.instance.mianPartId, DateFile.instance.mianPlaceId, 201)), enemyIds);
+                }
+                break;
+            case 2:
+                SkillBattleSystem.instance.ShowSkillBattleWindow(EventValue(window[1]), enemyIds);
+                break;
+            case 3:
+                if (window.Length > 1)
+                {
+                    ShopSystem.instance.SetShopItems(EventValue(window[1]), EventValue(window[2]), 0, 0, enemyId);
+                }
+                ShopSystem.instance.OpenShopWindow();
+                break;
+            case 4:
+                BookShopSystem.instance.OpenShopWindow(enemyId, EventValue(window[1]), false, false);
+                break;
+            case 5:
+                GetQuquWindow.instance.ShowGetQuquWindow(EventValue(window[1]));
+                break;
+            case 6:
+                QuquBattleSystem.instance.ShowQuquBattleWindow(enemyId);
+                break;
+        }
+    }
+
+    // 事件人物 (不是主角时), 即对手或店主; 否则 0
+    private int EventEnemy()
+    {
+        return (mianEventDate[1] > 0 && mianEventDate[1] != DateFile.instance.MianActorID()) ? mianEventDate[1] : 0;
+    }
+
+    // 事件数据中的值: Dn 为事件的第 n 个参数 (mianEventDate[3 + n])
+    private int EventValue(string value)
+    {
+        return value.StartsWith("D") ? mianEventDate[3 + int.Parse(value.Substring(1))] : int.Parse(value);
     }
 
     public void ShowItemsWindow(int eventId)
@@ -341,6 +403,12 @@ public class MassageWindow : MonoBehaviour
         {
             int chooseId = int.Parse(chooses[i]);
             if (chooseId == 0)
+            {
+                continue;
+            }
+            // 人物的商店是其所属 (人物 9) 的商店 (GetGangDate 16), 没有商店的人不能与之交易
+            string[] window = DateFile.instance.eventDate[chooseId][12].Split('|');
+            if (window[0] == "3" && window.Length > 1 && EventEnemy() > 0 && DateFile.instance.GetGangDate(int.Parse(DateFile.instance.GetActorDate(EventEnemy(), 9, false)), 16) == "0")
             {
                 continue;
             }

@@ -254,6 +254,8 @@ namespace UnityEngine
         }
     }
 
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
     public class Component : Object
     {
         private GameObject owner;
@@ -273,6 +275,7 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return owner.tag == t; }
         public void SendMessage(string methodName) { Engine.Call(this, methodName); }
+        public void SendMessage(string methodName, SendMessageOptions options) { Engine.Call(this, methodName); }
     }
 
     public class Behaviour : Component
