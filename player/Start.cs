@@ -147,8 +147,8 @@ public static class Start
     static void ActorMenuScene(ActorMenu a)
     {
         foreach (Text t in a.baseAttChangeText.Concat(a.defAttChangeText).Concat(a.maxHspChangeText)) Holder(t.transform);
-        // the talk button talks with the actor the menu shows
-        a.actorTalkButton.GetComponent<Button>().onClick.AddListener(() => a.ActorTalk(-1));
+        // the talk button talks with the actor the menu shows, and the menu closes (a fight waits while it is open)
+        a.actorTalkButton.GetComponent<Button>().onClick.AddListener(() => { a.ActorTalk(-1); a.CloseActorMenu(); });
         foreach (GameObject prefab in new[] { a.equip, a.itemIcon, a.itemIconNoToggle, a.itemIconNoDrag })
         {
             SetItem item = prefab.GetComponent<SetItem>();

@@ -6,25 +6,31 @@ using DG.Tweening;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 12 and 13 (a battle; the skill contest), typed in one new game, and the rules the battle rests on.
-/// Every test starts from the world map and leaves the game there.</summary>
+/// <summary>Jobs 12 and 13 (a battle; the skill contest) against the spouse, opened by talking to her (the actor menu's
+/// talk button), in one new game, and the rules the battle rests on. Every test starts from the world map and leaves the
+/// game there.</summary>
 public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
 {
     public class NewWorld
     {
-        public readonly int mian;
+        public readonly int mian, spouse;
 
         public NewWorld()
         {
             Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowStartGameWindow",
-                "NewGame.inputSurname.text = Li", "NewGame.inputName.text = Ann", "NewGame.ToNewGame", "wait 1",
-                "OnClick.Index", "wait 40");
+                "NewGame.inputSurname.text = Li", "NewGame.inputName.text = Ann", "NewGame.SetAbilityIcon 6", "NewGame.ToNewGame", "wait 1",
+                "OnClick.Index", "wait 40", "Input.Press Alpha2", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
             mian = DateFile.instance.MianActorID();
+            spouse = DateFile.instance.actorFamilyDate.First(id => id != mian);
+            // the spouse has learnt the gongfa a bandit fights with (fist, breathing, step, guard)
+            Play.Then($"DateFile.ChangeActorGongFa {spouse} 101 60", $"DateFile.ChangeActorGongFa {spouse} 103 60",
+                $"DateFile.ChangeActorGongFa {spouse} 104 60", $"DateFile.ChangeActorGongFa {spouse} 105 60");
         }
     }
 
     readonly int mian;
-    public BattleJobsTests(NewWorld world) { mian = world.mian; }
+    static int spouse;
+    public BattleJobsTests(NewWorld world) { mian = world.mian; spouse = world.spouse; }
 
     static BattleSystem B { get { return BattleSystem.instance; } }
     static DateFile D { get { return DateFile.instance; } }
@@ -35,12 +41,13 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         Engine.Errors.Clear();
         int experience = D.gongFaExperienceP;
         // a charm got on the way, chosen in the start window's item window, is used up a little by the battle
-        Play.Then($"DateFile.GetItem {mian} 40004 1 true 0 0");
+        Play.Then($"DateFile.GetItem {mian} 40004 1 true 0 0", "wait 0.5", "GetItemWindow.CloseWindow", "wait 1");
         int charm = D.actorItemsDate[mian].Keys.First(id => D.GetItemDate(id, 999) == "40004");
-        string start = Play.Then("StartBattle.ShowStartBattleWindow 1 0 1", "wait 1", "StartBattle.UpdateItems",
-            "ActorMenu.UpdateItemInformation " + charm, "StartBattle.SetItem", "StartBattle.UpdateBattlerTyp 0", "show");
+        Talk("Alpha3");
+        string start = Play.Then("StartBattle.UpdateItems", "ActorMenu.UpdateItemInformation " + charm, "StartBattle.SetItem",
+            "StartBattle.UpdateBattlerTyp 0", "show");
         Assert.Contains("StartBattle/actorName: LiAnn", start);
-        Assert.Contains("StartBattle/enemyTeamBattler,0/StartBattleEnemyNameText: ", start);
+        Assert.Contains("StartBattle/enemyTeamBattler,0/StartBattleEnemyNameText: " + D.GetActorName(spouse, false, false), start);
         Assert.Equal(charm, StartBattle.instance.actorUseItemId);
 
         Play.Then("StartBattle.OpenBattleWindow", "BattleSystem.autoBattle.isOn = true", "wait 3");
@@ -79,7 +86,8 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         Engine.Errors.Clear();
         SkillBattleSystem s = SkillBattleSystem.instance;
         int experience = D.gongFaExperienceP, prestige = ActorMenu.instance.ActorResource(mian)[6];
-        Play.Then("SkillBattleSystem.ShowSkillBattleWindow 1", "wait 1");
+        Talk("Alpha4");
+        Assert.Equal(spouse, D.enemyBattlerIdDate[0]);
         Assert.Equal(10, s.skillTypsId.Count);
         int dropped = s.skillTypsId[0];
         Play.Then("SkillBattleSystem.SetChooseTyp 0", "SkillBattleSystem.ShowChooseSkillTyp " + dropped, "wait 4");
@@ -142,9 +150,12 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         };
         int landing = Enumerable.Range(1, 50).First(seed => blow(seed) > 0);
         int plain = blow(landing);
+        string[] defence = { D.GetActorDate(enemy, 81, false), D.GetActorDate(enemy, 82, false) };
         D.actorsDate[enemy][81] = "400";
         D.actorsDate[enemy][82] = "400";
         int guarded = blow(landing);
+        D.actorsDate[enemy][81] = defence[0];
+        D.actorsDate[enemy][82] = defence[1];
         Assert.True(guarded > 0 && guarded < plain, guarded + " against the higher defence, " + plain + " before");
         LeaveBattle();
         Assert.Empty(Engine.Errors);
@@ -231,10 +242,18 @@ public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>
         Assert.Empty(Engine.Errors);
     }
 
-    /// <summary>A battle against team 1 opened from the map, let go, then paused with the pause button.</summary>
+    /// <summary>The spouse talked to and a choice of the talk taken (3 a fight, 4 a skill contest).</summary>
+    static void Talk(string key)
+    {
+        Play.Then("ActorMenu.ShowActorMenu false", "wait 1", $"ActorMenu.SetActorAttr {spouse}", "ActorMenu.actorTalkButton.Button.onClick.Invoke",
+            "wait 1", "Input.Press " + key, "wait 1");
+    }
+
+    /// <summary>A fight with the spouse opened by talking to her, let go, then paused with the pause button.</summary>
     static void PausedBattle()
     {
-        Play.Then("StartBattle.ShowStartBattleWindow 1 0 1", "wait 1", "StartBattle.OpenBattleWindow", "wait 2");
+        Talk("Alpha3");
+        Play.Then("StartBattle.OpenBattleWindow", "wait 2");
         for (int i = 0; i < 10 && B.aotoPause; i++) Play.Then("wait 0.5");
         Play.Then("BattleSystem.TimePauseButton");
         Assert.True(B.timePause && !B.aotoPause);

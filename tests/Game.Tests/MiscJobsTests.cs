@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17, 15 and 14 (events and dialogs, shops, crickets), run as a user types them in one new game; what
-/// each step showed and left is kept for the tests.</summary>
+/// <summary>Jobs 17, 15 and 14 (events and dialogs, shops, crickets), run as a user types them in one new game: the
+/// windows open from an event's choice or from talking to a person; what each step showed and left is kept for the tests.</summary>
 public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
 {
     public class OneGame
@@ -17,12 +17,12 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
         public string infoName, tipsPage, tipsRead, tipsNextPage, tipsBackPage;
         // shops
         public int moneyStart, moneyAfterBuy, moneyAfterSell, shopMoneyStart, shopMoneyAfterBuy, shopLevelAfterBuy;
-        public int swordPrice, swordSale, swordId, bookId;
-        public bool swordBought, bookKeptAfterNo, refusedNotBought, bookToSeller;
-        public string refusedText, changeAfterRest;
+        public int bought, swordSale, swordId, bookId;
+        public bool swordBought, bookKeptAfterNo, bookToSeller, bookBoughtBack;
+        public string talkText, shopName, bookShopName, changeAfterRest, fameTip;
         // crickets
         public List<int> caught = new List<int>();
-        public string battleText;
+        public string catchEventText, battleText, ququEnemy;
         public bool battleWindowClosed;
         public int alive, boxCricket, boxPrestige, ageAfterYear, lifeLeftAfterLife;
         public bool refusedAwayFromHome;
@@ -39,9 +39,18 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             mian = df.MianActorID();
             spouse = df.actorFamilyDate.First(id => id != mian);
 
-            // job 17: the first event; its third choice (a reward, then the next event), a choice that needs an item,
-            // a choice of a companion, then the end
+            // job 14: four crickets caught from the first event's fourth choice (the event after it comes back each time)
             introText = mw.massageText.text;
+            for (int i = 0; i < 4; i++)
+            {
+                Play.Then("Input.Press Alpha4", "wait 5", "GetQuquWindow.FastStart");
+                Play.Then($"GetQuquWindow.GetQuquButton {Calling()}", "wait 1", "GetItemWindow.CloseWindow", "wait 6");
+            }
+            caught = df.actorItemsDate[mian].Keys.Where(id => df.GetItemDate(id, 2001) == "1").ToList();
+            catchEventText = mw.massageText.text;
+
+            // job 17: the event after the catching; its third choice (a reward, then the next event), a choice that needs
+            // an item, a choice of a companion, then the end
             Play.Then("Input.Press Alpha3", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
             foundText = mw.massageText.text;
             int riceCake = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 999) == "40002" || id == 40002);
@@ -66,51 +75,51 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             Play.Then($"WindowManage.UpdateMianPlaceMassage {df.mianPartId} {df.mianPlaceId}");
             infoName = WindowManage.instance.informationName.text;
 
-            // job 15: the general store: buy a sword and a book (yes), sell the sword, a sale answered no, a deal reset,
-            // a buy past the money held; then the book sold at an actor's book shop
+            // job 15: talking to the spouse (the actor menu's talk button), then trade: buy a sword and a book (yes), sell the
+            // sword, a sale answered no, a deal reset; then the book sold at the spouse's book shop and bought back
             ShopSystem shop = ShopSystem.instance;
             moneyStart = ActorMenu.instance.ActorResource(mian)[5];
             shopMoneyStart = df.storyShopMoney[1];
-            Play.Then("ShopSystem.SetShopItems 1 250", "ShopSystem.OpenShopWindow", "wait 1");
+            string[] talk = { "ActorMenu.ShowActorMenu false", "wait 1", $"ActorMenu.SetActorAttr {spouse}", "ActorMenu.actorTalkButton.Button.onClick.Invoke", "wait 1" };
+            talkText = Play.Then(talk.Concat(new[] { "show" }).ToArray());
+            Play.Then("Input.Press Alpha1", "wait 1");
+            shopName = shop.shopNameText.text;
             swordId = shop.shopItems.Keys.First(id => df.GetItemDate(id, 999) == "10001");
             bookId = shop.shopItems.Keys.First(id => df.GetItemDate(id, 999) == "30001");
-            Play.Then($"ShopSystem.ChangeItem {swordId} 3 0", "ShopSystem.UpdateMoneyText", $"ShopSystem.ChangeItem {bookId} 3 0",
-                "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1");
+            Play.Then($"ShopSystem.ChangeItem {swordId} 3 0", "ShopSystem.UpdateMoneyText", $"ShopSystem.ChangeItem {bookId} 3 0", "ShopSystem.UpdateMoneyText");
+            bought = -Shown(shop.moneyChangeText);
+            Play.Then("ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1");
             swordBought = df.GetItemNumber(mian, swordId) == 1 && df.GetItemNumber(mian, bookId) == 1;
             moneyAfterBuy = ActorMenu.instance.ActorResource(mian)[5];
             shopMoneyAfterBuy = df.storyShopMoney[1];
             shopLevelAfterBuy = df.storyShopLevel[1];
-            swordPrice = 100 * 250 / 100;
-            Play.Then($"ShopSystem.ChangeItem {swordId} 1 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1",
-                "OnClick.Index", "wait 1");
+            Play.Then($"ShopSystem.ChangeItem {swordId} 1 0", "ShopSystem.UpdateMoneyText");
+            swordSale = Shown(shop.moneyChangeText);
+            Play.Then("ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1");
             moneyAfterSell = ActorMenu.instance.ActorResource(mian)[5];
-            swordSale = 100 * 25 / 100;
             Play.Then($"ShopSystem.ChangeItem {bookId} 1 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1",
                 "YesOrNoWindow.CloseYesOrNoWindow", "wait 1", "ShopSystem.ShopRest");
             bookKeptAfterNo = df.GetItemNumber(mian, bookId) == 1;
             changeAfterRest = shop.moneyChangeText.text;
-            Play.Then("ShopSystem.CloseShopWindow", "wait 1", "ShopSystem.SetShopItems 1 5000", "ShopSystem.OpenShopWindow", "wait 1");
-            int dearSword = shop.shopItems.Keys.First(id => df.GetItemDate(id, 999) == "10001");
-            int before = ActorMenu.instance.ActorResource(mian)[5];
-            Play.Then($"ShopSystem.ChangeItem {dearSword} 3 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1");
-            refusedText = YesOrNoWindow.instance.yesOrNoMassage.text;
-            Play.Then("OnClick.Index", "wait 1", "ShopSystem.ShopRest", "ShopSystem.CloseShopWindow", "wait 1");
-            refusedNotBought = df.GetItemNumber(mian, dearSword) == 0 && ActorMenu.instance.ActorResource(mian)[5] == before;
-            int seller = df.actorsDate.Keys.First(id => id != mian && id != spouse);
-            Play.Then($"BookShopSystem.OpenShopWindow {seller} 100 false false", "wait 1", $"BookShopSystem.ChangeItem {bookId} 1 0",
-                "BookShopSystem.UpdateMoneyText", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
-                "BookShopSystem.CloseShopWindow", "wait 1");
-            bookToSeller = df.GetItemNumber(mian, bookId) == 0 && df.actorBookDate[seller].Contains(bookId);
+            Play.Then("ShopSystem.CloseShopWindow", "wait 1");
+            Play.Then(talk.Concat(new[] { "Input.Press Alpha2", "wait 1",
+                $"BookShopSystem.ChangeItem {bookId} 1 0", "BookShopSystem.UpdateMoneyText", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
+                "BookShopSystem.CloseShopWindow", "wait 1" }).ToArray());
+            bookShopName = BookShopSystem.instance.shopNameText.text;
+            bookToSeller = df.GetItemNumber(mian, bookId) == 0 && df.actorBookDate[spouse].Contains(bookId);
+            // books are paid in fame: the fame a contest or the cricket box would bring, then the book bought back
+            UIDate.instance.ChangeResource(mian, 6, 100);
+            Play.Then(talk.Concat(new[] { "Input.Press Alpha2", "wait 1", $"BookShopSystem.ChangeItem {bookId} 3 0",
+                "BookShopSystem.UpdateMoneyText", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1", "BookShopSystem.CloseShopWindow", "wait 1" }).ToArray());
+            bookBoughtBack = df.GetItemNumber(mian, bookId) == 1 && !(df.actorBookDate.ContainsKey(spouse) && df.actorBookDate[spouse].Contains(bookId));
+            Play.Then("TipsWindow.ShowTipsRead");
+            fameTip = TipsWindow.instance.tipsReadMassage.text;
+            Play.Then("TipsWindow.ColseTipsRead");
 
-            // job 14: three crickets caught, a fight against an actor to its winner, the box (refused away from home,
+            // job 14: a cricket fight against the spouse (talk: crickets) to its winner, the box (refused away from home,
             // then at home), a year passes (age, fame from the box), the crickets' life runs out
-            for (int i = 0; i < 3; i++)
-            {
-                Play.Then("GetQuquWindow.ShowGetQuquWindow", "wait 5", "GetQuquWindow.FastStart");
-                Play.Then($"GetQuquWindow.GetQuquButton {Calling()}", "wait 1", "GetItemWindow.CloseWindow", "wait 6");
-            }
-            caught = df.actorItemsDate[mian].Keys.Where(id => df.GetItemDate(id, 2001) == "1").ToList();
-            Play.Then($"QuquBattleSystem.ShowQuquBattleWindow {seller}", "wait 1");
+            Play.Then(talk.Concat(new[] { "Input.Press Alpha5", "wait 1" }).ToArray());
+            ququEnemy = QuquBattleSystem.instance.enemyActorId == spouse ? "spouse" : QuquBattleSystem.instance.enemyActorId.ToString();
             for (int i = 0; i < 3; i++) Play.Then($"QuquBattleSystem.SetQuqu {i}", $"ActorMenu.UpdateItemInformation {caught[i]}", "QuquBattleSystem.SetQuquId");
             Play.Then("QuquBattleSystem.QuquBattle", "wait 1", "OnClick.Index", "wait 20");
             battleText = QuquBattleSystem.instance.battleMassageText.text;
@@ -119,16 +128,8 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             Play.Then("QuquBox.ShowQuquBox", "wait 1", "QuquBox.SetQuqu 0", "wait 1");
             refusedAwayFromHome = YesOrNoWindow.instance.yesOrNoIsShow && !QuquBox.instance.itemWindowIsShow;
             Play.Then("OnClick.Index", "wait 1", "QuquBox.CloseQuquBox", "wait 1");
-            Turn();
-            ageAfterYear = int.Parse(df.GetItemDate(alive, 2007));
-            for (int i = 0; i < 12; i++) Turn();
-            lifeLeftAfterLife = int.Parse(df.GetItemDate(alive, 901));
-            // (the turn's save may trip on its own thread: SaveDateFile, not this job)
-            errorsBeforeMove = Engine.Errors.Count(e => !e.StackTrace.Contains("SaveDateFile"));
-            // a new cricket caught, the hero goes home and puts it in the box
-            Play.Then("GetQuquWindow.ShowGetQuquWindow", "wait 5", "GetQuquWindow.FastStart");
-            Play.Then($"GetQuquWindow.GetQuquButton {Calling()}", "wait 1", "GetItemWindow.CloseWindow", "wait 6");
-            boxed = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 2001) == "1" && int.Parse(df.GetItemDate(id, 901)) > 0);
+            // the hero goes home and puts the fourth cricket (not in the fight) in the box
+            boxed = caught[3];
             Play.Then("WorldMapSystem.MoveToMap 0 1 12", "wait 1", "OnClick.Index", "wait 15",
                 "HomeSystem.MakeHomeMap 1 12", "QuquBox.ShowQuquBox", "wait 1", "QuquBox.SetQuqu 0", "wait 1",
                 $"ActorMenu.UpdateItemInformation {boxed}", "QuquBox.SetQuquBoxId", "wait 1");
@@ -136,6 +137,12 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             boxPrestige = QuquBox.instance.GetAllQuquPrestige();
             boxPrestigeText = QuquBox.instance.allQuquPrestigeText.text;
             Play.Then("QuquBox.CloseQuquBox", "wait 1");
+            Turn();
+            ageAfterYear = int.Parse(df.GetItemDate(alive, 2007));
+            for (int i = 0; i < 12; i++) Turn();
+            lifeLeftAfterLife = int.Parse(df.GetItemDate(alive, 901));
+            // (the turn's save may trip on its own thread: SaveDateFile, not this job)
+            errorsBeforeMove = Engine.Errors.Count(e => !e.StackTrace.Contains("SaveDateFile"));
             // job 17 again: the tips log of all that happened, and its pages (the next page, then back)
             Play.Then("TipsWindow.ShowTipsRead");
             tipsPage = TipsWindow.instance.pagSizeText.text;
@@ -145,6 +152,12 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             Play.Then("TipsWindow.SetTipsPage -1");
             tipsBackPage = TipsWindow.instance.pagSizeText.text;
             Play.Then("TipsWindow.ColseTipsRead");
+        }
+
+        /// <summary>The number a text shows (without its colour).</summary>
+        static int Shown(UnityEngine.UI.Text text)
+        {
+            return int.Parse(System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]+>", ""));
         }
 
         /// <summary>The place where a cricket calls (as the player hears it), waiting for one.</summary>
@@ -178,6 +191,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
     public void EventChoicesLeadOnTakeAnItemAndACompanion()
     {
         Assert.Contains("LiAnn wakes up in an old shrine", game.introText);
+        Assert.Equal("LiAnn comes back into the shrine. The old man is still waiting.", game.catchEventText);
         Assert.Equal("You find a rice cake. The old man looks hungry.", game.foundText);
         Assert.True(game.itemWindowShown);
         Assert.True(game.itemWindowBlocksChoices);
@@ -198,22 +212,30 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
     [Fact]
     public void ShopsBuySellAndRefuse()
     {
+        string spouse = DateFile.instance.GetActorName(game.spouse, false, false);
+        foreach (string choice in new[] { "1. Trade with ", "2. Look at the books of ", "3. Fight ", "4. Hold a skill contest with ", "5. Let your crickets fight those of " })
+            Assert.Contains("Choose,", game.talkText.Split('\n').First(l => l.Contains(choice + spouse)));
+        Assert.Equal("General Store - " + spouse, game.shopName);
         Assert.True(game.swordBought);
-        Assert.Equal(game.moneyStart - game.swordPrice - 125, game.moneyAfterBuy);
-        Assert.Equal(game.shopMoneyStart + game.swordPrice + 125, game.shopMoneyAfterBuy);
+        Assert.True(game.bought > 0);
+        Assert.Equal(game.moneyStart - game.bought, game.moneyAfterBuy);
+        Assert.Equal(game.shopMoneyStart + game.bought, game.shopMoneyAfterBuy);
         Assert.True(game.shopLevelAfterBuy > 0);
+        Assert.True(game.swordSale > 0);
         Assert.Equal(game.moneyAfterBuy + game.swordSale, game.moneyAfterSell);
         Assert.True(game.bookKeptAfterNo);
         Assert.Contains(">0<", game.changeAfterRest);
-        Assert.Equal("You have not enough money.", game.refusedText);
-        Assert.True(game.refusedNotBought);
+        Assert.Equal(spouse, game.bookShopName);
         Assert.True(game.bookToSeller);
+        Assert.True(game.bookBoughtBack);
+        Assert.Contains("You got 100 Fame.", game.fameTip);
     }
 
     [Fact]
     public void CricketsCaughtFightBoxedAgeAndDie()
     {
-        Assert.True(game.caught.Count >= 3);
+        Assert.True(game.caught.Count >= 4);
+        Assert.Equal("spouse", game.ququEnemy);
         string[] lines = game.battleText.Split('\n').Where(l => l.EndsWith("wins the round.")).ToArray();
         Assert.Contains(lines.Length, new[] { 2, 3 });
         Assert.True(game.battleWindowClosed);

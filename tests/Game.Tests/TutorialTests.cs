@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Job 19 (the tutorials from the main menu, missions): the moving tutorial to its end and back to the menu,
-/// missions added and removed on its way; then the working and the studying tutorials to their end.</summary>
+/// missions added and removed on its way; then the working, fighting, studying, qi and trading tutorials to their end.</summary>
 public class TutorialTests
 {
     static DateFile D { get { return DateFile.instance; } }
@@ -77,7 +77,10 @@ public class TutorialTests
         Until(() => Mw.evenIsShowing);
         Assert.Equal(13107, Mw.mianEventDate[2]);
         Assert.Equal(1, D.GetItemNumber(D.MianActorID(), 3003));
-        Play.Then("GetItemWindow.CloseWindow", "wait 0.5", "Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
+        Play.Then("GetItemWindow.CloseWindow", "wait 0.5", "Input.Press Alpha1", "wait 0.5");
+        // the kit's four items shown together
+        Assert.Equal(new[] { true, true, true, true, false }, GetItemWindow.instance.itemBack.Take(5).Select(b => b.activeSelf));
+        Play.Then("GetItemWindow.CloseWindow", "wait 0.5");
         int hammer = D.actorItemsDate[-999].Keys.Single(id => D.GetItemDate(id, 999) == "50003");
         Assert.Equal(1000002, hammer);
         Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 0.5");
@@ -98,6 +101,22 @@ public class TutorialTests
         Play.Then("Input.Press Alpha1");
         Until(() => Loaded("Menu"));
         Assert.Equal(2, D.teachingId);
+
+        // tutorial 2: the event starts a fight with a bandit; the range set to 4.0, the walk in, blows and the fight's own
+        // tutorial events, to the fight's end
+        Play.Then("MainMenu.OpenTeaching 2");
+        Until(() => Loaded("Main"));
+        Assert.Equal(300, D.teachingOpening);
+        Assert.Equal(13200, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1");
+        Assert.Equal(2, StartBattle.instance.enemyTeamId);
+        Play.Then("StartBattle.OpenBattleWindow", "wait 0.5", "BattleSystem.actorNeedRangeSlider.value = 40", "BattleSystem.SetActorMoveTyp", "wait 0.5");
+        Assert.Equal(13222, Mw.mianEventDate[2]);
+        Assert.Contains(13209, Fight(13230));
+        Assert.True(D.teachingOpening > 300);
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        Assert.Equal(3, D.teachingId);
 
         // tutorial 3: read the book in the hut's study room, practise its gongfa to a barrier, level it up on the disk
         Play.Then("MainMenu.OpenTeaching 3");
@@ -154,7 +173,76 @@ public class TutorialTests
         Until(() => Loaded("Menu"));
         Assert.Equal("Menu", Scene);
         Assert.Equal(4, D.teachingId);
+
+        // tutorial 4: the event opens the fight's start window; its event sends the hero to the actor menu to set the qi
+        // (the menu closes only at 60 / 35 / 50); the next event starts the fight, to its end
+        Play.Then("MainMenu.OpenTeaching 4");
+        Until(() => Loaded("Main"));
+        Assert.Equal(13400, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 2");
+        Assert.Equal(13421, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 0.5", "ActorMenu.ShowActorMenu false", "wait 1");
+        Assert.False(ActorMenu.instance.closeButton.activeSelf);
+        foreach (int[] qi in new[] { new[] { 0, 60 }, new[] { 1, 35 }, new[] { 2, 50 } })
+            for (int i = 0; i < qi[1]; i++) Play.Then("ActorMenu.SetQiValue " + qi[0]);
+        Assert.True(ActorMenu.instance.closeButton.activeSelf);
+        Play.Then("ActorMenu.CloseActorMenu", "wait 0.5");
+        Assert.Equal(13423, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1");
+        Assert.True(BattleSystem.instance.battleWindow.activeSelf);
+        Fight(13430);
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        Assert.Equal(5, D.teachingId);
+
+        // tutorial 5: the event opens the shop and holds its choice while the shop is open; a sword too dear, a rice cake
+        Play.Then("MainMenu.OpenTeaching 5");
+        Until(() => Loaded("Main"));
+        Assert.Equal(13500, Mw.mianEventDate[2]);
+        Play.Then("Input.Press Alpha1", "wait 1");
+        ShopSystem shop = ShopSystem.instance;
+        Assert.True(shop.shopWindow.activeSelf);
+        hero = D.MianActorID();
+        int sword = shop.shopItems.Keys.First(id => D.GetItemDate(id, 999) == "10001");
+        Play.Then($"ShopSystem.ChangeItem {sword} 3 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1");
+        Assert.Equal("You have not enough money.", YesOrNoWindow.instance.yesOrNoMassage.text);
+        Play.Then("OnClick.Index", "wait 1", "ShopSystem.ShopRest", "Input.Press Alpha1", "wait 0.5");
+        Assert.Equal(13502, Mw.mianEventDate[2]);
+        Play.Then("ShopSystem.ChangeItem 40002 3 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
+            "ShopSystem.CloseShopWindow", "wait 1");
+        Assert.Equal(0, D.GetItemNumber(hero, sword));
+        Assert.Equal(1, D.GetItemNumber(hero, 40002));
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
+        // all six done: the menu says so as it shows the tutorial list again
+        Assert.Equal(7, D.teachingId);
+        Assert.Equal("You can start a new game now.", YesOrNoWindow.instance.yesOrNoMassage.text);
+        Assert.All(MainMenu.instance.teachingEnd, end => Assert.True(end.activeSelf));
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>A tutorial's fight as a player goes through it: each event answered, time let go when it is paused, the
+    /// sword's gongfa used when it can be, the end window closed; until the tutorial's last event. The events shown.</summary>
+    static List<int> Fight(int last)
+    {
+        BattleSystem b = BattleSystem.instance;
+        List<int> shown = new List<int>();
+        for (int i = 0; i < 300 && !(Mw.evenIsShowing && Mw.mianEventDate[2] == last); i++)
+        {
+            if (Mw.evenIsShowing)
+            {
+                shown.Add(Mw.mianEventDate[2]);
+                Play.Then("Input.Press Alpha1", "wait 0.5");
+                continue;
+            }
+            if (b.closeBattleEndWindowButton.gameObject.activeSelf) Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
+            else if (b.timePause && !b.aotoPause) Play.Then("BattleSystem.TimePauseButton");
+            Transform gongFa = b.actorGongFaHolder[0].GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "GongFaIcon,102");
+            if (gongFa != null && gongFa.GetComponent<UnityEngine.UI.Button>().interactable) Play.Then("GongFaIcon,102.Button.onClick.Invoke");
+            Play.Then("wait 0.5");
+        }
+        Assert.Equal(last, Mw.mianEventDate[2]);
+        return shown;
     }
 
     /// <summary>The scene is loaded and the loading window gone.</summary>
