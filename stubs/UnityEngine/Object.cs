@@ -249,6 +249,8 @@ namespace UnityEngine
         }
     }
 
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
     public class Component : Object
     {
         private GameObject owner;
@@ -267,6 +269,7 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public bool CompareTag(string t) { return owner.tag == t; }
+        public void SendMessage(string methodName, SendMessageOptions options) { Engine.Call(this, methodName); }
     }
 
     public class Behaviour : Component
