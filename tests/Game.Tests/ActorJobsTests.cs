@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,6 +12,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
     public class OneLife
     {
         public readonly string gotItem, gotActor, menu, people, rebirth;
+        public readonly int lifeLeft;
         public readonly int mian, itemId, actorId, heir, strength, strengthEquipped, strengthOff, slot301, slot301Off;
         public readonly string strengthChange;
         public readonly bool twinFistEquipable, plainFistEquipable, backGone;
@@ -52,6 +54,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             // job 11: the menu on the main actor (wounded on the chest), the salve dragged onto the wound, iron ore onto a
             // listed actor; the people page, an item dropped on a weapon place and taken off
             menu = Play.Then($"DateFile.AddInjury {mian} 12 50 false", "ActorMenu.ShowActorMenu false", "wait 1", "show");
+            lifeLeft = int.Parse(df.GetActorDate(mian, 13, true)) - int.Parse(df.GetActorDate(mian, 11, false));
             Play.Then("ItemIcon,40001.OnBeginDrag ItemIcon,40001", "injury,12.OnDrop ItemIcon,40001", "wait 1");
             salveLeft = df.GetItemNumber(mian, 40001);
             injuryLeft = df.actorInjuryDate[mian][12];
@@ -175,8 +178,11 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
     public void ActorMenuShowsTheActorItemsGongfaAndTeam()
     {
         Assert.Contains("ActorMenu/actorNameText: LiAnn", life.menu);
-        Assert.Contains("ActorMenu/healthText: ", life.menu);
-        Assert.Contains("ActorMenu/hpText: ", life.menu);
+        // health: the years left of the lifespan (full at the start); hp: the wound's damage of the most
+        Assert.Contains($"ActorMenu/healthText: {life.lifeLeft} / {life.lifeLeft}", life.menu);
+        Match hp = Regex.Match(life.menu, @"ActorMenu/hpText: (\d+) / (\d+)");
+        Assert.True(hp.Success);
+        Assert.InRange(int.Parse(hp.Groups[1].Value), 1, int.Parse(hp.Groups[2].Value) - 1);
         Assert.Contains("ActorMenu/poisonText,0: 0", life.menu);
         Assert.Contains("ActorMenu/listActorsHolder/Actor," + life.actorId + "/listActorNameText: ", life.menu);
         Assert.Contains("ActorMenu/teamManages,0/teamActorName,0: LiAnn", life.menu);

@@ -158,8 +158,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             ageAfterYear = int.Parse(df.GetItemDate(alive, 2007));
             for (int i = 0; i < 12; i++) Turn();
             lifeLeftAfterLife = int.Parse(df.GetItemDate(alive, 901));
-            // (the turn's save may trip on its own thread: SaveDateFile, not this job)
-            errorsBeforeMove = Engine.Errors.Count(e => !e.StackTrace.Contains("SaveDateFile"));
+            errorsBeforeMove = Engine.Errors.Count;
             // job 17 again: the tips log of all that happened, and its pages (the next page, then back)
             Play.Then("TipsWindow.ShowTipsRead");
             tipsPage = TipsWindow.instance.pagSizeText.text;
