@@ -109,7 +109,8 @@ public static class Start
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
             foreach (Transform t in new[] { h.buildingState.transform, h.buildingLevelText.transform, h.buildingLevelUPText.transform,
-                h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t); } },
+                h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t);
+            foreach (Button b in new[] { h.canBuildingButton, h.buildingUpCanBuildingButton }) b.gameObject.AddComponent<PointerEnter>(); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10);
             SettingToggles((SystemSetting)c); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24);
@@ -120,9 +121,16 @@ public static class Start
         { typeof(QuquBox), c => QuquBoxWindow((QuquBox)c) },
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
-        { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton); } },
+        { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton);
+            foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>(); } },
         { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
         { typeof(Warehouse), c => WarehouseScene((Warehouse)c) },
+        // what a pointer rests on to open the information window (its PointerEnter calls WindowManage.WindowSwitch): the
+        // resources at the top ("Resource,i"), the map places, the home's build and level-up buttons, the making buttons
+        { typeof(UIDate), c => { for (int i = 0; i < 8; i++) Place(c.transform, "Resource," + i).AddComponent<PointerEnter>(); } },
+        { typeof(MakeSystem), c => { foreach (Button b in ((MakeSystem)c).startWorkButton) b.gameObject.AddComponent<PointerEnter>(); } },
+        { typeof(WindowManage), c => { WindowManage w = (WindowManage)c; w.informationName.transform.SetParent(w.informationWindow.transform, false);
+            w.informationMassage.transform.SetParent(w.informationWindow.transform, false); } },
     };
     /// <summary>The battle window's gongfa mask is an image; its end window's close button shows once the end is shown.</summary>
     static void BattleWindow(BattleSystem b)
@@ -292,25 +300,6 @@ public static class Start
         slider.minValue = min;
         slider.maxValue = max;
         slider.wholeNumbers = true;
-    }
-
-    /// <summary>What a pointer rests on to open the information window (its PointerEnter calls WindowManage.WindowSwitch):
-    /// the resources at the top ("Resource,i"), the map places, the home's build and level-up buttons, the making
-    /// buttons; the window holds its texts. Joined to the wiring of the scripts that hold them.</summary>
-    static readonly bool pointerTips = PointerTips();
-    static bool PointerTips()
-    {
-        Also(typeof(WindowManage), c => { WindowManage w = (WindowManage)c; w.informationName.transform.SetParent(w.informationWindow.transform, false);
-            w.informationMassage.transform.SetParent(w.informationWindow.transform, false); });
-        Also(typeof(UIDate), c => { for (int i = 0; i < 8; i++) Place(c.transform, "Resource," + i).AddComponent<PointerEnter>(); });
-        Also(typeof(WorldMapSystem), c => { foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>(); });
-        Also(typeof(HomeSystem), c => { foreach (Button b in new[] { ((HomeSystem)c).canBuildingButton, ((HomeSystem)c).buildingUpCanBuildingButton }) b.gameObject.AddComponent<PointerEnter>(); });
-        Also(typeof(MakeSystem), c => { foreach (Button b in ((MakeSystem)c).startWorkButton) b.gameObject.AddComponent<PointerEnter>(); });
-        return true;
-    }
-    static void Also(Type t, Action<Component> wire)
-    {
-        wiring[t] = wiring.TryGetValue(t, out Action<Component> first) ? first + wire : wire;
     }
 
     /// <summary>Starts the game as its first scene would: a fresh engine, the kept objects, the scenes registered,
