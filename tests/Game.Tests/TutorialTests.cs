@@ -51,8 +51,7 @@ public class TutorialTests
         Play.Then("ActorMenu.CloseActorMenu", "wait 0.5");
         Assert.Equal(103, D.teachingOpening);
         Assert.Equal(13017, Mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         Assert.Equal("Menu", Scene);
         Assert.Equal(0, D.teachingOpening);
         Assert.Equal(1, D.teachingId);
@@ -61,8 +60,7 @@ public class TutorialTests
         Assert.False(MainMenu.instance.teachingEnd[1].activeSelf);
 
         // tutorial 1: gather wood at the pond, walk back, take the kit out of the warehouse, make a knife at the forge
-        Play.Then("MainMenu.OpenTeaching 1");
-        Until(() => Loaded("Main"));
+        OpenTutorial(1);
         Assert.Equal(200, D.teachingOpening);
         Assert.Equal(13100, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1", "wait 0.5", "WorldMapSystem.worldMapPlaces[13].MapPlaceButton",
@@ -98,14 +96,12 @@ public class TutorialTests
         Play.Then("MakeSystem.GetItem", "wait 0.5");
         Assert.Equal(13115, Mw.mianEventDate[2]);
         Assert.Contains(D.actorItemsDate[D.MianActorID()].Keys, id => D.GetItemDate(id, 999) == "5004");
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         Assert.Equal(2, D.teachingId);
 
         // tutorial 2: the event starts a fight with a bandit; the range set to 4.0, the walk in, blows and the fight's own
         // tutorial events, to the fight's end
-        Play.Then("MainMenu.OpenTeaching 2");
-        Until(() => Loaded("Main"));
+        OpenTutorial(2);
         Assert.Equal(300, D.teachingOpening);
         Assert.Equal(13200, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1", "wait 1");
@@ -114,13 +110,11 @@ public class TutorialTests
         Assert.Equal(13222, Mw.mianEventDate[2]);
         Assert.Contains(13209, Fight(13230));
         Assert.True(D.teachingOpening > 300);
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         Assert.Equal(3, D.teachingId);
 
         // tutorial 3: read the book in the hut's study room, practise its gongfa to a barrier, level it up on the disk
-        Play.Then("MainMenu.OpenTeaching 3");
-        Until(() => Loaded("Main"));
+        OpenTutorial(3);
         Assert.Equal(400, D.teachingOpening);
         Assert.Equal(13300, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
@@ -169,15 +163,13 @@ public class TutorialTests
             }
         }
         Assert.Equal(13311, Mw.mianEventDate[2]);
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         Assert.Equal("Menu", Scene);
         Assert.Equal(4, D.teachingId);
 
         // tutorial 4: the event opens the fight's start window; its event sends the hero to the actor menu to set the qi
         // (the menu closes only at 60 / 35 / 50); the next event starts the fight, to its end
-        Play.Then("MainMenu.OpenTeaching 4");
-        Until(() => Loaded("Main"));
+        OpenTutorial(4);
         Assert.Equal(13400, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1", "wait 2");
         Assert.Equal(13421, Mw.mianEventDate[2]);
@@ -191,13 +183,11 @@ public class TutorialTests
         Play.Then("Input.Press Alpha1", "wait 1");
         Assert.True(BattleSystem.instance.battleWindow.activeSelf);
         Fight(13430);
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         Assert.Equal(5, D.teachingId);
 
         // tutorial 5: the event opens the shop and holds its choice while the shop is open; a sword too dear, a rice cake
-        Play.Then("MainMenu.OpenTeaching 5");
-        Until(() => Loaded("Main"));
+        OpenTutorial(5);
         Assert.Equal(13500, Mw.mianEventDate[2]);
         Play.Then("Input.Press Alpha1", "wait 1");
         ShopSystem shop = ShopSystem.instance;
@@ -212,13 +202,26 @@ public class TutorialTests
             "ShopSystem.CloseShopWindow", "wait 1");
         Assert.Equal(0, D.GetItemNumber(hero, sword));
         Assert.Equal(1, D.GetItemNumber(hero, 40002));
-        Play.Then("Input.Press Alpha1");
-        Until(() => Loaded("Menu"));
+        EndTutorial();
         // all six done: the menu says so as it shows the tutorial list again
         Assert.Equal(7, D.teachingId);
         Assert.Equal("You can start a new game now.", YesOrNoWindow.instance.yesOrNoMassage.text);
         Assert.All(MainMenu.instance.teachingEnd, end => Assert.True(end.activeSelf));
         Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>A tutorial opened from the menu's list, its world awaited.</summary>
+    static void OpenTutorial(int teachingId)
+    {
+        Play.Then("MainMenu.OpenTeaching " + teachingId);
+        Until(() => Loaded("Main"));
+    }
+
+    /// <summary>The tutorial's last event answered, and the way back to the menu awaited.</summary>
+    static void EndTutorial()
+    {
+        Play.Then("Input.Press Alpha1");
+        Until(() => Loaded("Menu"));
     }
 
     /// <summary>A tutorial's fight as a player goes through it: each event answered, time let go when it is paused, the
