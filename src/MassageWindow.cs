@@ -7,11 +7,15 @@ using UnityEngine.UI;
 // 事件数据 mianEventDate: { 0, 事件人物 (-1 为无), 事件编号, 参数... }
 // Event_Date 的列: 0 名称, 2 获得奖励的人物 (-1 为主角), 3 文字 (D0 事件人物名, D1 主角名), 5 选项 (事件编号以 | 分隔),
 // 6 选择类型 (1 选主角的物品交给事件人物, 2 选事件人物的物品 (robItemId), 3 选同道中的人物),
-// 7 选后转到的事件 (> -99; -99 为事件结束), 8 物品奖励 (基础物品编号&数量|..., Dn 为第 n 个参数), 9 资源奖励 (资源&数量|...), 10 事件人物好感变化,
+// 7 选后转到的事件 (> -99; -99 为事件结束), 8 物品奖励 (基础物品编号&数量|..., Dn 为第 n 个参数), 9 资源奖励 (资源&数量|...);
+//   数量为负时, 获得者把它交给事件人物 (如 D1&-1, D1&-D2),
+// 10 事件人物好感变化|与主角结成的关系 (人物关系编号; 0 无)|事件人物从主角学到的功法,
 // 11 教学: 选后教学到的一步 (DateFile.teachingOpening) 与显示的提示 (步|提示|...); -1 为此教学完成, 回到主菜单,
 // 12 选后打开的窗口 (种类|参数...; 0 无; 参数 Dn 为第 n 个参数; 事件人物 (不是主角时) 为对手或店主):
 //    1|敌人队伍 战斗 (战斗准备窗口已开时直接开战), 2|敌人队伍 较艺, 3|商店类型|价格 商店 (只写 3 则开已备好的商店),
 //    4|价格 事件人物的书店, 5|随后的事件 捉促织, 6 与事件人物斗促织
+//    7 事件人物加入同道 (得到人物窗口)
+// 文字 (列 3) 中事件的第 n 个参数 (n > 0) 所指之物: In 物品名, Gn 功法名, Rn 资源名, Nn 数目
 // 与人物交谈 (SetActorMassage) 的选项为事件 9001 的选项
 public class MassageWindow : MonoBehaviour
 {
@@ -149,7 +153,12 @@ public class MassageWindow : MonoBehaviour
                 continue;
             }
             int itemId = EventValue(item[0]);
-            int number = (item.Length > 1) ? int.Parse(item[1]) : 1;
+            int number = (item.Length > 1) ? EventValue(item[1]) : 1;
+            if (number < 0)
+            {
+                DateFile.instance.ChangeTwoActorItem(actorId, mianEventDate[1], itemId, -number, -1);
+                continue;
+            }
             if (DateFile.instance.itemsDate.ContainsKey(itemId) && mianEventDate[1] > 0 && DateFile.instance.GetItemNumber(mianEventDate[1], itemId) > 0)
             {
                 DateFile.instance.ChangeTwoActorItem(mianEventDate[1], actorId, itemId, number, -1);
@@ -168,15 +177,28 @@ public class MassageWindow : MonoBehaviour
         for (int i = 0; i < resources.Length; i++)
         {
             string[] resource = resources[i].Split('&');
-            if (resource.Length > 1)
+            int number = (resource.Length > 1) ? EventValue(resource[1]) : 0;
+            if (number < 0)
             {
-                UIDate.instance.ChangeResource(actorId, int.Parse(resource[0]), int.Parse(resource[1]));
+                UIDate.instance.ChangeTwoActorResource(actorId, mianEventDate[1], EventValue(resource[0]), -number);
+            }
+            else if (number > 0)
+            {
+                UIDate.instance.ChangeResource(actorId, EventValue(resource[0]), number);
             }
         }
-        int favor = int.Parse(eventDate[10]);
-        if (favor != 0 && mianEventDate[1] > 0)
+        string[] favor = eventDate[10].Split('|');
+        if (favor[0] != "0" && mianEventDate[1] > 0)
         {
-            DateFile.instance.ChangeFavor(mianEventDate[1], favor, true, true);
+            DateFile.instance.ChangeFavor(mianEventDate[1], int.Parse(favor[0]), true, true);
+        }
+        if (favor.Length > 1 && favor[1] != "0")
+        {
+            DateFile.instance.AddSocial(mianEventDate[1], DateFile.instance.MianActorID(), int.Parse(favor[1]));
+        }
+        if (favor.Length > 2)
+        {
+            DateFile.instance.ChangeActorGongFa(mianEventDate[1], EventValue(favor[2]), 0, 0, 0, true);
         }
         // 教学中的选项: BattleSystem 的 TeachingEvent{所在事件}_{第几个选项} (如 TeachingEvent13209_1)
         if (DateFile.instance.teachingOpening != 0 && mianEventDate[2] > 0)
@@ -235,6 +257,9 @@ public class MassageWindow : MonoBehaviour
             case 6:
                 QuquBattleSystem.instance.ShowQuquBattleWindow(enemyId);
                 break;
+            case 7:
+                DateFile.instance.GetActor(new List<int> { mianEventDate[1] }, 0);
+                break;
         }
     }
 
@@ -244,9 +269,13 @@ public class MassageWindow : MonoBehaviour
         return (mianEventDate[1] > 0 && mianEventDate[1] != DateFile.instance.MianActorID()) ? mianEventDate[1] : 0;
     }
 
-    // 事件数据中的值: Dn 为事件的第 n 个参数 (mianEventDate[3 + n])
+    // 事件数据中的值: Dn 为事件的第 n 个参数 (mianEventDate[3 + n]), -Dn 为其负数
     private int EventValue(string value)
     {
+        if (value.StartsWith("-D"))
+        {
+            return -EventValue(value.Substring(1));
+        }
         return value.StartsWith("D") ? mianEventDate[3 + int.Parse(value.Substring(1))] : int.Parse(value);
     }
 
@@ -435,7 +464,25 @@ public class MassageWindow : MonoBehaviour
     private string SetMassageText(string text)
     {
         int actorId = mianEventDate[1] > 0 ? mianEventDate[1] : DateFile.instance.MianActorID();
-        return text.Replace("D0", DateFile.instance.GetActorName(actorId, false, false)).Replace("D1", DateFile.instance.GetActorName(DateFile.instance.MianActorID(), false, false));
+        text = text.Replace("D0", DateFile.instance.GetActorName(actorId, false, false)).Replace("D1", DateFile.instance.GetActorName(DateFile.instance.MianActorID(), false, false));
+        for (int n = 1; 3 + n < mianEventDate.Length; n++)
+        {
+            int value = mianEventDate[3 + n];
+            if (text.Contains("I" + n))
+            {
+                text = text.Replace("I" + n, DateFile.instance.GetItemDate(value, 0, false));
+            }
+            if (text.Contains("G" + n))
+            {
+                text = text.Replace("G" + n, DateFile.instance.gongFaDate[value][0]);
+            }
+            if (text.Contains("R" + n))
+            {
+                text = text.Replace("R" + n, DateFile.instance.resourceDate[value][0]);
+            }
+            text = text.Replace("N" + n, value.ToString());
+        }
+        return text;
     }
 
     private void UpdateChooseEvents()

@@ -1,8 +1,9 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rule the cricket fights rest on, in the world of one new game.</summary>
+/// <summary>The rules the cricket fights and what people ask of the hero rest on, in the world of one new game.</summary>
 public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
 {
     public class World
@@ -64,5 +65,31 @@ public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
         Crickets(spouse, 3);
         Assert.True(Fight(spouse, Crickets(mian, 1)) <= 0);
         Assert.True(GoldenRounds() >= 2);
+    }
+
+    /// <summary>What the people's lives ask of the hero and take from him, handed to the turn as PeopleLifeAI hands them
+    /// (event, actor, what it names): each is answered, the thing moves, and the turn ends and saves.</summary>
+    [Fact]
+    public void WhatPeopleAskOrTakeOfTheHeroIsAnsweredAndTheTurnSaves()
+    {
+        int mian = Df.MianActorID(), spouse = Df.actorFamilyDate.First(id => id != mian);
+        string name = Df.GetActorName(spouse, false, false);
+        int cake = Df.GetItem(mian, 40002, 1, true), money = ActorMenu.instance.ActorResource(mian)[5];
+        Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 1");
+        UIDate.instance.aiEventDate.Add(new[] { 0, spouse, 207, spouse, cake });
+        UIDate.instance.aiEventDate.Add(new[] { 0, spouse, 205, spouse, 5, 100 });
+        string ask = Play.Then("wait 10", "show");
+        Assert.Contains($"MassageWindow/massageText: {name} is in low spirits and asks you for Rice Cake.", ask);
+        Assert.Contains($"MassageWindow/chooseHolder/Choose,20003/ChooseText: 1. Give {name} Rice Cake.", ask);
+        Assert.Contains("UIDate/trunSaveText: Saving...", ask);
+        string take = Play.Then("Input.Press Alpha1", "wait 1", "show");
+        Assert.Equal(new[] { 0, 1 }, new[] { Df.GetItemNumber(mian, cake), Df.GetItemNumber(spouse, cake) });
+        Assert.Contains($"MassageWindow/massageText: {name} steals 100 Money from you.", take);
+        Play.Then("Input.Press Alpha1", "wait 1");
+        Assert.Equal(money - 100, ActorMenu.instance.ActorResource(mian)[5]);
+        Assert.False(MassageWindow.instance.evenIsShowing);
+        Play.Settle();
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "SaveFiles", "Date_0", "TW_Save_Date_0.twV0")));
+        Assert.Empty(Engine.Errors);
     }
 }
