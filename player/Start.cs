@@ -108,6 +108,8 @@ public static class Start
     {
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
+            // a booty of the shop ("ShopBooty,i") is taken by a click on it
+            Button booty = h.shopBootyIcon.GetComponent<Button>(); booty.onClick.AddListener(() => h.GetShopBooty(int.Parse(booty.name.Split(',')[1])));
             foreach (Transform t in new[] { h.buildingState.transform, h.buildingLevelText.transform, h.buildingLevelUPText.transform,
                 h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t);
             foreach (Button b in new[] { h.canBuildingButton, h.buildingUpCanBuildingButton }) b.gameObject.AddComponent<PointerEnter>(); } },
@@ -122,7 +124,13 @@ public static class Start
         { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
         { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton);
-            foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>(); } },
+            foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>();
+            // a person of the place's list ("Actor,id") is talked to by a click on its button
+            SetPlaceActor person = ((WorldMapSystem)c).actorIcon.GetComponent<SetPlaceActor>();
+            person.actorButton.onClick.AddListener(() => MassageWindow.instance.SetActorMassage(int.Parse(person.name.Split(',')[1]))); } },
+        // the people a cricket fight is staked on, and the companions an event asks for, are chosen by a click ("Actor,id")
+        { typeof(QuquBattleSystem), c => Listen(((QuquBattleSystem)c).actorIcon, t => t.SetQuquBodyActorId()) },
+        { typeof(MassageWindow), c => Listen(((MassageWindow)c).actorIcon, t => t.SetMassageActorId()) },
         { typeof(ActorMenu), c => ActorMenuScene((ActorMenu)c) },
         { typeof(Warehouse), c => WarehouseScene((Warehouse)c) },
         // what a pointer rests on to open the information window (its PointerEnter calls WindowManage.WindowSwitch): the
@@ -499,6 +507,10 @@ public static class Start
         if (p != null) { memberType = p.PropertyType; return p.GetValue(target); }
         // a script or widget the object holds, by its type's name ("WorldMapSystem.partButton[1].Button.onClick.Invoke")
         if (((target as Component)?.gameObject ?? target as GameObject)?.GetComponent(name) is Component held) { memberType = held.GetType(); return held; }
+        // a child of the object, by its name ("QuquBattleSystem.actorHolder.Actor,10005.Toggle.isOn = true")
+        Transform parent = (target as Component)?.transform ?? (target as GameObject)?.transform;
+        for (int i = 0; parent != null && i < parent.childCount; i++)
+            if (parent.GetChild(i).name == name) { memberType = typeof(GameObject); return parent.GetChild(i).gameObject; }
         throw new MissingMemberException(type.Name + " has no public member " + name);
     }
 

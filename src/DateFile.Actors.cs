@@ -228,6 +228,11 @@ public partial class DateFile
                 this.chooseNewActor = -1;
                 this.setNewMianActor = haveHeir;
                 this.gameOver = !haveHeir;
+                // 无人可继: 此生的分数窗口 (-1), 关闭后回到主菜单
+                if (this.gameOver && ActorScore.instance != null)
+                {
+                    ActorScore.instance.ShowActorScoreWindow(-1);
+                }
             }
         }
         if (showMassage && shows.Count > 0 && GetActorWindow.instance != null)

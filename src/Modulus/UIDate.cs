@@ -1033,6 +1033,7 @@ public class UIDate : MonoBehaviour
         while (doAllAgeChange) { yield return DateFile.instance.waitForFrame; }
         trunChangeText.text = "";
 
+        gameOver = gameOver || DateFile.instance.gameOver;//主角过世而无人可继
         if (trunChangeBattleEnemys.Count <= 0 && !DateFile.instance.setNewMianActor && !gameOver) {
             for (int i = 0; i < aiEventDate.Count; i++) {
                 DateFile.instance.SetEvent(aiEventDate[i], false, true);

@@ -94,9 +94,11 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.EndsWith("Taiwu Village starts raising Farm a level.", TipsWindow.instance.tipsMassage.text);
         Assert.Equal(2, Home.Lots[lot][5]);
         Assert.Equal(new[] { res[0] - 10, res[1] - 10 }, Res.Take(2));
+        Dictionary<int, string> luck = D.homeShopEventTypDate[1];
+        luck[2] = "1";
         Home.Turn();
 
-        // the worked farm sold its food: the booty is taken and noted
+        // the worked farm sold its food: the booty is taken by a click on it and noted
         List<int[]> booty = D.homeShopBootysDate[part][place][lot];
         Assert.Single(booty);
         Assert.Equal(0, booty[0][0]);
@@ -104,13 +106,24 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         string shop = Play.Then("HomeSystem.UpdateShopMassage", "wait 1", "show");
         Assert.Contains("HomeShopMassageText: Good sale", shop);
         int food = Res[0], got = booty[0][2];
-        Play.Then("HomeSystem.GetShopBooty 0", "wait 1");
+        Play.Then("HomeSystem.shopBootyHolder.ShopBooty,0.Button.OnPointerClick", "wait 1");
         Assert.Equal(food + got, Res[0]);
         Assert.Empty(D.homeShopBootysDate[part][place][lot]);
         Assert.Equal("The Farm gives you Food" + got + "</color>", D.homeShopMassagesDate[part][place][lot].Last()[2]);
+        // at its best luck the farm brings a guest, who joins when taken
+        luck[1] = luck[2] = "2";
         Home.Turn();
+        luck[1] = "1";
+        luck[2] = "1|2";
         Assert.Equal(new[] { 1002, 2 }, Home.Lots[lot].Take(2));
         Assert.Equal(0, Home.Lots[lot][5]);
+        int guest = D.homeShopBootysDate[part][place][lot].Single()[1];
+        Home.Open(lot);
+        Assert.Contains("HomeShopMassageText: A guest comes to the shop and asks to stay.", Play.Then("HomeSystem.UpdateShopMassage", "wait 1", "show"));
+        string joined = Play.Then("HomeSystem.shopBootyHolder.ShopBooty,0.Button.OnPointerClick", "wait 1", "show");
+        Assert.Contains("GetActorWindow/actorNameText,0: " + D.GetActorName(guest, false, false), joined);
+        Assert.Contains("GetActorWindow/getTypText,0: Joined", joined);
+        Play.Then("GetActorWindow.CloseWindow", "wait 1");
 
         // the farm is put to be removed (half of the 20 food and 20 wood its two levels cost comes back), then the removal is stopped
         Home.Open(lot);

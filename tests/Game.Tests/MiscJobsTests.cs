@@ -78,7 +78,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             afterGiftText = mw.massageText.text;
             Play.Then("Input.Press Alpha1", "wait 1");
             companionsListed = mw.actorHolder.childCount;
-            Play.Then($"MassageWindow.ChooseActor {spouse}", "wait 1");
+            Play.Then($"MassageWindow.actorHolder.Actor,{spouse}.Toggle.isOn = true", "wait 1");
             eventActor = mw.mianEventDate[1];
             greetText = mw.massageText.text;
             Play.Then("Input.Press Alpha1", "wait 1");

@@ -3,7 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the cricket fights and what people ask of the hero rest on, in the world of one new game.</summary>
+/// <summary>The rules the cricket fights and what people ask of the hero rest on, and the people met on the map, in the
+/// world of one new game.</summary>
 public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
 {
     public class World
@@ -90,6 +91,38 @@ public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
         Assert.False(MassageWindow.instance.evenIsShowing);
         Play.Settle();
         Assert.True(File.Exists(Path.Combine(Application.dataPath, "SaveFiles", "Date_0", "TW_Save_Date_0.twV0")));
+        Assert.Empty(Engine.Errors);
+    }
+
+    /// <summary>People in the list of a town's people, clicked, are talked to: a cricket fight with one, staked on another
+    /// person of the town by a click, won, brings that person along; a third is fought.</summary>
+    [Fact]
+    public void PeopleMetInATownAreTalkedToWonInACricketFightAndFought()
+    {
+        Play.Then("WorldMapSystem.ShowPartWorldMapWindow 0", "wait 1", "WorldMapSystem.partButton[0].Button.onClick.Invoke", "wait 1", "OnClick.Index", "wait 18");
+        Transform list = WorldMapSystem.instance.actorHolder;
+        int[] people = Enumerable.Range(0, list.childCount).Select(i => int.Parse(list.GetChild(i).name.Split(',')[1])).ToArray();
+        string name = Df.GetActorName(people[0], false, false), staked = Df.GetActorName(people[2], false, false);
+        int[] mine = Crickets(Df.MianActorID(), 3);
+        string talk = Play.Then($"WorldMapSystem.actorHolder.Actor,{people[1]}.SetPlaceActor.actorButton.OnPointerClick", "wait 1", "show");
+        Assert.Contains("MassageWindow/massageTitleText: " + Df.GetActorName(people[1], false, false), talk);
+        Play.Then("Input.Press Alpha4", "wait 1", $"QuquBattleSystem.actorHolder.Actor,{people[2]}.Toggle.isOn = true");
+        Assert.Equal(staked, QuquBattleSystem.instance.bodyActorNameText.text);
+        for (int i = 0; i < 3; i++) Play.Then($"QuquBattleSystem.SetQuqu {i}", $"ActorMenu.UpdateItemInformation {mine[i]}", "QuquBattleSystem.SetQuquId");
+        string won = Play.Then("QuquBattleSystem.QuquBattle", "wait 1", "OnClick.Index", "wait 30", "show");
+        Assert.Contains("GetActorWindow/actorNameText,0: " + staked, won);
+        Assert.Contains("GetActorWindow/getTypText,0: Joined", won);
+        Assert.Contains(people[2], Df.actorFamilyDate);
+        Play.Then("GetActorWindow.CloseWindow", "wait 1");
+
+        Assert.Contains($"MassageWindow/chooseHolder/Choose,9004/ChooseText: 2. Fight {name}.",
+            Play.Then($"WorldMapSystem.actorHolder.Actor,{people[0]}.SetPlaceActor.actorButton.OnPointerClick", "wait 1", "show"));
+        string fight = Play.Then("Input.Press Alpha2", "wait 1", "show");
+        Assert.Contains("StartBattle/enemyTeamBattler,0/StartBattleEnemyNameText: " + name, fight);
+        Play.Then("StartBattle.OpenBattleWindow", "BattleSystem.autoBattle.isOn = true", "wait 3");
+        for (int i = 0; i < 40 && !BattleSystem.instance.closeBattleEndWindowButton.gameObject.activeSelf; i++) Play.Then("wait 2");
+        Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
+        Assert.False(BattleSystem.instance.battleWindow.activeSelf);
         Assert.Empty(Engine.Errors);
     }
 }

@@ -305,4 +305,25 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         Assert.Empty(D.GetPlaceActors(2, to));
         Assert.Equal(new[] { 2, from }, D.GetActorAtPlace(b));
     }
+
+    /// <summary>A hero who dies of age with no one in the family who can take up the way: the turn ends unsaved as the
+    /// game's end, the score window says the way ends here, and its close leads back to the main menu.</summary>
+    [Fact]
+    public void AHeroWhoDiesWithNoHeirEndsTheWay()
+    {
+        int mian = D.MianActorID();
+        D.actorFamilyDate.RemoveAll(a => a != mian);
+        int next = D.dayTrun - 2 <= 0 ? D.GetMaxTrun() : D.dayTrun - 2;
+        D.actorsDate[mian][25] = D.GetDayTrun(next).ToString();
+        D.actorsDate[mian][13] = D.actorsDate[mian][12] = "80";
+        D.actorsDate[mian][11] = "79";
+
+        string end = Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10", "show");
+        Assert.True(ActorScore.instance.actorScoreWindow.activeSelf);
+        Assert.Contains("ActorScore/scoreBaseMassage: LiAnn leaves no heir: the way ends here.", end);
+        Assert.Contains("UIDate/trunSaveText: The game is over", end);
+        Play.Then("ActorScore.CloseActorScoreWindow", "wait 15");
+        Assert.True(MainMenu.instance && !WorldMapSystem.instance, "back at the main menu");
+        Assert.Empty(Engine.Errors);
+    }
 }

@@ -139,6 +139,10 @@ public class ActorScore : MonoBehaviour
 		isShowActorScoreWindow = false;
 		actorScoreWindow.SetActive(false);
 		YesOrNoWindow.instance.ShwoWindowMask(actorScoreWindow.transform, false, 0.75f, 0.2f);
+		if (showActorId == -1)
+		{
+			DateFile.instance.BackToStartMenu();
+		}
 	}
 
 	private void SetActorScoreWindow(int actorId)
