@@ -46,7 +46,7 @@ public static class Start
         { "NewGame.faceColorToggle4", 10 }, { "NewGame.faceColorToggle5", 10 }, { "NewGame.faceColorToggle6", 10 },
         { "NewGame.faceColorToggle7", 10 }, { "NewGame.faceColorToggle8", 10 }, { "NewGame.toggleNameText", 6 },
         { "NewGame.nameText", 8 }, { "NewGame.goodnessNameText", 5 }, { "NewGame.mapPlaceText", 15 },
-        { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 },
+        { "NewGame.mapGongText", 15 }, { "NewGame.allHomeTypText", 3 }, { "NewGame.placeToggles", 15 }, { "NewGame.homeTypToggles", 6 },
         { "SystemSetting.itemSortToggle", 3 },
         { "WorldMapSystem.mapPlaceText", 15 }, { "WorldMapSystem.mapGongText", 15 },
         { "WorldMapSystem.worldMapPlaces", 25 },
@@ -116,13 +116,19 @@ public static class Start
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10);
             SettingToggles((SystemSetting)c); } },
         { typeof(NewGame), c => { Range(((NewGame)c).ageSlider, 14, 60); Range(((NewGame)c).birthdaySlider, 1, 24);
-            ((NewGame)c).newGameButton.onClick.AddListener(((NewGame)c).ToNewGame); } },
+            ((NewGame)c).newGameButton.onClick.AddListener(((NewGame)c).ToNewGame); NewGameToggles((NewGame)c); } },
         { typeof(SkillBattleSystem), c => SkillBattleWindow((SkillBattleSystem)c) },
         { typeof(BattleSystem), c => BattleWindow((BattleSystem)c) },
         { typeof(StudyWindow), c => NameStudyDisk(((StudyWindow)c).studyGameobject) },
         { typeof(QuquBox), c => QuquBoxWindow((QuquBox)c) },
-        { typeof(ShopSystem), c => ((ShopSystem)c).shopWindow.SetActive(false) },
-        { typeof(BookShopSystem), c => ((BookShopSystem)c).shopWindow.SetActive(false) },
+        { typeof(ShopSystem), c => { ((ShopSystem)c).shopWindow.SetActive(false); ClickItem(((ShopSystem)c).itemIcon, t => t.ChangeShopItem()); } },
+        { typeof(BookShopSystem), c => { ((BookShopSystem)c).shopWindow.SetActive(false); ClickItem(((BookShopSystem)c).itemIcon, t => t.ChangeShopBook()); } },
+        // each row of the got-item and got-actor windows holds its icon and texts (the code shows and hides the row)
+        { typeof(GetItemWindow), c => { GetItemWindow g = (GetItemWindow)c; Rows(g.toWarehouseTextBack, g.toWarehouseText);
+            Rows(g.itemBack, g.mianGetItemLight, g.itemIcon, g.itemNameBack, g.itemNameText, g.itemHpText, g.getTypText, g.toWarehouseTextBack); } },
+        { typeof(GetActorWindow), c => { GetActorWindow g = (GetActorWindow)c; Rows(g.actorBack, g.actorFace, g.getTypText, g.getTypBack, g.actorAgeText,
+            g.actorHealthText, g.actorHealthBar, g.actorNameText, g.actorGenderText, g.actorCharmText, g.actorGoodnessText, g.actorSamsaraText,
+            g.getActorLightBack, g.getActorLight); } },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton);
             foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>();
             // a person of the place's list ("Actor,id") is talked to by a click on its button
@@ -156,6 +162,24 @@ public static class Start
         s.DamageValueToggle.group = s.DamagePartToggle.group = s.DamageValueToggle.gameObject.AddComponent<ToggleGroup>();
         s.ShowTaiwuToggle.group = s.HeidTaiwuToggle.group = s.ShowTaiwuToggle.gameObject.AddComponent<ToggleGroup>();
         foreach (Toggle t in s.itemSortToggle) t.onValueChanged.AddListener(on => DateFile.instance.UpdateItemSort());
+    }
+    /// <summary>The new game's birthplaces (a toggle group, each its place id - 1) and home types (a toggle group, each its
+    /// type) choose what they show when turned on.</summary>
+    static void NewGameToggles(NewGame n)
+    {
+        ToggleGroup places = n.placeToggles[0].gameObject.AddComponent<ToggleGroup>(), homes = n.homeTypToggles[0].gameObject.AddComponent<ToggleGroup>();
+        for (int i = 0; i < n.placeToggles.Length; i++)
+        {
+            int placeId = i + 1;
+            n.placeToggles[i].group = places;
+            n.placeToggles[i].onValueChanged.AddListener(on => { if (on) n.SetBirthPlaceId(placeId); });
+        }
+        for (int i = 0; i < n.homeTypToggles.Length; i++)
+        {
+            int typ = i;
+            n.homeTypToggles[i].group = homes;
+            n.homeTypToggles[i].onValueChanged.AddListener(on => { if (on) n.SetHomeTypId(typ); });
+        }
     }
     /// <summary>The contest's question power runs 0..1000; each skill kind's icon holds its masks and its name (the
     /// kind is read from the icon's name); the close button sits hidden in the end window.</summary>
@@ -295,6 +319,20 @@ public static class Start
     {
         OnToggle target = item.AddComponent<OnToggle>();
         item.GetComponent<Toggle>().onValueChanged.AddListener(on => call(target));
+    }
+    /// <summary>A click on the icon of an item (a prefab) calls an OnToggle on the icon, unless the no-take mark lies over it.</summary>
+    static void ClickItem(GameObject prefab, Action<OnToggle> call)
+    {
+        SetItem item = prefab.GetComponent<SetItem>();
+        OnToggle target = item.itemIcon.gameObject.AddComponent<OnToggle>();
+        item.itemIcon.GetComponent<Button>().onClick.AddListener(() => { if (!item.notakeIcon.activeSelf) call(target); });
+    }
+    /// <summary>Each row's parts (arrays of objects or components, one a row) held in the row's object.</summary>
+    static void Rows(GameObject[] rows, params Array[] parts)
+    {
+        for (int i = 0; i < rows.Length; i++)
+            foreach (Array part in parts)
+                ((part.GetValue(i) as GameObject)?.transform ?? ((Component)part.GetValue(i)).transform).SetParent(rows[i].transform, false);
     }
     /// <summary>Puts a wired object into a holder of its own, as the scene holds it (the code shows and hides its parent).</summary>
     static void Holder(Transform t)

@@ -2690,6 +2690,6 @@ public partial class DateFile
         {
             return item.ContainsKey(0) ? item[0] : this.GetItemDate(int.Parse(item[999]), 0, true, false);
         }
-        return partName + colorName;
+        return (partName.Length > 0) ? partName + " " + colorName : colorName;
     }
 }

@@ -26,7 +26,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
     {
         public CraftHome()
         {
-            Home.NewGameAtHome("NewGame.SetHomeTypId 1");
+            Home.NewGameAtHome("NewGame.homeTypToggles[1].isOn = true");
         }
     }
 
@@ -121,8 +121,8 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Home.Open(lot);
         Assert.Contains("HomeShopMassageText: A guest comes to the shop and asks to stay.", Play.Then("HomeSystem.UpdateShopMassage", "wait 1", "show"));
         string joined = Play.Then("HomeSystem.shopBootyHolder.ShopBooty,0.Button.OnPointerClick", "wait 1", "show");
-        Assert.Contains("GetActorWindow/actorNameText,0: " + D.GetActorName(guest, false, false), joined);
-        Assert.Contains("GetActorWindow/getTypText,0: Joined", joined);
+        Assert.Contains("GetActorWindow/actorBack,0/actorNameText,0: " + D.GetActorName(guest, false, false), joined);
+        Assert.Contains("GetActorWindow/actorBack,0/getTypText,0: Joined", joined);
         Play.Then("GetActorWindow.CloseWindow", "wait 1");
 
         // the farm is put to be removed (half of the 20 food and 20 wood its two levels cost comes back), then the removal is stopped
@@ -397,7 +397,7 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
     {
         public StudyHome()
         {
-            Home.NewGameAtHome("NewGame.SetHomeTypId 2", "NewGame.SetAbilityIcon 6");
+            Home.NewGameAtHome("NewGame.homeTypToggles[2].isOn = true", "NewGame.SetAbilityIcon 6");
         }
     }
 

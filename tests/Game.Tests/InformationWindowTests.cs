@@ -19,7 +19,7 @@ public class InformationWindowTests
     [Fact]
     public void PointerOverAThingShowsWhatTheCodeComputed()
     {
-        Home.NewGameAtHome("NewGame.SetHomeTypId 1");
+        Home.NewGameAtHome("NewGame.homeTypToggles[1].isOn = true");
         const string window = "WindowManage/informationWindow/";
 
         // the stone at the top: what it is and how much the home can hold

@@ -60,7 +60,7 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
                 "NewGame.RandFace", "NewGame.SetFaceIdUp 1,2", "NewGame.SetFaceIdDown 2,3", "NewGame.SetFaceColorTyp 0,3",
                 "NewGame.goodnessSlider.value = 0.9", "NewGame.UpdateGoodnessSlider",
                 "NewGame.SetAbilityIcon 101", "NewGame.SetAbilityIcon 0",
-                "NewGame.SetBirthPlaceId 7", "NewGame.SetHomeTypId 1",
+                "NewGame.placeToggles[6].isOn = true", "NewGame.homeTypToggles[1].isOn = true",
                 "NewGame.SetAgetTime 2", "NewGame.SetEnemyBorn 1", "NewGame.SetHomeAttack 2", "NewGame.SetHeirWeaken 1",
                 "NewGame.SetRandomHeir 1", "NewGame.SetWorldResource 1");
             chosenFace = (int[])DateFile.instance.newActorFaceDate.Clone();
@@ -236,6 +236,9 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
             DateFile.instance.newActorAge, DateFile.instance.newActorHomeTypId });
         Assert.Equal(game.chosenFace, DateFile.instance.newActorFaceDate);
         Assert.Contains("NewGame/goodnessMassage: Selfish", window);
+        Assert.Contains("NewGame/placeNameText: Elm Province town: Elm Town", window);
+        Assert.Contains("NewGame/birthPlaceNameText: Elm", window);
+        Assert.Contains("NewGame/homeTypText: Craft home", window);
         Assert.True(NewGame.instance.newGameButton.interactable);
         Play.Then("NewGame.inputName.text = \"\"");
         Assert.False(NewGame.instance.newGameButton.interactable);

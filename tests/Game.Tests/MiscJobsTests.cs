@@ -98,31 +98,31 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             shopName = shop.shopNameText.text;
             swordId = shop.shopItems.Keys.First(id => df.GetItemDate(id, 999) == "10001");
             bookId = shop.shopItems.Keys.First(id => df.GetItemDate(id, 999) == "30001");
-            Play.Then($"ShopSystem.ChangeItem {swordId} 3 0", "ShopSystem.UpdateMoneyText", $"ShopSystem.ChangeItem {bookId} 3 0", "ShopSystem.UpdateMoneyText");
+            Play.Then($"ItemIcon,{swordId},3,0.Button.OnPointerClick", $"ItemIcon,{bookId},3,0.Button.OnPointerClick");
             bought = -Shown(shop.moneyChangeText);
             Play.Then("ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1");
             swordBought = df.GetItemNumber(mian, swordId) == 1 && df.GetItemNumber(mian, bookId) == 1;
             moneyAfterBuy = ActorMenu.instance.ActorResource(mian)[5];
             shopMoneyAfterBuy = df.storyShopMoney[1];
             shopLevelAfterBuy = df.storyShopLevel[1];
-            Play.Then($"ShopSystem.ChangeItem {swordId} 1 0", "ShopSystem.UpdateMoneyText");
+            Play.Then($"ItemIcon,{swordId},1,0.Button.OnPointerClick");
             swordSale = Shown(shop.moneyChangeText);
             Play.Then("ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1");
             moneyAfterSell = ActorMenu.instance.ActorResource(mian)[5];
-            Play.Then($"ShopSystem.ChangeItem {bookId} 1 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1",
+            Play.Then($"ItemIcon,{bookId},1,0.Button.OnPointerClick", "ShopSystem.ShopOK", "wait 1",
                 "YesOrNoWindow.CloseYesOrNoWindow", "wait 1", "ShopSystem.ShopRest");
             bookKeptAfterNo = df.GetItemNumber(mian, bookId) == 1;
             changeAfterRest = shop.moneyChangeText.text;
             Play.Then("ShopSystem.CloseShopWindow", "wait 1");
             Play.Then(talk.Concat(new[] { "Input.Press Alpha2", "wait 1",
-                $"BookShopSystem.ChangeItem {bookId} 1 0", "BookShopSystem.UpdateMoneyText", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
+                $"ItemIcon,{bookId},1,0.Button.OnPointerClick", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
                 "BookShopSystem.CloseShopWindow", "wait 1" }).ToArray());
             bookShopName = BookShopSystem.instance.shopNameText.text;
             bookToSeller = df.GetItemNumber(mian, bookId) == 0 && df.actorBookDate[spouse].Contains(bookId);
             // books are paid in fame: the fame a contest or the cricket box would bring, then the book bought back
             UIDate.instance.ChangeResource(mian, 6, 100);
-            Play.Then(talk.Concat(new[] { "Input.Press Alpha2", "wait 1", $"BookShopSystem.ChangeItem {bookId} 3 0",
-                "BookShopSystem.UpdateMoneyText", "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1", "BookShopSystem.CloseShopWindow", "wait 1" }).ToArray());
+            Play.Then(talk.Concat(new[] { "Input.Press Alpha2", "wait 1", $"ItemIcon,{bookId},3,0.Button.OnPointerClick",
+                "BookShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1", "BookShopSystem.CloseShopWindow", "wait 1" }).ToArray());
             bookBoughtBack = df.GetItemNumber(mian, bookId) == 1 && !(df.actorBookDate.ContainsKey(spouse) && df.actorBookDate[spouse].Contains(bookId));
             Play.Then("TipsWindow.ShowTipsRead");
             fameTip = TipsWindow.instance.tipsReadMassage.text;

@@ -194,11 +194,11 @@ public class TutorialTests
         Assert.True(shop.shopWindow.activeSelf);
         hero = D.MianActorID();
         int sword = shop.shopItems.Keys.First(id => D.GetItemDate(id, 999) == "10001");
-        Play.Then($"ShopSystem.ChangeItem {sword} 3 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1");
+        Play.Then($"ItemIcon,{sword},3,0.Button.OnPointerClick", "ShopSystem.ShopOK", "wait 1");
         Assert.Equal("You have not enough money.", YesOrNoWindow.instance.yesOrNoMassage.text);
         Play.Then("OnClick.Index", "wait 1", "ShopSystem.ShopRest", "Input.Press Alpha1", "wait 0.5");
         Assert.Equal(13502, Mw.mianEventDate[2]);
-        Play.Then("ShopSystem.ChangeItem 40002 3 0", "ShopSystem.UpdateMoneyText", "ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
+        Play.Then("ItemIcon,40002,3,0.Button.OnPointerClick", "ShopSystem.ShopOK", "wait 1", "OnClick.Index", "wait 1",
             "ShopSystem.CloseShopWindow", "wait 1");
         Assert.Equal(0, D.GetItemNumber(hero, sword));
         Assert.Equal(1, D.GetItemNumber(hero, 40002));
@@ -240,8 +240,7 @@ public class TutorialTests
             }
             if (b.closeBattleEndWindowButton.gameObject.activeSelf) Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
             else if (b.timePause && !b.aotoPause) Play.Then("BattleSystem.TimePauseButton");
-            Transform gongFa = b.actorGongFaHolder[0].GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == "GongFaIcon,102");
-            if (gongFa != null && gongFa.GetComponent<UnityEngine.UI.Button>().interactable) Play.Then("GongFaIcon,102.Button.onClick.Invoke");
+            if (b.actorGongFaHolder[0].GetComponentsInChildren<Transform>().Any(t => t.name == "BattleGongFa,102")) Play.Then("BattleSystem.actorGongFaHolder[0].BattleGongFa,102.GongFaIcon,102.Button.OnPointerClick");
             Play.Then("wait 0.5");
         }
         Assert.Equal(last, Mw.mianEventDate[2]);
