@@ -94,6 +94,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.EndsWith("Taiwu Village starts raising Farm a level.", TipsWindow.instance.tipsMassage.text);
         Assert.Equal(2, Home.Lots[lot][5]);
         Assert.Equal(new[] { res[0] - 10, res[1] - 10 }, Res.Take(2));
+        // the farm's luck (HomeShopEventTyp_Date row 1) held to a sale for this turn: its best luck may bring a guest
         Dictionary<int, string> luck = D.homeShopEventTypDate[1];
         luck[2] = "1";
         Home.Turn();
