@@ -192,21 +192,24 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>An actor of the given age and a lifespan of 80 whose birthday falls in the next turn; returns that turn.</summary>
+    static int BirthdayNextTurn(int actor, int age)
+    {
+        int next = D.dayTrun - 2 <= 0 ? D.GetMaxTrun() : D.dayTrun - 2;
+        D.actorsDate[actor][25] = D.GetDayTrun(next).ToString();
+        D.actorsDate[actor][13] = D.actorsDate[actor][12] = "80";
+        D.actorsDate[actor][11] = age.ToString();
+        return next;
+    }
+
     /// <summary>On an actor's birthday turn the years are counted against the lifespan: reaching it ends the life,
     /// a year short of it only makes one a year older.</summary>
     [Fact]
     public void AgeingToTheLifespanEndsALife()
     {
         List<int> people = D.placeActorsDate[2].Values.SelectMany(a => a).Where(a => D.HaveActor(2, D.actorsPlaceData[a][1], true, false, false, false).Contains(a)).Take(2).ToList();
-        int next = D.dayTrun - 2 <= 0 ? D.GetMaxTrun() : D.dayTrun - 2;
-        foreach (int actor in people)
-        {
-            D.actorsDate[actor][25] = D.GetDayTrun(next).ToString();
-            D.actorsDate[actor][13] = "80";
-            D.actorsDate[actor][12] = "80";
-        }
-        D.actorsDate[people[0]][11] = "79";
-        D.actorsDate[people[1]][11] = "78";
+        int next = BirthdayNextTurn(people[0], 79);
+        BirthdayNextTurn(people[1], 78);
 
         Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10", "UIDate.CloseTrunChangeWindow", "wait 2");
 
@@ -313,10 +316,7 @@ public class WorldJobsTests : IClassFixture<WorldJobsTests.NewGame>
     {
         int mian = D.MianActorID();
         D.actorFamilyDate.RemoveAll(a => a != mian);
-        int next = D.dayTrun - 2 <= 0 ? D.GetMaxTrun() : D.dayTrun - 2;
-        D.actorsDate[mian][25] = D.GetDayTrun(next).ToString();
-        D.actorsDate[mian][13] = D.actorsDate[mian][12] = "80";
-        D.actorsDate[mian][11] = "79";
+        BirthdayNextTurn(mian, 79);
 
         string end = Play.Then("UIDate.ChangeTrunButton", "wait 0.5", "OnClick.Index", "wait 10", "show");
         Assert.True(ActorScore.instance.actorScoreWindow.activeSelf);
