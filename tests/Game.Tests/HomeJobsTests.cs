@@ -122,8 +122,8 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Home.Open(lot);
         Assert.Contains("HomeShopMassageText: A guest comes to the shop and asks to stay.", Play.Then("HomeSystem.UpdateShopMassage", "wait 1", "show"));
         string joined = Play.Then("HomeSystem.shopBootyHolder.ShopBooty,0.Button.OnPointerClick", "wait 1", "show");
-        Assert.Contains("GetActorWindow/actorBack,0/actorNameText,0: " + D.GetActorName(guest, false, false), joined);
-        Assert.Contains("GetActorWindow/actorBack,0/getTypText,0: Joined", joined);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/actorNameText,0: " + D.GetActorName(guest, false, false), joined);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/getTypText,0: Joined", joined);
         Play.Then("GetActorWindow.CloseWindow", "wait 1");
 
         // the farm is put to be removed (half of the 20 food and 20 wood its two levels cost comes back), then the removal is stopped
@@ -457,6 +457,7 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Assert.True(H.StartLevelUPButton.interactable);
         points = D.gongFaExperienceP;
         int cost = H.useValue;
+        UnityEngine.Random.InitState(1); // the disk's tiles and each step's dice: a chance game, held to one that is won
         Play.Then("HomeSystem.StartStudyGongFa", "wait 1", "OnClick.Index", "wait 6");
         Assert.True(Home.WalkStudyDisk());
         Play.Then("wait 1");
