@@ -112,6 +112,11 @@ public static class Start
             Button booty = h.shopBootyIcon.GetComponent<Button>(); booty.onClick.AddListener(() => h.GetShopBooty(int.Parse(booty.name.Split(',')[1])));
             foreach (Transform t in new[] { h.buildingState.transform, h.buildingLevelText.transform, h.buildingLevelUPText.transform,
                 h.buildingLevelMoveText.transform, h.gongFaIcon.transform, h.levelUPIcon.transform, h.readBookIcon.transform }) Holder(t);
+            // the studied, levelled-up and read gongfa's icons ("GongFaIcon,id" names their holder) are in the study window
+            Into(h.studyWindow, h.gongFaIcon.transform.parent.gameObject, h.levelUPIcon.transform.parent.gameObject, h.readBookIcon.transform.parent.gameObject);
+            // the study room's lists: a book ("Item,id") is chosen, a gongfa kind opens its list, a gongfa ("GongFa,id") is chosen
+            Listen(h.bookIcon, t => t.HomeBookToggle()); Listen(h.studygongFa, t => t.HomeGongFaToggle());
+            foreach (Transform kind in h.baseMianActorGongFa) Listen(kind.gameObject, t => t.StudyGongFa());
             foreach (Button b in new[] { h.canBuildingButton, h.buildingUpCanBuildingButton }) b.gameObject.AddComponent<PointerEnter>(); } },
         { typeof(SystemSetting), c => { Range(((SystemSetting)c).BGMVolumeSlider, 0, 10); Range(((SystemSetting)c).SEVolumeSlider, 0, 10);
             SettingToggles((SystemSetting)c); } },
@@ -123,12 +128,14 @@ public static class Start
         { typeof(QuquBox), c => QuquBoxWindow((QuquBox)c) },
         { typeof(ShopSystem), c => { ((ShopSystem)c).shopWindow.SetActive(false); ClickItem(((ShopSystem)c).itemIcon, t => t.ChangeShopItem()); } },
         { typeof(BookShopSystem), c => { ((BookShopSystem)c).shopWindow.SetActive(false); ClickItem(((BookShopSystem)c).itemIcon, t => t.ChangeShopBook()); } },
-        // each row of the got-item and got-actor windows holds its icon and texts (the code shows and hides the row)
+        // each row of the got-item and got-actor windows holds its icon and texts (the code shows and hides the row), and the
+        // window holds its rows (the code shuts the window)
         { typeof(GetItemWindow), c => { GetItemWindow g = (GetItemWindow)c; Rows(g.toWarehouseTextBack, g.toWarehouseText);
-            Rows(g.itemBack, g.mianGetItemLight, g.itemIcon, g.itemNameBack, g.itemNameText, g.itemHpText, g.getTypText, g.toWarehouseTextBack); } },
+            Rows(g.itemBack, g.mianGetItemLight, g.itemIcon, g.itemNameBack, g.itemNameText, g.itemHpText, g.getTypText, g.toWarehouseTextBack);
+            Into(g.getItemWindow, g.itemBack); } },
         { typeof(GetActorWindow), c => { GetActorWindow g = (GetActorWindow)c; Rows(g.actorBack, g.actorFace, g.getTypText, g.getTypBack, g.actorAgeText,
             g.actorHealthText, g.actorHealthBar, g.actorNameText, g.actorGenderText, g.actorCharmText, g.actorGoodnessText, g.actorSamsaraText,
-            g.getActorLightBack, g.getActorLight); } },
+            g.getActorLightBack, g.getActorLight); Into(g.getActorWindow, g.actorBack); } },
         { typeof(WorldMapSystem), c => { ((WorldMapSystem)c).partWorldMapWindow.SetActive(false); foreach (GameObject b in ((WorldMapSystem)c).partButton) b.GetComponent<Button>().onClick.AddListener(b.AddComponent<MoveToNewMap>().moveToNewMapButton);
             foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>();
             // a person of the place's list ("Actor,id") is talked to by a click on its button
@@ -333,6 +340,11 @@ public static class Start
         for (int i = 0; i < rows.Length; i++)
             foreach (Array part in parts)
                 ((part.GetValue(i) as GameObject)?.transform ?? ((Component)part.GetValue(i)).transform).SetParent(rows[i].transform, false);
+    }
+    /// <summary>Puts wired objects into the window that holds them in the scene (the code shuts the window).</summary>
+    static void Into(GameObject window, params GameObject[] parts)
+    {
+        foreach (GameObject part in parts) part.transform.SetParent(window.transform, false);
     }
     /// <summary>Puts a wired object into a holder of its own, as the scene holds it (the code shows and hides its parent).</summary>
     static void Holder(Transform t)

@@ -166,15 +166,15 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
     [Fact]
     public void GettingAnItemOrAnActorShowsItAndAddsIt()
     {
-        Assert.Contains("GetItemWindow/itemBack,0/itemNameText,0: Heavy Sword", life.gotItem);
-        Assert.Contains("GetItemWindow/itemBack,0/getTypText,0: Found", life.gotItem);
+        Assert.Contains("GetItemWindow/getItemWindow/itemBack,0/itemNameText,0: Heavy Sword", life.gotItem);
+        Assert.Contains("GetItemWindow/getItemWindow/itemBack,0/getTypText,0: Found", life.gotItem);
         // the old man's eight gifts shown before leave no row behind, and the bag's item is not sent to the warehouse
-        Assert.DoesNotContain("GetItemWindow/itemBack,1/", life.gotItem);
+        Assert.DoesNotContain("GetItemWindow/getItemWindow/itemBack,1/", life.gotItem);
         Assert.DoesNotContain("toWarehouseText", life.gotItem);
-        Assert.Contains("GetActorWindow/actorBack,0/actorNameText,0: " + DateFile.instance.GetActorName(life.actorId), life.gotActor);
-        Assert.Contains("GetActorWindow/actorBack,0/getTypText,0: Joined", life.gotActor);
-        Assert.Contains("GetActorWindow/actorBack,2/actorNameText,2: " + DateFile.instance.GetActorName(life.oldMan), life.gotActor);
-        Assert.DoesNotContain("GetActorWindow/actorBack,3/", life.gotActor);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/actorNameText,0: " + DateFile.instance.GetActorName(life.actorId), life.gotActor);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/getTypText,0: Joined", life.gotActor);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,2/actorNameText,2: " + DateFile.instance.GetActorName(life.oldMan), life.gotActor);
+        Assert.DoesNotContain("GetActorWindow/getActorWindow/actorBack,3/", life.gotActor);
         Assert.True(life.itemId >= 1000000);
         Assert.Empty(life.errors);
     }

@@ -110,8 +110,8 @@ public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
         Assert.Equal(staked, QuquBattleSystem.instance.bodyActorNameText.text);
         for (int i = 0; i < 3; i++) Play.Then($"QuquBattleSystem.SetQuqu {i}", $"ActorMenu.UpdateItemInformation {mine[i]}", "QuquBattleSystem.SetQuquId");
         string won = Play.Then("QuquBattleSystem.QuquBattle", "wait 1", "OnClick.Index", "wait 30", "show");
-        Assert.Contains("GetActorWindow/actorBack,0/actorNameText,0: " + staked, won);
-        Assert.Contains("GetActorWindow/actorBack,0/getTypText,0: Joined", won);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/actorNameText,0: " + staked, won);
+        Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/getTypText,0: Joined", won);
         Assert.Contains(people[2], Df.actorFamilyDate);
         Play.Then("GetActorWindow.CloseWindow", "wait 1");
 

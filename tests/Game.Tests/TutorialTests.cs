@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Job 19 (the tutorials from the main menu, missions): the moving tutorial to its end and back to the menu,
@@ -100,7 +101,7 @@ public class TutorialTests
         Assert.Equal(2, D.teachingId);
 
         // tutorial 2: the event starts a fight with a bandit; the range set to 4.0, the walk in, blows and the fight's own
-        // tutorial events, to the fight's end
+        // tutorial events (a blocked blow, three blows in a row, the gongfa lesson), to the fight's end
         OpenTutorial(2);
         Assert.Equal(300, D.teachingOpening);
         Assert.Equal(13200, Mw.mianEventDate[2]);
@@ -108,8 +109,8 @@ public class TutorialTests
         Assert.Equal(2, StartBattle.instance.enemyTeamId);
         Play.Then("StartBattle.OpenBattleWindow", "wait 0.5", "BattleSystem.actorNeedRangeSlider.value = 40", "BattleSystem.SetActorMoveTyp", "wait 0.5");
         Assert.Equal(13222, Mw.mianEventDate[2]);
-        Assert.Contains(13209, Fight(13230));
-        Assert.True(D.teachingOpening > 300);
+        Assert.Equal(new[] { 13222, 13209, 13210, 13213, 13214 }, Fight(13230));
+        Assert.Equal(303, D.teachingOpening);
         EndTutorial();
         Assert.Equal(3, D.teachingId);
 
@@ -120,19 +121,20 @@ public class TutorialTests
         Play.Then("Input.Press Alpha1", "wait 0.5", "GetItemWindow.CloseWindow", "wait 0.5");
         part = D.mianPartId;
         int lot = D.homeBuildingsDate[part][12].First(b => b.Value[0] == 1004).Key;
-        int book = D.actorItemsDate[D.MianActorID()].Keys.Single(id => D.GetItemDate(id, 999) == "30001");
+        int book = D.actorItemsDate[D.MianActorID()].Keys.Single(id => D.GetItemDate(id, 999) == "30003");
         string study = $"HomeSystem.ShowBuildingWindow {part} 12 {lot}";
         Play.Then("WorldMapSystem.worldMapPlaces[12].MapPlaceButton", "wait 0.5", "WorldMapSystem.InToPlaceHome", "wait 0.5",
             "HomeSystem.CloseBuildingWindow", "wait 0.5", study, "wait 0.5", "HomeSystem.OpenStudyWindow", "wait 0.5",
-            "HomeSystem.SetChooseBookWindow", "wait 0.5", $"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 0.5",
+            "HomeSystem.SetChooseBookWindow", "wait 0.5", $"Item,{book}.Toggle.isOn = true", "HomeSystem.SetReadBookId", "wait 0.5",
             "HomeSystem.StartReadBook");
         Until(() => OnClick.instance.ID == 902 && !OnClick.instance.Over);
         Play.Then("OnClick.Index", "ReadBook.ReadTimeSwitch");
         Until(() => Mw.evenIsShowing);
         Assert.Equal(401, D.teachingOpening);
         Assert.Equal(13308, Mw.mianEventDate[2]);
+        Assert.True(D.actorGongFas[D.MianActorID()].ContainsKey(101), "the gongfa learnt from the book");
         string[] gongFa = { study, "wait 0.5", "HomeSystem.OpenStudyWindow", "wait 0.5", "HomeSystem.SetStudySkill", "wait 0.5",
-            "HomeSystem.SetGongFa 0", "HomeSystem.UpdateGongFaInformation 101", "HomeSystem.StartStudy", "wait 0.5" };
+            "HomeSystem.baseMianActorGongFa[0].Toggle.isOn = true", "GongFa,101.Toggle.isOn = true", "HomeSystem.StartStudy", "wait 0.5" };
         Play.Then("Input.Press Alpha1", "wait 0.5");
         Play.Then(gongFa);
         for (int i = 0; i < 40 && !(YesOrNoWindow.instance.yesOrNoIsShow && OnClick.instance.ID == 901); i++)
@@ -225,7 +227,7 @@ public class TutorialTests
     }
 
     /// <summary>A tutorial's fight as a player goes through it: each event answered, time let go when it is paused, the
-    /// sword's gongfa used when it can be, the end window closed; until the tutorial's last event. The events shown.</summary>
+    /// sword's gongfa used when the fight waits for it, the end window closed; until the tutorial's last event. The events shown.</summary>
     static List<int> Fight(int last)
     {
         BattleSystem b = BattleSystem.instance;
@@ -240,7 +242,8 @@ public class TutorialTests
             }
             if (b.closeBattleEndWindowButton.gameObject.activeSelf) Play.Then("BattleSystem.CloseBattleEndWindow", "wait 3");
             else if (b.timePause && !b.aotoPause) Play.Then("BattleSystem.TimePauseButton");
-            if (b.actorGongFaHolder[0].GetComponentsInChildren<Transform>().Any(t => t.name == "BattleGongFa,102")) Play.Then("BattleSystem.actorGongFaHolder[0].BattleGongFa,102.GongFaIcon,102.Button.OnPointerClick");
+            if (b.aotoPause && b.actorGongFaHolder[0].GetComponentsInChildren<Button>().Any(t => t.name == "GongFaIcon,102" && t.interactable))
+                Play.Then("GongFaIcon,102.Button.OnPointerClick");
             Play.Then("wait 0.5");
         }
         Assert.Equal(last, Mw.mianEventDate[2]);
