@@ -241,6 +241,8 @@ public static class Start
         Drop(a.injuryBack.GetComponent<Image>(), 9).containerImage = a.injuryBack.transform.Find("InjuryIcon").GetComponent<Image>();
         Drop(a.listActor.GetComponent<SetListActor>().GetComponent<Image>(), 2).containerImage = Place(a.listActor.transform, "ActorBack").AddComponent<Image>();
         Listen(a.samsaraActor, t => t.SamsaraActorToggle());
+        // the gongfa list ("GongFa,id", "GongFaIcon,id") is in the menu's window
+        Into(a.actorMenu, a.gongFaHolder.gameObject);
         // each of the five places of the team holds its actor's face, name, favour and past lives (the code shows and hides the place)
         for (int i = 0; i < 5; i++) foreach (Component c in new Component[] { a.teamActorFace[i], a.teamActorName[i] }.Concat(i > 0 ? new Component[] { a.teamActorFavor[i - 1], a.teamActorSamsara[i - 1] } : new Component[0])) c.transform.SetParent(a.teamManages[i].transform, false);
         // the four team places (1..4) that take an actor dragged from the team list, the place that takes one off
