@@ -74,10 +74,12 @@ public partial class DateFile
         return new List<int>();
     }
 
-    // 人物所在 {partId, placeId}：主角与同道随主角，在地格上的人物在其地格，否则在其门派（19）的地点
+    // 人物所在 {partId, placeId}：主角与同道随主角，在地格上的人物在其地格，否则在其门派（19）的地点；无门派地点的人（离家或故去的家人）随主角
     public List<int> GetActorAtPlace(int actorId)
     {
-        if (actorId == mianActorId || actorFamilyDate.Contains(actorId))
+        int gangId = int.Parse(GetActorDate(actorId, 19, false));
+        int gangPartId = int.Parse(GetGangDate(gangId, 3));
+        if (actorId == mianActorId || actorFamilyDate.Contains(actorId) || (!actorsPlaceData.ContainsKey(actorId) && !partWorldMapDate.ContainsKey(gangPartId)))
         {
             return new List<int> { mianPartId, mianPlaceId };
         }
@@ -86,8 +88,7 @@ public partial class DateFile
         {
             return new List<int> { place[0], place[1] };
         }
-        int gangId = int.Parse(GetActorDate(actorId, 19, false));
-        return new List<int> { int.Parse(GetGangDate(gangId, 3)), int.Parse(GetGangDate(gangId, 4)) };
+        return new List<int> { gangPartId, int.Parse(GetGangDate(gangId, 4)) };
     }
 
     public void MoveToPlace(int partId, int placeId, int actorId, bool showMassage)

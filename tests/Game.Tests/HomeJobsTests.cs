@@ -450,7 +450,9 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Assert.True(D.gongFaExperienceP < points);
         Assert.Equal(days - 1, D.dayTime);
 
-        // levelled up through the study window: the disk walked to its end
+        // levelled up through the study window: the disk walked to its end (the points it costs held, however few pages
+        // the reading got)
+        D.gongFaExperienceP += 1000;
         Play.Then("HomeSystem.MoveStudyImage 1", "HomeSystem.SetStudySkill", "wait 1", "HomeSystem.SetGongFa 0",
             "HomeSystem.UpdateGongFaInformation 101", "HomeSystem.StartStudy", "wait 1");
         Assert.Equal(101, H.levelUPSkillId);
