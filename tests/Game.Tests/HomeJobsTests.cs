@@ -111,11 +111,13 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.Equal(food + got, Res[0]);
         Assert.Empty(D.homeShopBootysDate[part][place][lot]);
         Assert.Equal("The Farm gives you Food" + got + "</color>", D.homeShopMassagesDate[part][place][lot].Last()[2]);
-        // at its best luck the farm brings a guest, who joins when taken
+        // at its best luck the farm brings a guest, who joins when taken (the events of the shop's standing held off that turn)
         luck[1] = luck[2] = "2";
+        for (int level = 11; level <= 15; level++) luck[level] = "0";
         Home.Turn();
         luck[1] = "1";
         luck[2] = "1|2";
+        for (int level = 11; level <= 15; level++) luck[level] = "1";
         Assert.Equal(new[] { 1002, 2 }, Home.Lots[lot].Take(2));
         Assert.Equal(0, Home.Lots[lot][5]);
         int guest = D.homeShopBootysDate[part][place][lot].Single()[1];
