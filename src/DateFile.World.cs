@@ -77,9 +77,7 @@ public partial class DateFile
     // 人物所在 {partId, placeId}：主角与同道随主角，在地格上的人物在其地格，否则在其门派（19）的地点；无门派地点的人（离家或故去的家人）随主角
     public List<int> GetActorAtPlace(int actorId)
     {
-        int gangId = int.Parse(GetActorDate(actorId, 19, false));
-        int gangPartId = int.Parse(GetGangDate(gangId, 3));
-        if (actorId == mianActorId || actorFamilyDate.Contains(actorId) || (!actorsPlaceData.ContainsKey(actorId) && !partWorldMapDate.ContainsKey(gangPartId)))
+        if (actorId == mianActorId || actorFamilyDate.Contains(actorId))
         {
             return new List<int> { mianPartId, mianPlaceId };
         }
@@ -87,6 +85,12 @@ public partial class DateFile
         if (actorsPlaceData.TryGetValue(actorId, out place))
         {
             return new List<int> { place[0], place[1] };
+        }
+        int gangId = int.Parse(GetActorDate(actorId, 19, false));
+        int gangPartId = int.Parse(GetGangDate(gangId, 3));
+        if (!partWorldMapDate.ContainsKey(gangPartId))
+        {
+            return new List<int> { mianPartId, mianPlaceId };
         }
         return new List<int> { gangPartId, int.Parse(GetGangDate(gangId, 4)) };
     }
