@@ -349,6 +349,7 @@ public partial class DateFile
             this.gongFaUniversa[i] = 0;
         }
         this.mianActorEquipGongFas.Clear();
+        this.MoveToPlace(this.mianPartId, this.mianPlaceId, newActorId, false);
         this.chooseNewActor = -1;
         this.setNewMianActor = false;
         this.samsara++;
@@ -507,6 +508,7 @@ public partial class DateFile
         string[] skillTendency = gangValue[731].Split('|');
         int newActorId = this.MakeNewActor(baseActorId, true, 0, age, charm, attr, gongFaTendency, skillTendency, itemDate, 20);
         Dictionary<int, string> date = this.actorsDate[newActorId];
+        date[9] = gangId.ToString();
         date[19] = gangId.ToString();
         date[20] = gangLevel.ToString();
         if (surnameId > 0)

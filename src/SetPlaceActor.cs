@@ -12,7 +12,7 @@ public class SetPlaceActor : MonoBehaviour
     public Text actorFavorText;
     public Button actorButton;
 
-    // canTalk: 所选地格是主角所在或相邻的地格, 才能与此人交谈
+    // canTalk: 所选地格是主角所在或相邻的地格, 才能与此人交谈; 主角不与自己交谈
     public void SetActor(int actorId, bool canTalk)
     {
         actorFace.SetActorFace(actorId, false);
@@ -20,6 +20,6 @@ public class SetPlaceActor : MonoBehaviour
         actorAgeText.text = DateFile.instance.ShowActorAge(actorId);
         int favor = DateFile.instance.GetActorFavor(false, DateFile.instance.MianActorID(), actorId, false, false);
         actorFavorText.text = (favor != -1) ? ActorMenu.instance.Color5(favor, true, -1) : DateFile.instance.SetColoer(20002, DateFile.instance.massageDate[303][2], false);
-        actorButton.interactable = canTalk;
+        actorButton.interactable = canTalk && actorId != DateFile.instance.MianActorID();
     }
 }

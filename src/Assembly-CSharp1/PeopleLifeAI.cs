@@ -4520,7 +4520,7 @@ public class PeopleLifeAI : MonoBehaviour
 			UIDate.instance.doEquipActors.Add(UIDate.instance.doEquipActors.Count, equipActors);
 			yield return DateFile.instance.waitForFrame;
 		}
-		// 主角与同道随主角 (不在地格名单上), 一样过季
+		// 同道随主角 (不在地格名单上), 一样过季
 		foreach (int actorId in DateFile.instance.GetFamily(true, true))
 		{
 			if (!UIDate.instance.allActors.Contains(actorId))

@@ -374,6 +374,7 @@ public class WorldMapSystem : MonoBehaviour
         DateFile.instance.mianWorldId = worldId;
         DateFile.instance.mianPartId = partId;
         DateFile.instance.mianPlaceId = placeId;
+        DateFile.instance.MoveToPlace(partId, placeId, DateFile.instance.MianActorID(), false);
         DateFile.instance.SetPlayerSeatName(worldId, partId);
         chooseWorldId = worldId;
         choosePartId = partId;
