@@ -107,6 +107,9 @@ public static class Start
     static readonly Dictionary<Type, Action<Component>> wiring = new Dictionary<Type, Action<Component>>
     {
         { typeof(YesOrNoWindow), c => ((YesOrNoWindow)c).getItemWindowMask.SetActive(false) },
+        // the tip's text is in the tip, and the notice of what a read page taught in its window (the code clears and hides them there)
+        { typeof(TipsWindow), c => Into(((TipsWindow)c).tips.gameObject, ((TipsWindow)c).tipsMassage.gameObject) },
+        { typeof(ReadBook), c => Into(((ReadBook)c).getSkillWindow, ((ReadBook)c).getSkillNameText.gameObject) },
         { typeof(HomeSystem), c => { HomeSystem h = (HomeSystem)c; Listen(h.listHome, t => t.HomeListToggle());
             // a booty of the shop ("ShopBooty,i") is taken by a click on it
             Button booty = h.shopBootyIcon.GetComponent<Button>(); booty.onClick.AddListener(() => h.GetShopBooty(int.Parse(booty.name.Split(',')[1])));

@@ -416,7 +416,6 @@ public class ReadBook : MonoBehaviour
 			{
 				int num6 = int.Parse(DateFile.instance.gongFaDate[num3][2]);
 				int num7 = int.Parse(DateFile.instance.GetItemDate(HomeSystem.instance.readBookId, 35));
-				DateFile.instance.ChangeActorGongFa(num, num3, 0, 0, num7, readOut: true);
 				if (!DateFile.instance.actorGongFas[num].ContainsKey(num3))
 				{
 					getSkillWindow.SetActive(value: true);
@@ -426,6 +425,7 @@ public class ReadBook : MonoBehaviour
 					getSkillNameText.GetComponent<RectTransform>().DOScale(new Vector3(1f, 1f, 1f), 0.4f).SetDelay(0.1f).SetUpdate(isIndependentUpdate: true)
 						.SetEase(Ease.OutBack);
 				}
+				DateFile.instance.ChangeActorGongFa(num, num3, 0, 0, num7, readOut: true);
 				if (num7 != 0)
 				{
 					ActorMenu.instance.ChangeMianQi(num, 50 * num6, 5);

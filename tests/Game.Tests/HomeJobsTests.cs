@@ -134,7 +134,8 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Assert.Equal(new[] { "10", "10" }, H.buildingRemoveGetResourceText.Take(2).Select(t => t.text));
         Assert.False(H.buildingRemoveGetResource[2].activeSelf);
         Play.Then("HomeSystem.StartBuildingRemove", "wait 1", "OnClick.Index", "wait 1");
-        Assert.EndsWith("Taiwu Village starts removing Farm.", TipsWindow.instance.tipsMassage.text);
+        // its tip goes with the building window the removal shuts; the tips log keeps it (tip 12: the home, the building)
+        Assert.Equal(new[] { "12", H.BuildingTipsName(part, place), "Farm" }, D.tipsTextList.Last().Where((t, i) => i == 0 || i > 2));
         Assert.Equal(2, Home.Lots[lot][6]);
         Assert.Equal(0, UIDate.instance.UpdateManpower());
         Home.Open(lot);
@@ -419,7 +420,7 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Assert.Equal(17, H.studySkillTyp);
 
         // the book read (reading slowly on its false pages) until patience ends: each page read adds the book's 200 gongfa
-        // points, the first teaches the gongfa
+        // points, the first teaches the gongfa and says so
         Play.Then("HomeSystem.OpenStudyWindow", "wait 1", "HomeSystem.MoveStudyImage 2", "HomeSystem.SetChooseBookWindow", "wait 1");
         Assert.Equal("Item," + book, H.bookHolder.GetChild(0).name);
         Play.Then($"HomeSystem.UpdateBookInformation {book}", "HomeSystem.SetReadBookId", "wait 1");
@@ -436,6 +437,7 @@ public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>
         Assert.True(D.actorGongFas[Hero].ContainsKey(101));
         string read = Play.Then("show");
         Assert.Contains("ReadBook/readedPageText,0: Read / 100%", read);
+        Assert.Contains("ReadBook/getSkillWindow/getSkillNameText: Learned：Plain Fist", read);
         Play.Then("wait 5", "HomeSystem.CloseStudyWindow", "wait 1");
         Play.Then("HomeSystem.CloseBuildingWindow", "wait 1");
         Home.Turn();

@@ -162,4 +162,16 @@ public class MiscRulesTests : IClassFixture<MiscRulesTests.World>
         Assert.True(Df.GetActorFavor(false, mian, person, false, false) > favour);
         Assert.Empty(Engine.Errors);
     }
+
+    /// <summary>A tip goes when its time runs out: gains given together show together, and the next shows alone.</summary>
+    [Fact]
+    public void ATipGoesWhenItsTimeRunsOut()
+    {
+        int mian = Df.MianActorID();
+        string tip = "TipsWindow/tips/tipsMassage: ";
+        Assert.Contains(tip + "You got 100 Money. / You got 50 Wood.",
+            Play.Then("wait 5", $"UIDate.ChangeResource {mian} 5 100", $"UIDate.ChangeResource {mian} 1 50", "show"));
+        Assert.DoesNotContain(tip, Play.Then("wait 5", "show"));
+        Assert.Contains(tip + "You got 10 Money.\n", Play.Then($"UIDate.ChangeResource {mian} 5 10", "show"));
+    }
 }
