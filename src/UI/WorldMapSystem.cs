@@ -374,7 +374,7 @@ public class WorldMapSystem : MonoBehaviour
         DateFile.instance.mianWorldId = worldId;
         DateFile.instance.mianPartId = partId;
         DateFile.instance.mianPlaceId = placeId;
-        DateFile.instance.MoveToPlace(partId, placeId, DateFile.instance.MianActorID(), false);
+        DateFile.instance.MoveToPlace(partId, placeId, DateFile.instance.MianActorID(), true);
         DateFile.instance.SetPlayerSeatName(worldId, partId);
         chooseWorldId = worldId;
         choosePartId = partId;
