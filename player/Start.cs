@@ -143,7 +143,8 @@ public static class Start
             foreach (WorldMapPlace p in ((WorldMapSystem)c).worldMapPlaces) p.gameObject.AddComponent<PointerEnter>();
             // a person of the place's list ("Actor,id") is talked to by a click on its button
             SetPlaceActor person = ((WorldMapSystem)c).actorIcon.GetComponent<SetPlaceActor>();
-            person.actorButton.onClick.AddListener(() => MassageWindow.instance.SetActorMassage(int.Parse(person.name.Split(',')[1]))); } },
+            person.actorButton.onClick.AddListener(() => MassageWindow.instance.SetActorMassage(int.Parse(person.name.Split(',')[1])));
+            PlaceActorToggles((WorldMapSystem)c); } },
         // the people a cricket fight is staked on, and the companions an event asks for, are chosen by a click ("Actor,id")
         { typeof(QuquBattleSystem), c => Listen(((QuquBattleSystem)c).actorIcon, t => t.SetQuquBodyActorId()) },
         { typeof(MassageWindow), c => Listen(((MassageWindow)c).actorIcon, t => t.SetMassageActorId()) },
@@ -189,6 +190,18 @@ public static class Start
             int typ = i;
             n.homeTypToggles[i].group = homes;
             n.homeTypToggles[i].onValueChanged.AddListener(on => { if (on) n.SetHomeTypId(typ); });
+        }
+    }
+    /// <summary>The place's list shows its people, its enemies or the hero's companions (1..3) by the toggle turned on, a
+    /// toggle group.</summary>
+    static void PlaceActorToggles(WorldMapSystem w)
+    {
+        ToggleGroup tabs = w.placeActorToggle[0].gameObject.AddComponent<ToggleGroup>();
+        for (int i = 0; i < w.placeActorToggle.Length; i++)
+        {
+            int typ = i + 1;
+            w.placeActorToggle[i].group = tabs;
+            w.placeActorToggle[i].onValueChanged.AddListener(on => { if (on) w.SetShowPlaceActorTyp(typ); });
         }
     }
     /// <summary>The contest's question power runs 0..1000; each skill kind's icon holds its masks and its name (the
