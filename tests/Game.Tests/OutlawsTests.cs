@@ -10,12 +10,11 @@ public class OutlawsTests : IClassFixture<OutlawsTests.World>
 {
     public class World
     {
+        /// <summary>The rules tests' new game, its world made with the dice held.</summary>
         public World()
         {
             Random.InitState(7);
-            Play.Run("wait 15", "MainMenu.HidStartMask", "wait 2", "MainMenu.ShowStartGameWindow",
-                "NewGame.inputSurname.text = Li", "NewGame.inputName.text = Ann", "NewGame.SetAbilityIcon 6", "NewGame.ToNewGame",
-                "wait 1", "OnClick.Index", "wait 40", "MassageWindow.CloseMassage", "wait 1");
+            new MiscRulesTests.World();
         }
     }
 
