@@ -702,12 +702,11 @@ public partial class BattleSystem : MonoBehaviour
 		{
 			// 追击伤害衰减效果
 			int weaponId = GetWeaponId(isActor);
-			int num2 = Mathf.Max(new int[]
-			{
+			int num2 = Mathf.Clamp(
 				attackMaxPower + (1000 - int.Parse(DateFile.instance.GetItemDate(weaponId, 507))*2) / 20,
 				75,
 				125
-			});
+			);
 			if (isActor)
 			{
 				actorAttackPower = actorAttackPower * num2 / attackMaxPower;
