@@ -464,8 +464,8 @@ public class MainMenu : MonoBehaviour {
 		int changHuaId = int.Parse(DateFile.instance.partWorldMapDate[worldResource][6]);
 		if(changHuaId > 0) {
 			int midway = (number - 1) / 2;
-			DateFile.instance.newWorldDate[worldResource][midway] = new Dictionary<int, string>();
-			DateFile.instance.newWorldDate[worldResource][midway][999] = changHuaId.ToString();
+			newDate[midway] = new Dictionary<int, string>();
+			newDate[midway][999] = changHuaId.ToString();
 			villageDate.Remove(midway);
 		}
 		DateFile.instance.baseWorldDate[worldId][worldResource][0] = 1;
