@@ -690,7 +690,7 @@ public class PeopleLifeAI : MonoBehaviour
 			}
 			if (canAct && mianQiItems.Count > 0 && DateFile.instance.GetActorMianQi(actorId) >= 2000)
 			{
-				if (healthItems.Count > 0)
+				if (mianQiItems.Count > 0)
 				{
 					int mianQiItemId = mianQiItems[UnityEngine.Random.Range(0, mianQiItems.Count)];
 					mianQiItems.Remove(mianQiItemId);
@@ -3113,7 +3113,7 @@ public class PeopleLifeAI : MonoBehaviour
 							int gangCount = DateFile.instance.GetGangActor(targetGangId, 9).Count;
 							if (gangCount > gangMax)
 							{
-								joinChance -= (gangMax - gangCount) * 10;
+								joinChance -= (gangCount - gangMax) * 10;
 							}
 							if (UnityEngine.Random.Range(0, 100) < Mathf.Max(joinChance, 10))
 							{
@@ -3408,7 +3408,7 @@ public class PeopleLifeAI : MonoBehaviour
 							return;
 						}
 						List<int> followPlace = new List<int>(DateFile.instance.GetActorAtPlace(followId));
-						if (partId != followPlace[0] && placeId != followPlace[1])
+						if (partId != followPlace[0] || placeId != followPlace[1])
 						{
 							this.AIMoveToActor(actorId, partId, placeId, followPlace[0], followPlace[1], 0, 0, followId);
 							return;
