@@ -68,6 +68,7 @@ public partial class BattleSystem : MonoBehaviour
 				int armorHardness = 0;
 				int armorToughness = 0;
 				bool breakArmor = false;
+				bool doubleArmorHardness = false;
 				switch (defEffectId)
 				{
 				case 245:
@@ -87,7 +88,7 @@ public partial class BattleSystem : MonoBehaviour
 				case 268:
 					if (GetGongFaDefEffect(defEffectId, !isActor, defenderId))
 					{
-						armorHardness *= 2;
+						doubleArmorHardness = true;
 						ShowBattleState(defEffectId, !isActor);
 					}
 					break;
@@ -102,6 +103,10 @@ public partial class BattleSystem : MonoBehaviour
 				if (armorId != 0)
 				{
 					armorHardness += int.Parse(DateFile.instance.GetItemDate(armorId, 601));
+					if (doubleArmorHardness)
+					{
+						armorHardness *= 2;
+					}
 					int armorEffect = int.Parse(DateFile.instance.GetItemDate(armorId, 504));
 					if (armorEffect > 0)
 					{
