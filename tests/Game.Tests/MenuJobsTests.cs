@@ -250,6 +250,9 @@ public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>
         Play.Then("NewGame.inputSurname.text = Li");
         Assert.True(NewGame.instance.newGameButton.interactable);
         Assert.Contains("YesOrNoWindow/yesOrNoTitle: Start a new game", Play.Then("NewGame.newGameButton.OnPointerClick", "wait 0.5", "show"));
+        // refused and asked again while the window still slides away: it stays open for the answer
+        Play.Then("YesOrNoWindow.CloseYesOrNoWindow", "NewGame.newGameButton.OnPointerClick", "wait 0.5");
+        Assert.True(YesOrNoWindow.instance.yesOrNoWindow.gameObject.activeSelf);
     }
 
     [Fact]

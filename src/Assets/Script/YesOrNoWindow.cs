@@ -112,6 +112,7 @@ public class YesOrNoWindow : MonoBehaviour
             if (!this.yesOrNoIsShow)
             {
                 this.yesOrNoIsShow = true;
+                this.yesOrNoWindow.DOKill(false);
                 this.ShwoWindowMask(this.yesOrNoWindow, true, 0.75f, 0.2f, backMask);
                 this.yesOrNoWindow.gameObject.SetActive(true);
                 this.yesOrNoWindow.DOAnchorPosX(0f, 0.3f, false).SetUpdate(true).SetEase(Ease.OutBack).OnComplete(delegate ()
@@ -123,9 +124,9 @@ public class YesOrNoWindow : MonoBehaviour
         else if (this.yesOrNoIsShow)
         {
             OnClick.instance.Over = true;
+            this.yesOrNoIsShow = false;
             this.yesOrNoWindow.DOAnchorPosX(-1440f, 0.3f, false).SetUpdate(true).SetEase(Ease.OutBack).OnComplete(delegate ()
             {
-                this.yesOrNoIsShow = false;
                 this.yesOrNoWindow.gameObject.SetActive(false);
                 this.ShwoWindowMask(this.yesOrNoWindow, false, 0.75f, 0.2f, this.getItemWindowMask != null && this.getItemWindowMask.activeSelf);
             });
