@@ -153,11 +153,14 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             Play.Then($"DateFile.MakeNewChildren {heir} {oldMan} false false 0 0 0 0");
             int child = df.actorLife.Keys.Where(id => df.GetLifeDateList(id, 801).Count > 0).Max();
             pastLife = df.GetActorName(df.GetLifeDate(child, 801, 0), true);
-            Play.Then($"DateFile.GetActor {child} 0", "wait 1", "GetActorWindow.CloseWindow", "wait 1", "ActorMenu.ShowActorMenu false", "wait 1");
+            Play.Then($"DateFile.GetActor {child} 0", "wait 1");
+            shownAgainAlpha = GetActorWindow.instance.getActorWindow.GetComponentsInChildren<Graphic>().Min(g => g.crossFadeAlpha);
+            Play.Then("GetActorWindow.CloseWindow", "wait 1", "ActorMenu.ShowActorMenu false", "wait 1");
             pastLifeShown = Play.Then($"ActorMenu.SetActorAttr {child}", "show");
             errors = new List<System.Exception>(Engine.Errors);
         }
         public readonly int oldMan, back, mianPart;
+        public readonly float shownAgainAlpha;
     }
 
     readonly OneLife life;
@@ -175,6 +178,8 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
         Assert.Contains("GetActorWindow/getActorWindow/actorBack,0/getTypText,0: Joined", life.gotActor);
         Assert.Contains("GetActorWindow/getActorWindow/actorBack,2/actorNameText,2: " + DateFile.instance.GetActorName(life.oldMan), life.gotActor);
         Assert.DoesNotContain("GetActorWindow/getActorWindow/actorBack,3/", life.gotActor);
+        // faded out when it closed, the window shows again in full the next time
+        Assert.Equal(1f, life.shownAgainAlpha);
         Assert.True(life.itemId >= 1000000);
         Assert.Empty(life.errors);
     }

@@ -91,6 +91,10 @@ public class GetActorWindow : MonoBehaviour
 				actorBack[i].SetActive(false);
 			}
 		}
+		foreach (Graphic graphic in getActorWindow.GetComponentsInChildren<Graphic>(true))
+		{
+			graphic.CrossFadeAlpha(1f, 0f, ignoreTimeScale: true);
+		}
 		getActorWindow.transform.localScale = new Vector3(1f, 1f, 1f);
 		getActorWindow.transform.localPosition = new Vector3(0f, 1200f, 0f);
 		getActorWindow.SetActive(true);
