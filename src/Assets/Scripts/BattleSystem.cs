@@ -586,7 +586,10 @@ public partial class BattleSystem : MonoBehaviour
         }
         else
         {
-            StartCoroutine(UpdateDamageText(!isActor, 0, DateFile.instance.SetColoer(20002, DateFile.instance.massageDate[5003][2].Split('|')[defTyp - 1], false), 1, false));
+            if (defTyp > 0)
+            {
+                StartCoroutine(UpdateDamageText(!isActor, 0, DateFile.instance.SetColoer(20002, DateFile.instance.massageDate[5003][2].Split('|')[defTyp - 1], false), 1, false));
+            }
             switch (defTyp)
             {
                 case 1:
