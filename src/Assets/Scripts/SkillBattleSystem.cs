@@ -1157,7 +1157,7 @@ public class SkillBattleSystem : MonoBehaviour
             this.questionNameText.text = string.Format("{0}{1}{2}",DateFile.instance.massageDate[689][2].Split('|')[0], DateFile.instance.skillDate[id][0],DateFile.instance.massageDate[689][2].Split('|')[1]);
             if (actor)
             {
-                questionPower = this.actorSkillBattleValue[skillIndex];
+                questionPower = this.actorSkillBattleValue[this.nowSkillIndex];
             }
         }
         this.questionPowerSlider.value = questionPower;
