@@ -223,7 +223,7 @@ public class ShopSystem : MonoBehaviour {
                     int itemId = int.Parse(itemDate[0]);
                     if (itemId <= 0) { continue; }
                     int itemType = int.Parse(DateFile.instance.GetItemDate(itemId, 6, true));
-                    if (itemType != 0 && bookItemIds.Contains(itemId)) { continue; }
+                    if (itemType != 0 && (bookItemIds.Contains(itemId) || shopItems.ContainsKey(itemId))) { continue; }
                     int itemNumber = (itemType == 0) ? 1 : Mathf.Max((int.Parse(itemDate[1]) * UnityEngine.Random.Range(50, 151) / 100), 1);
                     shopItems.Add(itemType == 0 ? DateFile.instance.MakeNewItem(itemId, 0, 0, 50, 20) : itemId, itemNumber);
                 }
