@@ -110,6 +110,16 @@ public partial class BattleSystem : MonoBehaviour
                                 list2.Add(list[i]);
                             }
                         }
+                        if (list2.Count == 0)
+                        {
+                            for (int i = 0; i < list.Count; i++)
+                            {
+                                if (DateFile.instance.partWorldMapDate[list[i]][102].Length == 0 && list[i] <= 929)
+                                {
+                                    list2.Add(list[i]);
+                                }
+                            }
+                        }
                         int index = list2[UnityEngine.Random.Range(0, list2.Count)];
                         List<int> list3 = new List<int>(sortedDictionary2[index].Keys);
                         num2 = list3[UnityEngine.Random.Range(0, list3.Count)];
