@@ -1662,7 +1662,7 @@ public class MakeSystem : MonoBehaviour
             {
                 int typ = GetChangeVaule(i, 0);
                 int value = GetChangeVaule(i, 1);
-                changeAdd += 10;
+                changeAdd += 1;
                 if (typ > 0)
                 {
                     if (changeValues.ContainsKey(typ))

@@ -197,7 +197,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
         Play.Then("MakeSystem.StartChange", "wait 1", "OnClick.Index", "wait 1");
         Assert.Equal("Changed", GetItemWindow.instance.getTypText[0].text);
         Assert.Equal("110", D.GetItemDate(knife, 601));
-        Assert.Equal("10", D.GetItemDate(knife, 996));
+        Assert.Equal("1", D.GetItemDate(knife, 996));
         Assert.Equal(0, D.GetItemNumber(Hero, 50005));
         Assert.Equal(money - 5, Res[5]);
 
