@@ -46,6 +46,7 @@ public class QuquPlace : MonoBehaviour
     public void UpdateBattleQuquCall(int itemId)
     {
         PlayCall(int.Parse(DateFile.instance.GetItemDate(itemId, 8)));
+        CallvolumeRest(1f, 0.3f);
         shakeTime = callTime;
     }
 
