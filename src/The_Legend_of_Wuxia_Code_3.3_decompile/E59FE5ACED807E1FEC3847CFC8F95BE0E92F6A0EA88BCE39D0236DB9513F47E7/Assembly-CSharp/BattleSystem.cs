@@ -43,7 +43,7 @@ public partial class BattleSystem : MonoBehaviour
 		{
 			go_damageText.transform.GetChild(1).GetComponent<Text>().enabled = false;
 		}
-		go_damageText.transform.GetChild(0).GetComponent<RectTransform>().DOLocalMove(finalPos, waitTime).SetRelative(true).SetEase(Ease.OutCirc)
+		go_damageText.transform.GetChild(0).GetComponent<RectTransform>().DOLocalMove(finalPos - startPos, waitTime).SetRelative(true).SetEase(Ease.OutCirc)
 			.SetUpdate(isIndependentUpdate: true);
 		go_damageText.GetComponent<CanvasGroup>().DOFade(1f, 0f).SetUpdate(isIndependentUpdate: true);
 		go_damageText.GetComponent<CanvasGroup>().DOFade(0f, waitTime).SetEase(Ease.OutCirc).SetUpdate(isIndependentUpdate: true);
