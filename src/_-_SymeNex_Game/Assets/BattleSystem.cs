@@ -667,9 +667,9 @@ public partial class BattleSystem : MonoBehaviour
     // 等待显示战斗状态信息
     private IEnumerator WaitShowBattleState(int stateId, bool isActor, float waitTime)
     {
-        for (float i = 0f; i < 1f; i += Time.deltaTime)
+        for (float i = 0f; i < waitTime; i += Time.deltaTime)
         {
-            yield return new WaitForSeconds(waitTime);
+            yield return null;
         }
         ShowBattleState(stateId, isActor);
         yield break;
@@ -695,6 +695,7 @@ public partial class BattleSystem : MonoBehaviour
         {
             canvasGroup = go_battleState.AddComponent<CanvasGroup>();
             canvasGroup.DOFade(0, flashSpeed).SetDelay(waitTime);
+            flashSpeed += waitTime;
         }
         yield return new WaitForSeconds(flashSpeed);
         Destroy(go_battleState);
@@ -734,10 +735,10 @@ public partial class BattleSystem : MonoBehaviour
     // 等待显示防御效果
     private IEnumerator DefEffect(float waitTime, bool isActor)
     {
-        for (float i = 0f; i < 1f; i += Time.deltaTime)
+        for (float i = 0f; i < waitTime; i += Time.deltaTime)
         {
             // 返回执行的协程  
-            yield return new WaitForSeconds(waitTime);
+            yield return null;
         }
         if (isActor)
         {
