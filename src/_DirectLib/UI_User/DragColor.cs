@@ -23,7 +23,7 @@ public class DragColor : MonoBehaviour
         {
             for (int i = 0; i < dragDes.Count; i++)
             {
-                if (dragDes[i].GetComponent<Image>()!=null)
+                if (dragDes[i] != null && dragDes[i].GetComponent<Image>()!=null)
                 {
                     dragDes[i].color = normalColor[i];
                 }
