@@ -332,6 +332,7 @@ public class GetQuquWindow : MonoBehaviour
 			return;
 		}
 		this.startGetQuqu = false;
+		this.startFirstTime = false;
 		int num = 10 + this.cricketDate[index][6] - Mathf.Min(this.cricketDate[index][3] * 5, 40);
 		Debug.Log(string.Concat(new object[]
 		{
