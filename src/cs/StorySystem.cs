@@ -1379,6 +1379,11 @@ public class StorySystem : MonoBehaviour
                 getKeys.Remove(getKeys[i]);
             }
         }
+        if (getKeys.Count <= 0)
+        {
+            StartCoroutine(RestButtons(0f));
+            yield break;
+        }
         _newEventTyp = getKeys[Random.Range(0, getKeys.Count)];
         storyEventTyp = _pathId[_newEventTyp];
 
@@ -1965,7 +1970,7 @@ public class StorySystem : MonoBehaviour
             string[] _getDescribe = DateFile.instance.baseStoryDate[storySystemStoryId][900 + randEvent].Split('|');
             int randDescribe = int.Parse(_getDescribe[Random.Range(0, _getDescribe.Length)]) + showStyle;
 
-            if (randDescribe == 1029 || randDescribe == 1031 || randDescribe == 1033 || randDescribe == 1035 || randDescribe == 1037 || randDescribe == 1039)
+            if (randEvent != 16 && (randDescribe == 1029 || randDescribe == 1031 || randDescribe == 1033 || randDescribe == 1035 || randDescribe == 1037 || randDescribe == 1039))
             {
                 //获得资材
                 int _value = int.Parse(DateFile.instance.storyEventDate[eventId][randEvent]) * 15 * eventLevel * Mathf.Max(100 + DateFile.instance.storyBuffs[-8] - DateFile.instance.storyDebuffs[-8], 0) / 100;
@@ -1980,7 +1985,7 @@ public class StorySystem : MonoBehaviour
 
                 TipsWindow.instance.SetTips(randDescribe, new string[] { DateFile.instance.storyTerrain[placeId][0], _value.ToString(), DateFile.instance.massageDate[7018][4].Split('|')[5], _exp.ToString() }, tipsShowTime, -755, -380, 400, 100);
             }
-            else if (randDescribe == 1030 || randDescribe == 1032 || randDescribe == 1034 || randDescribe == 1036 || randDescribe == 1038 || randDescribe == 1040)
+            else if (randEvent != 16 && (randDescribe == 1030 || randDescribe == 1032 || randDescribe == 1034 || randDescribe == 1036 || randDescribe == 1038 || randDescribe == 1040))
             {
                 int _exp = 100 * eventLevel * Mathf.Max(100 + DateFile.instance.storyBuffs[-9] - DateFile.instance.storyDebuffs[-9], 0) / 100;
                 _exp += (_exp * Random.Range(-15, 16)) / 100;
