@@ -56,6 +56,8 @@ namespace UnityEngine
             else if (was && !now) Engine.Deactivate(go);
         }
 
+        public void DetachChildren() { foreach (Transform child in children.ToList()) child.SetParent(null); }
+
         public Transform GetChild(int index)
         {
             if (index < children.Count) return children[index];

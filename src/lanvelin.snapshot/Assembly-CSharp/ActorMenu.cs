@@ -138,6 +138,7 @@ public partial class ActorMenu : MonoBehaviour {
     for (int i=0;i<listActorsHolder.childCount;i++) {
       Destroy (listActorsHolder.GetChild (i).gameObject);
     }
+    listActorsHolder.DetachChildren ();
   }
   void UpdateOtherAttText (int key, Dictionary<int, string> firstId = null) {
     string[] bigLevel = DateFile.instance.gameLevelDate [DateFile.instance.enemyBorn] [99].Split ('|');
