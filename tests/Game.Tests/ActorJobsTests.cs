@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 11, 18 and 20 (the actor menu; getting an item or an actor; score and rebirth), run as a user types
+/// <summary>The actor menu, getting an item or an actor, and score and rebirth, run as a user types
 /// them in one new game, in the order a life goes: what each step showed and left is kept for the tests.</summary>
 public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
 {
@@ -46,12 +46,12 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             // the first event answered: the hero talks to the old man and takes his gifts (a wound salve, iron ore, ...)
             Play.Then("Input.Press Alpha1", "wait 1", "Input.Press Alpha1", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
 
-            // job 18: an item and an actor got, each shown in its window
+            // an item and an actor got, each shown in its window
             gotItem = Play.Then($"DateFile.GetItem {mian} 10003 1 true 0 0", "wait 1", "show", "GetItemWindow.CloseWindow", "wait 1");
             itemId = df.actorItemsDate[mian].Keys.First(id => df.GetItemDate(id, 999) == "10003");
             gotActor = Play.Then($"DateFile.GetActor {actorId},{back},{oldMan} 0", "wait 1", "show", "GetActorWindow.CloseWindow", "wait 1");
 
-            // job 11: the menu on the main actor (wounded on the chest), the salve dragged onto the wound, iron ore onto a
+            // the menu on the main actor (wounded on the chest), the salve dragged onto the wound, iron ore onto a
             // listed actor; the people page, an item dropped on a weapon place and taken off
             menu = Play.Then($"DateFile.AddInjury {mian} 12 50 false", "ActorMenu.ShowActorMenu false", "wait 1", "show");
             lifeLeft = int.Parse(df.GetActorDate(mian, 13, true)) - int.Parse(df.GetActorDate(mian, 11, false));
@@ -124,7 +124,7 @@ public class ActorJobsTests : IClassFixture<ActorJobsTests.OneLife>
             Play.Then($"ActorMenu.SetActorAttr {back}", "ActorMenu.SetActorBack", "wait 1", "OnClick.Index", "wait 1", "Input.Press Alpha1", "wait 1");
             backGone = !df.actorFamilyDate.Contains(back);
 
-            // job 20: deeds of a life, the main actor dies, the heir chosen (701), booty taken (802, 803), rebirth (805)
+            // deeds of a life, the main actor dies, the heir chosen (701), booty taken (802, 803), rebirth (805)
             Play.Then($"DateFile.ChangeActorGongFa {actorId} 101 100", "DateFile.AddActorScore 103 4", "DateFile.AddActorScore 103 4",
                 "DateFile.AddActorScore 601 100", "DateFile.AddActorScore 401 30", "DateFile.AddActorScore 203 30",
                 "DateFile.AddActorScore 302 30", $"DateFile.RemoveActor {mian} true true", "wait 1",

@@ -6,7 +6,7 @@ using DG.Tweening;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 12 and 13 (a battle; the skill contest) against the spouse, opened by talking to her (the actor menu's
+/// <summary>A battle and the skill contest against the spouse, opened by talking to her (the actor menu's
 /// talk button), in one new game, and the rules the battle rests on. Every test starts from the world map and leaves the
 /// game there.</summary>
 public class BattleJobsTests : IClassFixture<BattleJobsTests.NewWorld>

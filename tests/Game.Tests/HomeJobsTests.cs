@@ -8,8 +8,8 @@ using Xunit;
 using Xunit.Abstractions;
 using Xunit.Sdk;
 
-/// <summary>The home, making and the warehouse (issue 11), from the start as a player types it, then the rules they rest
-/// on and issue 4's rules of actors and items. One new game (a craft home: a main hall and a forge) is shared: the old
+/// <summary>The home, making and the warehouse, from the start as a player types it, then the rules they rest
+/// on and the rules of actors and items. One new game (a craft home: a main hall and a forge) is shared: the old
 /// man's gifts taken, the hero walks home to Taiwu Village. The tests run in the order written.</summary>
 [TestCaseOrderer("HomeJobsTests+AsWritten", "Game.Tests")]
 public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
@@ -392,7 +392,7 @@ public class HomeJobsTests : IClassFixture<HomeJobsTests.CraftHome>
     }
 }
 
-/// <summary>Study and reading (issue 11, job 8) in a study home, the hero married: the old man's book read at the study
+/// <summary>Study and reading in a study home, the hero married: the old man's book read at the study
 /// room, a gongfa studied and levelled up there, then taught to the wife at the main hall.</summary>
 [TestCaseOrderer("HomeJobsTests+AsWritten", "Game.Tests")]
 public class StudyJobsTests : IClassFixture<StudyJobsTests.StudyHome>

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The information window (issue 23), from the start as a player types it: in a new game with a craft home
+/// <summary>The information window, from the start as a player types it: in a new game with a craft home
 /// (a forge), walked home, the pointer rests on a resource, the map place, a shut build button, the forge's shut
 /// level-up button and its shut make button, each showing what the code computed for it; leaving shuts it.</summary>
 public class InformationWindowTests

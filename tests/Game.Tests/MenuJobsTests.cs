@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The main menu (issue 8), the system settings, a new game, saving and loading (issue 9), each from the
+/// <summary>The main menu, the system settings, a new game, saving and loading, each from the
 /// start as a player types it. One new game, made in slot 1 and saved, is shared; every other test starts the game
 /// again (as a new run of the player would) and leaves slot 1 as it found it.</summary>
 public class MenuJobsTests : IClassFixture<MenuJobsTests.NewGameInSlot1>

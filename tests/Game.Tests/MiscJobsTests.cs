@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 17, 15 and 14 (events and dialogs, shops, crickets), run as a user types them in one new game: the
+/// <summary>Events and dialogs, shops and crickets, run as a user types them in one new game: the
 /// windows open from an event's choice or from talking to a person; what each step showed and left is kept for the tests.</summary>
 public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
 {
@@ -42,7 +42,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             mian = df.MianActorID();
             spouse = df.actorFamilyDate.First(id => id != mian);
 
-            // job 14: four crickets caught from the first event's fourth choice (the event after it comes back each time)
+            // four crickets caught from the first event's fourth choice (the event after it comes back each time)
             introText = mw.massageText.text;
             for (int i = 0; i < 4; i++)
             {
@@ -61,7 +61,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             caught = df.actorItemsDate[mian].Keys.Where(id => df.GetItemDate(id, 2001) == "1").ToList();
             catchEventText = mw.massageText.text;
 
-            // job 17: the event after the catching; its third choice (a reward, then the next event), a choice that needs
+            // the event after the catching; its third choice (a reward, then the next event), a choice that needs
             // an item, a choice of a companion, then the end
             Play.Then("Input.Press Alpha3", "wait 1", "GetItemWindow.CloseWindow", "wait 1");
             foundText = mw.massageText.text;
@@ -87,7 +87,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             Play.Then($"WindowManage.UpdateMianPlaceMassage {df.mianPartId} {df.mianPlaceId}");
             infoName = WindowManage.instance.informationName.text;
 
-            // job 15: talking to the spouse (the actor menu's talk button), then trade: buy a sword and a book (yes), sell the
+            // talking to the spouse (the actor menu's talk button), then trade: buy a sword and a book (yes), sell the
             // sword, a sale answered no, a deal reset; then the book sold at the spouse's book shop and bought back
             ShopSystem shop = ShopSystem.instance;
             moneyStart = ActorMenu.instance.ActorResource(mian)[5];
@@ -128,7 +128,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             fameTip = TipsWindow.instance.tipsReadMassage.text;
             Play.Then("TipsWindow.ColseTipsRead");
 
-            // job 14: a cricket fight against the spouse (talk: crickets) to its winner, the box (refused away from home,
+            // a cricket fight against the spouse (talk: crickets) to its winner, the box (refused away from home,
             // then at home), a year passes (age, fame from the box), the crickets' life runs out
             Play.Then(talk.Concat(new[] { "Input.Press Alpha5", "wait 1" }).ToArray());
             ququEnemy = QuquBattleSystem.instance.enemyActorId == spouse ? "spouse" : QuquBattleSystem.instance.enemyActorId.ToString();
@@ -159,7 +159,7 @@ public class MiscJobsTests : IClassFixture<MiscJobsTests.OneGame>
             for (int i = 0; i < 12; i++) Turn();
             lifeLeftAfterLife = int.Parse(df.GetItemDate(alive, 901));
             errorsBeforeMove = Engine.Errors.Count;
-            // job 17 again: the tips log of all that happened, and its pages (the next page, then back)
+            // the tips log of all that happened, and its pages (the next page, then back)
             Play.Then("TipsWindow.ShowTipsRead");
             tipsPage = TipsWindow.instance.pagSizeText.text;
             tipsRead = TipsWindow.instance.tipsReadMassage.text;

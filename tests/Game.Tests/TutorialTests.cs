@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 19 (the tutorials from the main menu, missions): the moving tutorial to its end and back to the menu,
+/// <summary>The tutorials from the main menu, and missions: the moving tutorial to its end and back to the menu,
 /// missions added and removed on its way; then the working, fighting, studying, qi and trading tutorials to their end.</summary>
 public class TutorialTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The world map, time passing and stories (issue 10), from the start as a player types it. One new game is
+/// <summary>The world map, time passing and stories, from the start as a player types it. One new game is
 /// shared: its first event answered (leaving the shrine with a rice cake), it stands in the start glade. The tests run
 /// in the order written: the world map job travels into the province and sets people to work there, the first turn
 /// of the game is the time job's, the story job walks a story; the rule tests follow.</summary>
