@@ -24,7 +24,7 @@ public static class Start
     };
     /// <summary>The menu scene (LoadingScene(1, ...)).</summary>
     static readonly Type[] menu = { typeof(MainMenu), typeof(NewGame) };
-    /// <summary>The world scene (LoadingScene(3, ...)), which BattleSystem.4.cs loads as "Main".</summary>
+    /// <summary>The world scene (LoadingScene(3, ...)), which BattleSystem.EndAndAIValues.cs loads as "Main".</summary>
     static readonly Type[] world =
     {
         typeof(WorldMapSystem), typeof(UIDate), typeof(UIMove), typeof(WindowManage), typeof(MassageWindow),

@@ -1,4 +1,4 @@
-// Stand-in for LitJson's JsonMapper (BattleSystem.4.cs names it with no using, so it stands in the global
+// Stand-in for LitJson's JsonMapper (BattleSystem.EndAndAIValues.cs names it with no using, so it stands in the global
 // namespace): ToObject hands on to Newtonsoft.Json.
 public static class JsonMapper
 {

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's NGUITools: only GetChildComponent, as BattleSystem.4.cs calls it.
+// Stand-in for NGUI's NGUITools: only GetChildComponent, as BattleSystem.EndAndAIValues.cs calls it.
 using UnityEngine;
 
 public static class NGUITools
