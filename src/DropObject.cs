@@ -45,16 +45,16 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                     return;
                 }
                 int partId = int.Parse(name.Split(',')[1]);
-                if (((GameObject)eventData.pointerDrag.gameObject).name.Split(',').Length > 2)
+                if (eventData.pointerDrag.gameObject.name.Split(',').Length > 2)
                 {
                     int equip1_id = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, partId, false));
-                    int equip2_id = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]), false));
-                    DateFile.instance.actorsDate[ActorMenu.instance.acotrId][int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[2])] = equip1_id.ToString();
+                    int equip2_id = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]), false));
+                    DateFile.instance.actorsDate[ActorMenu.instance.acotrId][int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[2])] = equip1_id.ToString();
                     DateFile.instance.actorsDate[ActorMenu.instance.acotrId][partId] = equip2_id.ToString();
                 }
                 else
                 {
-                    DateFile.instance.SetActorEquip(ActorMenu.instance.acotrId, partId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]));
+                    DateFile.instance.SetActorEquip(ActorMenu.instance.acotrId, partId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]));
                 }
                 if (DateFile.instance.teachingOpening == 101)
                 {
@@ -77,12 +77,12 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int itemId = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]), false));
+                int itemId = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]), false));
                 if ((!ActorMenu.instance.equipToggles[0].isOn))
                 {
                     ActorMenu.instance.equipToggles[int.Parse(DateFile.instance.GetItemDate(itemId, 1))].isOn = true;
                 }
-                DateFile.instance.SetActorEquip(ActorMenu.instance.acotrId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]), 0);
+                DateFile.instance.SetActorEquip(ActorMenu.instance.acotrId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]), 0);
                 ActorMenu.instance.UpdateActorListFace();
                 WorldMapSystem.instance.UpdateWorldMapPlayer();
                 WorldMapSystem.instance.UpdateMovePath(WorldMapSystem.instance.targetPlaceId);
@@ -97,7 +97,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int acotrId = int.Parse(((GameObject)this.containerImage.transform.parent.gameObject).name.Split(',')[1]);
+                int acotrId = int.Parse(this.containerImage.transform.parent.gameObject.name.Split(',')[1]);
                 if (ActorMenu.instance.cantChanageTeam)
                 {
                     if (!DateFile.instance.acotrTeamDate.Contains(ActorMenu.instance.acotrId))
@@ -115,7 +115,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                         return;
                     }
                 }
-                int itemId3 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId3 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (ActorMenu.instance.acotrId != mainId)
                 {
                     bool exists = DateFile.instance.giveItemsDate.ContainsKey(ActorMenu.instance.acotrId) && DateFile.instance.giveItemsDate[ActorMenu.instance.acotrId].ContainsKey(itemId3);
@@ -183,7 +183,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int itemId2 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId2 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 int drinkFood2 = int.Parse(DateFile.instance.GetItemDate(itemId2, 2012));
                 if (drinkFood2 > 0)
                 {
@@ -210,7 +210,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int itemId4 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId4 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 for (int j = 0; j < 6; j++)
                 {
                     int poisonCure = int.Parse(DateFile.instance.GetItemDate(itemId4, 61 + j));
@@ -239,21 +239,21 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 }
                 break;
             case 5:
-                if (DateFile.instance.acotrTeamDate.Contains(int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1])))
+                if (DateFile.instance.acotrTeamDate.Contains(int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1])))
                 {
                     return;
                 }
-                DateFile.instance.acotrTeamDate[int.Parse(this.name.Split(',')[1])] = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                DateFile.instance.acotrTeamDate[int.Parse(this.name.Split(',')[1])] = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 break;
             case 6:
-                DateFile.instance.acotrTeamDate[int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1])] = -1;
+                DateFile.instance.acotrTeamDate[int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1])] = -1;
                 break;
             case 7:
                 if (ActorMenu.instance.isEnemy)
                 {
                     return;
                 }
-                int itemId5 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId5 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 ActorMenu.instance.ChangeMianQi(ActorMenu.instance.acotrId, int.Parse(DateFile.instance.GetItemDate(itemId5, 39)) * 10);
                 for (int j = 0; j < 6; j++)
                 {
@@ -270,8 +270,8 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int fromItemId = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                int toItemId = int.Parse(((GameObject)eventData.pointerEnter.gameObject).name.Split(',')[1]);
+                int fromItemId = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                int toItemId = int.Parse(eventData.pointerEnter.gameObject.name.Split(',')[1]);
                 int fromHp = int.Parse(DateFile.instance.GetItemDate(fromItemId, 901));
                 int toHp = int.Parse(DateFile.instance.GetItemDate(toItemId, 901));
                 int toMaxHp = int.Parse(DateFile.instance.GetItemDate(toItemId, 902));
@@ -318,8 +318,8 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int acotrId2 = int.Parse(((GameObject)this.containerImage.transform.parent.gameObject).name.Split(',')[1]);
-                int cureItemId = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int acotrId2 = int.Parse(this.containerImage.transform.parent.gameObject.name.Split(',')[1]);
+                int cureItemId = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 int outerCure = Mathf.Abs(int.Parse(DateFile.instance.GetItemDate(cureItemId, 11)));
                 if (outerCure > 0)
                 {
@@ -353,7 +353,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int scrapItemId = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int scrapItemId = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (int.Parse(DateFile.instance.GetItemDate(scrapItemId, 50)) != 0)
                 {
                     int newItemId = int.Parse(DateFile.instance.GetItemDate(scrapItemId, 52));
@@ -375,7 +375,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 {
                     return;
                 }
-                int itemId6 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId6 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 int itemCount = DateFile.instance.GetItemNumber(ActorMenu.instance.acotrId, itemId6);
                 int resourceAll = int.Parse(DateFile.instance.GetItemDate(itemId6, 55));
                 if (resourceAll > 0)
@@ -386,10 +386,10 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 break;
 
             case 101:
-                MakeSystem.instance.mianItemId = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                MakeSystem.instance.mianItemId = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 break;
             case 102:
-                MakeSystem.instance.secondItemId = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                MakeSystem.instance.secondItemId = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 break;
             case 103:
                 MakeSystem.instance.mianItemId = 0;
@@ -398,14 +398,14 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 MakeSystem.instance.secondItemId = 0;
                 break;
             case 105:
-                MakeSystem.instance.thirdItemId[int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1])] = 0;
+                MakeSystem.instance.thirdItemId[int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1])] = 0;
                 break;
             case 106:
-                MakeSystem.instance.thirdItemId[int.Parse(this.name.Split(',')[1])] = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                MakeSystem.instance.thirdItemId[int.Parse(this.name.Split(',')[1])] = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 break;
 
             case 201:
-                int itemId7 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId7 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (!Warehouse.instance.warehouseItemToggle[0].isOn)
                 {
                     Warehouse.instance.warehouseItemToggle[int.Parse(DateFile.instance.GetItemDate(itemId7, 4))].isOn = true;
@@ -413,7 +413,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 DateFile.instance.ChangeTwoActorItem(mainId, -999, itemId7, DateFile.instance.GetItemNumber(mainId, itemId7), -1);
                 break;
             case 202:
-                int itemId8 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId8 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (!Warehouse.instance.actorItemToggle[0].isOn)
                 {
                     Warehouse.instance.actorItemToggle[int.Parse(DateFile.instance.GetItemDate(itemId8, 4))].isOn = true;
@@ -421,51 +421,51 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 DateFile.instance.ChangeTwoActorItem(-999, mainId, itemId8, DateFile.instance.GetItemNumber(-999, itemId8), -1);
                 break;
             case 301:
-                int itemId9 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId9 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (!ShopSystem.instance.actorItemToggle[0].isOn)
                 {
                     ShopSystem.instance.actorItemToggle[int.Parse(DateFile.instance.GetItemDate(itemId9, 4))].isOn = true;
                 }
-                ShopSystem.instance.ChangeItem(itemId9, 0, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                ShopSystem.instance.ChangeItem(itemId9, 0, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 302:
-                int itemId10 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                ShopSystem.instance.ChangeItem(itemId10, 1, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId10 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                ShopSystem.instance.ChangeItem(itemId10, 1, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 303:
-                int itemId11 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId11 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 if (!ShopSystem.instance.shopItemToggle[0].isOn)
                 {
                     ShopSystem.instance.shopItemToggle[int.Parse(DateFile.instance.GetItemDate(itemId11, 4))].isOn = true;
                 }
-                ShopSystem.instance.ChangeItem(itemId11, 2, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                ShopSystem.instance.ChangeItem(itemId11, 2, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 304:
-                int itemId12 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                ShopSystem.instance.ChangeItem(itemId12, 3, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId12 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                ShopSystem.instance.ChangeItem(itemId12, 3, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 305:
-                DateFile.instance.SetActorEquip(mainId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]), 0);
+                DateFile.instance.SetActorEquip(mainId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]), 0);
                 break;
 
             case 306:
-                int itemId13 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                BookShopSystem.instance.ChangeItem(itemId13, 0, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId13 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                BookShopSystem.instance.ChangeItem(itemId13, 0, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 307:
-                int itemId14 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                BookShopSystem.instance.ChangeItem(itemId14, 1, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId14 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                BookShopSystem.instance.ChangeItem(itemId14, 1, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 308:
-                int itemId15 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                BookShopSystem.instance.ChangeItem(itemId15, 2, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId15 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                BookShopSystem.instance.ChangeItem(itemId15, 2, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 309:
-                int itemId16 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
-                BookShopSystem.instance.ChangeItem(itemId16, 3, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[3]));
+                int itemId16 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
+                BookShopSystem.instance.ChangeItem(itemId16, 3, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[3]));
                 break;
             case 401:
-                int itemId17 = int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int itemId17 = int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 typ = 6;
                 MakeSystem.instance.ShowFixWindow(int.Parse(DateFile.instance.GetItemDate(itemId17, 41)));
                 break;
@@ -494,16 +494,16 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
         switch (dropObjectTyp)
         {
             case 0:
-                if (((GameObject)eventData.pointerDrag.gameObject).name.Split(',').Length > 2)
+                if (eventData.pointerDrag.gameObject.name.Split(',').Length > 2)
                 {
                     return;
                 }
                 int equip = int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(name.Split(',')[1]), false));
-                int equip2= int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]);
+                int equip2= int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]);
                 ActorMenu.instance.ShowAttChange(equip, equip2);
                 break;
             case 1:
-                ActorMenu.instance.ShowAttChange(int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1]), false)), 0);
+                ActorMenu.instance.ShowAttChange(int.Parse(DateFile.instance.GetActorDate(ActorMenu.instance.acotrId, int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1]), false)), 0);
                 break;
             case 2:
                 if (ActorMenu.instance.isEnemy)
@@ -524,7 +524,7 @@ public class DropObject : MonoBehaviour, IDropHandler, IPointerEnterHandler, IPo
                 }
                 break;
             case 5:
-                if (DateFile.instance.acotrTeamDate.Contains(int.Parse(((GameObject)eventData.pointerDrag.gameObject).name.Split(',')[1])))
+                if (DateFile.instance.acotrTeamDate.Contains(int.Parse(eventData.pointerDrag.gameObject.name.Split(',')[1])))
                 {
                     return;
                 }

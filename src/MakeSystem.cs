@@ -1282,7 +1282,7 @@ public class MakeSystem : MonoBehaviour
         int hp = int.Parse(DateFile.instance.GetItemDate(id, 901));
         int maxHp = int.Parse(DateFile.instance.GetItemDate(id, 902));
 
-        GameObject itemGo = (GameObject)GameObject.Instantiate(item, Vector3.zero, Quaternion.identity);
+        GameObject itemGo = GameObject.Instantiate(item, Vector3.zero, Quaternion.identity);
         itemGo.name = "Item," + id;
         itemGo.transform.SetParent(holder, false);
         Image backImage = itemGo.transform.Find("ItemBack").GetComponent<Image>();
@@ -1297,7 +1297,7 @@ public class MakeSystem : MonoBehaviour
 
     private void SetThirdItem(int id, Transform holder, Image[] dragDes, int haveSize)
     {
-        GameObject itemGo = (GameObject)GameObject.Instantiate(thirdItem, Vector3.zero, Quaternion.identity);
+        GameObject itemGo = GameObject.Instantiate(thirdItem, Vector3.zero, Quaternion.identity);
         itemGo.name = "Item," + id;
         itemGo.transform.SetParent(holder, false);
         Image backImage = itemGo.transform.Find("ItemBack").GetComponent<Image>();
@@ -1802,7 +1802,7 @@ public class MakeSystem : MonoBehaviour
         {
             for (int i = 0; i < change; i++)
             {
-                GameObject bGo = (GameObject)GameObject.Instantiate(resourceLevelIcon, Vector3.zero, Quaternion.identity);
+                GameObject bGo = GameObject.Instantiate(resourceLevelIcon, Vector3.zero, Quaternion.identity);
                 bGo.transform.SetParent(useResourceLevelHolder[makeTyp], false);
                 bGo.transform.localPosition = new Vector3(0f, 150f, 0f);
                 bGo.GetComponent<Image>().sprite = GetSprites.instance.makeResourceIcon[int.Parse(DateFile.instance.baseSkillDate[baseMakeTyp - 1][17])];
