@@ -137,9 +137,9 @@ public class GetQuquWindow : MonoBehaviour
 
 	private void SetGetQuquWindow()
 	{
-		this.getQuquTime = 1859;
+		this.getQuquTime = maxGetQuquTime;
 		this.UpdateGetQuquTime();
-		this.startTime = 119;
+		this.startTime = maxStartTime;
 		this.UpdateStartTime();
 		List<int> list = new List<int>(DateFile.instance.cricketPlaceDate.Keys);
 		List<int> list2 = new List<int>();
@@ -185,7 +185,7 @@ public class GetQuquWindow : MonoBehaviour
 			int num6 = list2[UnityEngine.Random.Range(0, list2.Count)];
 			this.placeImage[num5].sprite = GetSprites.instance.cricketPlaceImage[num6];
 			this.cricketDate[num5][0] = num6;
-			this.cricketDate[num5][4] = UnityEngine.Random.Range(557, 1859);
+			this.cricketDate[num5][4] = UnityEngine.Random.Range(557, maxGetQuquTime);
 			this.cricketDate[num5][5] = 1 + UnityEngine.Random.Range(0, 3);
 			int num7 = 0;
 			List<int> list6 = new List<int>();
@@ -256,7 +256,7 @@ public class GetQuquWindow : MonoBehaviour
 		int num20 = 2 + UnityEngine.Random.Range(0, 5);
 		for (int num21 = 0; num21 < num20; num21++)
 		{
-			this.cricketDate[UnityEngine.Random.Range(0, this.cricketDate.Count)][4] = UnityEngine.Random.Range(1301, 1859);
+			this.cricketDate[UnityEngine.Random.Range(0, this.cricketDate.Count)][4] = UnityEngine.Random.Range(1301, maxGetQuquTime);
 		}
 		int num22 = 6 + UnityEngine.Random.Range(0, 9);
 		for (int num23 = 0; num23 < num22; num23++)
@@ -318,7 +318,7 @@ public class GetQuquWindow : MonoBehaviour
 		{
 			this.getQuquTimeText.text = (this.getQuquTime / 60).ToString();
 		}
-		this.getQuquTimeBar.fillAmount = (float)this.getQuquTime / 1859f;
+		this.getQuquTimeBar.fillAmount = (float)this.getQuquTime / maxGetQuquTime;
 		if (this.getQuquTime <= 0)
 		{
 			this.getQuquEnd = true;
