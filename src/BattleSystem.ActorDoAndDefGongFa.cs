@@ -162,8 +162,8 @@ public partial class BattleSystem : MonoBehaviour
 	private void DoRage(bool isActor, int power)
 	{
 		ShowBattleState(10008, isActor);
-		UpdateMagic(isActor, 15000 * power / attackMaxPower);
-		UpdateStrength(isActor, 15000 * power / attackMaxPower);
+		UpdateMagic(isActor, maxMagic * power / attackMaxPower);
+		UpdateStrength(isActor, maxStrength * power / attackMaxPower);
 	}
 	private void DefGongFaAttack(bool isActor, int defTyp)
 	{

@@ -74,8 +74,8 @@ public partial class BattleSystem : MonoBehaviour
 			enemyMagicBar.fillAmount = 0f;
 			enemyStrengthBar.fillAmount = 0f;
 			int startPower = (battleFirst ? 0 : 30) + int.Parse(DateFile.instance.battleTypDate[StartBattle.instance.useFirstTyp][3]);
-			UpdateMagic(false, (float)(15000 * startPower / attackMaxPower));
-			UpdateStrength(false, (float)(15000 * startPower / attackMaxPower));
+			UpdateMagic(false, (float)(maxMagic * startPower / attackMaxPower));
+			UpdateStrength(false, (float)(maxStrength * startPower / attackMaxPower));
 			mianEnemyId = DateFile.instance.enemyBattlerIdDate[0];
 			for (int i = 0; i < DateFile.instance.enemyBattlerIdDate.Count; i++)
 			{

@@ -287,13 +287,13 @@ public partial class BattleSystem : MonoBehaviour
                 case 234:
                     if (GetGongFaDefEffect(234, !isActor, defActorId))
                     {
-                        UpdateStrength(isActor, -15000);
+                        UpdateStrength(isActor, -maxStrength);
                     }
                     break;
                 case 5234:
                     if (GetGongFaDefEffect(5234, !isActor, defActorId))
                     {
-                        UpdateMagic(isActor, -15000);
+                        UpdateMagic(isActor, -maxMagic);
                     }
                     break;
                 case 256:

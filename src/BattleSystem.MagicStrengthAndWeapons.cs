@@ -19,9 +19,9 @@ public partial class BattleSystem : MonoBehaviour
         int actorId = ActorId(isActor);
         if (isActor)
         {
-            if (actorMagic >= 15000)
+            if (actorMagic >= maxMagic)
             {
-                if (actorStrength < 15000)
+                if (actorStrength < maxStrength)
                 {
                     UpdateStrength(isActor, BattleVaule.instance.GetMagicSpeed(isActor, actorId, true, 1) * power / attackMaxPower * Time.timeScale);
                 }
@@ -31,9 +31,9 @@ public partial class BattleSystem : MonoBehaviour
                 UpdateMagic(isActor, BattleVaule.instance.GetMagicSpeed(isActor, actorId, true) * power / attackMaxPower * Time.timeScale);
             }
         }
-        else if (enemyMagic >= 15000)
+        else if (enemyMagic >= maxMagic)
         {
-            if (enemyStrength < 15000)
+            if (enemyStrength < maxStrength)
             {
                 UpdateStrength(isActor, BattleVaule.instance.GetMagicSpeed(isActor, actorId, true, 1) * power / attackMaxPower * Time.timeScale);
             }
@@ -52,14 +52,14 @@ public partial class BattleSystem : MonoBehaviour
         }
         if (isActor)
         {
-            actorMagic = Mathf.Clamp(actorMagic + vaule, 0, 15000);
+            actorMagic = Mathf.Clamp(actorMagic + vaule, 0, maxMagic);
             if (battleGo)
             {
-                actorMagicBar.DOFillAmount(actorMagic / 15000, baseLoopTime).SetEase(Ease.Linear);
+                actorMagicBar.DOFillAmount(actorMagic / maxMagic, baseLoopTime).SetEase(Ease.Linear);
             }
             else
             {
-                actorMagicBar.fillAmount = actorMagic / 15000;
+                actorMagicBar.fillAmount = actorMagic / maxMagic;
             }
         }
         else
@@ -68,14 +68,14 @@ public partial class BattleSystem : MonoBehaviour
             {
                 vaule *= 10;
             }
-            enemyMagic = Mathf.Clamp(enemyMagic + vaule, 0, 15000);
+            enemyMagic = Mathf.Clamp(enemyMagic + vaule, 0, maxMagic);
             if (battleGo)
             {
-                enemyMagicBar.DOFillAmount(enemyMagic / 15000, baseLoopTime).SetEase(Ease.Linear);
+                enemyMagicBar.DOFillAmount(enemyMagic / maxMagic, baseLoopTime).SetEase(Ease.Linear);
             }
             else
             {
-                enemyMagicBar.fillAmount = enemyMagic / 15000;
+                enemyMagicBar.fillAmount = enemyMagic / maxMagic;
             }
         }
     }
@@ -88,14 +88,14 @@ public partial class BattleSystem : MonoBehaviour
         }
         if (isActor)
         {
-            actorStrength = Mathf.Clamp(actorStrength + vaule, 0, 15000);
+            actorStrength = Mathf.Clamp(actorStrength + vaule, 0, maxStrength);
             if (battleGo)
             {
-                actorStrengthBar.DOFillAmount(actorStrength / 15000, baseLoopTime).SetEase(Ease.Linear);
+                actorStrengthBar.DOFillAmount(actorStrength / maxStrength, baseLoopTime).SetEase(Ease.Linear);
             }
             else
             {
-                actorStrengthBar.fillAmount = actorStrength / 15000;
+                actorStrengthBar.fillAmount = actorStrength / maxStrength;
             }
         }
         else
@@ -104,14 +104,14 @@ public partial class BattleSystem : MonoBehaviour
             {
                 vaule *= 10;
             }
-            enemyStrength = Mathf.Clamp(enemyStrength + vaule, 0, 15000);
+            enemyStrength = Mathf.Clamp(enemyStrength + vaule, 0, maxStrength);
             if (battleGo)
             {
-                enemyStrengthBar.DOFillAmount(enemyStrength / 15000, baseLoopTime).SetEase(Ease.Linear);
+                enemyStrengthBar.DOFillAmount(enemyStrength / maxStrength, baseLoopTime).SetEase(Ease.Linear);
             }
             else
             {
-                enemyStrengthBar.fillAmount = enemyStrength / 15000;
+                enemyStrengthBar.fillAmount = enemyStrength / maxStrength;
             }
         }
     }
@@ -139,7 +139,7 @@ public partial class BattleSystem : MonoBehaviour
             magicBarValue = enemyMagicBar.fillAmount;
             strengthBarValue = enemyStrengthBar.fillAmount;
         }
-        result = magicBarValue >= 1 && strengthBarValue >= 1 && magicValue >= 15000 && strengthValue >= 15000;
+        result = magicBarValue >= 1 && strengthBarValue >= 1 && magicValue >= maxMagic && strengthValue >= maxStrength;
         if (!result && gongFaId > 0 && int.Parse(DateFile.instance.gongFaDate[gongFaId][6]) == 1 && int.Parse(DateFile.instance.gongFaDate[gongFaId][40]) == 0)
         {
             if (useCost >= 7)

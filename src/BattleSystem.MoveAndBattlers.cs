@@ -429,8 +429,8 @@ public partial class BattleSystem : MonoBehaviour
         this.actorMagicBar.fillAmount = 0f;
         this.actorStrengthBar.fillAmount = 0f;
         int startPower = (this.battleFirst ? 30 : 0) + int.Parse(DateFile.instance.battleTypDate[StartBattle.instance.useFirstTyp][3]);
-        this.UpdateMagic(true, 15000 * startPower / this.attackMaxPower);
-        this.UpdateStrength(true, 15000 * startPower / this.attackMaxPower);
+        this.UpdateMagic(true, maxMagic * startPower / this.attackMaxPower);
+        this.UpdateStrength(true, maxStrength * startPower / this.attackMaxPower);
         this.actorAttackTimeBar.fillAmount = 0f;
         this.actorMoreTurn = 0;
         this.actorUseGongFaId = 0;

@@ -39,12 +39,12 @@ public partial class BattleSystem : MonoBehaviour
         int qi = int.Parse(DateFile.instance.bodyInjuryDate[partId][204]);
         if (qi > 0)
         {
-            UpdateMagic(isActor, -15000 * qi / attackMaxPower);
+            UpdateMagic(isActor, -maxMagic * qi / attackMaxPower);
         }
         int li = int.Parse(DateFile.instance.bodyInjuryDate[partId][205]);
         if (li > 0)
         {
-            UpdateStrength(isActor, -15000 * li / attackMaxPower);
+            UpdateStrength(isActor, -maxStrength * li / attackMaxPower);
         }
     }
     void ActionEventAttack(bool isActor)
@@ -633,7 +633,7 @@ public partial class BattleSystem : MonoBehaviour
     int SetGongFaNeedMagic(bool isActor, int gongFaId)
     {
         int key = ActorId(isActor, false);
-        int qi = 15000 * (DateFile.instance.GetGongFaUseNeed(key, gongFaId) * BattleVaule.instance.SetGongFaSpDamage(key, gongFaId) / attackMaxPower) / attackMaxPower;
+        int qi = maxMagic * (DateFile.instance.GetGongFaUseNeed(key, gongFaId) * BattleVaule.instance.SetGongFaSpDamage(key, gongFaId) / attackMaxPower) / attackMaxPower;
         int magicNeed = int.Parse(DateFile.instance.GetActorDate(key, 1103, true));
         Dictionary<int, int[]> gongFas = new Dictionary<int, int[]>(DateFile.instance.GetActorEquipGongFa(key));
         for (int i = 0; i < gongFas[0].Length; i++)
@@ -658,13 +658,13 @@ public partial class BattleSystem : MonoBehaviour
             }
         }
         qi = qi * magicNeed / attackMaxPower;
-        return Mathf.Clamp(qi, 0, 15000);
+        return Mathf.Clamp(qi, 0, maxMagic);
     }
     int SetGongFaNeedStrength(bool isActor, int gongFaId)
     {
         int key = ActorId(isActor, false);
         int spNeed = DateFile.instance.GetGongFaUseNeed(key, gongFaId);
-        int power = 15000 * (spNeed - spNeed * BattleVaule.instance.SetGongFaSpDamage(key, gongFaId) / attackMaxPower) / attackMaxPower;
+        int power = maxStrength * (spNeed - spNeed * BattleVaule.instance.SetGongFaSpDamage(key, gongFaId) / attackMaxPower) / attackMaxPower;
         int strengthNeed = int.Parse(DateFile.instance.GetActorDate(key, 1104, true));
         Dictionary<int, int[]> gongFas = new Dictionary<int, int[]>(DateFile.instance.GetActorEquipGongFa(key));
         for (int i = 0; i < gongFas[0].Length; i++)
@@ -689,7 +689,7 @@ public partial class BattleSystem : MonoBehaviour
             }
         }
         power = power * strengthNeed / attackMaxPower;
-        return Mathf.Clamp(power, 0, 15000);
+        return Mathf.Clamp(power, 0, maxStrength);
     }
     int GetGongFaMinRange(bool isActor, int weaponId, int gongFaId)
     {
