@@ -702,18 +702,18 @@ public partial class BattleSystem : MonoBehaviour
 		{
 			// 追击伤害衰减效果
 			int weaponId = GetWeaponId(isActor);
-			int num2 = Mathf.Clamp(
+			int followUpPower = Mathf.Clamp(
 				attackMaxPower + (1000 - int.Parse(DateFile.instance.GetItemDate(weaponId, 507))*2) / 20,
 				75,
 				125
 			);
 			if (isActor)
 			{
-				actorAttackPower = actorAttackPower * num2 / attackMaxPower;
+				actorAttackPower = actorAttackPower * followUpPower / attackMaxPower;
 			}
 			else
 			{
-				enemyAttackPower = enemyAttackPower * num2 / attackMaxPower;
+				enemyAttackPower = enemyAttackPower * followUpPower / attackMaxPower;
 			}
 			// 普通前置动作
 			CommonAttack(isActor);
