@@ -105,19 +105,9 @@ public partial class BattleSystem : MonoBehaviour
                         List<int> list2 = new List<int>();
                         for (int i = 0; i < list.Count; i++)
                         {
-                            if (DateFile.instance.partWorldMapDate[list[i]][102].Length == 0 && DateFile.instance.SevereInjuryLevel(num) < 50 && list[i] <= 929)
+                            if (DateFile.instance.partWorldMapDate[list[i]][102].Length == 0 && list[i] <= 929)
                             {
                                 list2.Add(list[i]);
-                            }
-                        }
-                        if (list2.Count == 0)
-                        {
-                            for (int i = 0; i < list.Count; i++)
-                            {
-                                if (DateFile.instance.partWorldMapDate[list[i]][102].Length == 0 && list[i] <= 929)
-                                {
-                                    list2.Add(list[i]);
-                                }
                             }
                         }
                         int index = list2[UnityEngine.Random.Range(0, list2.Count)];
